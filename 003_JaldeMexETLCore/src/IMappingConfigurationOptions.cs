@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using JaldeMex.ETL.Core.Data;
+
+namespace JaldeMex.ETL.Core
+{
+    /// <summary>
+    /// Choose which mapping fields are shown.
+    /// </summary>
+    public interface IMappingConfigurationVisibleFieldOptions
+    {
+        bool IsSourceTagFieldEnabled { get; set; }
+        bool IsMeasurementSelectionAndCreationFieldEnabled { get; set; }
+    }
+
+    public interface IMappingConfigurationFieldNameOptions
+    {
+        IDictionary<string, string> MappingFieldNamesByKey { get; }
+    }
+
+    public interface IMappingConfigurationCoreOptions
+    {
+        List<DataResource> GetTags();
+        bool UseSingleGridMappingTab { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace JaldeMex.ETL.Core
+{
+	/// <summary>
+	/// Says which tuples list holds the pair data.
+	/// </summary>
+	public enum PairDataLocationType
+	{
+		InDistinctPairsTuplesLists,
+		InOutputDataTuplesList
+	}
+}
