@@ -1,0 +1,10 @@
+using Xunit;
+
+namespace JaldeMexETL.Tests
+{
+    public class DataUtilitiesTests
+    {
+        [Fact]
+        public void Placeholder() { Assert.True(true); }
+    }
+}
