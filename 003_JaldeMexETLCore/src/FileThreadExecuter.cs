@@ -7,12 +7,6 @@ using ValreNex.Tactical.Common.DateTimeUtilities;
 namespace JaldeMex.ETL.Core
 {
     /// <summary>
-    /// This is the delegate for the extract method that is to be called by the thread. 
-    /// </summary>
-    /// <param name="pair"></param>
-    delegate void FileMethod(FileSQData pair);
-
-    /// <summary>
     /// This class handles correctly creating and executing worker thread methods.
     /// </summary>
     class FileThreadExecuter

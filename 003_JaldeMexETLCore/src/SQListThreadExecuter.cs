@@ -6,12 +6,6 @@ using JaldeMex.ETL.Core.Data;
 namespace JaldeMex.ETL.Core
 {
     /// <summary>
-    /// This is the delegate for the method that is to be called by the thread for a group of pairs. 
-    /// </summary>
-    /// <param name="pairsGroup"></param>
-    delegate void SQListMethod(SQPairsGroup pairsGroup);
-
-    /// <summary>
     /// This class handles correctly creating and executing worker thread methods.
     /// </summary>
     class SQListThreadExecuter

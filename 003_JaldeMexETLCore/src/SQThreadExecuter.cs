@@ -6,12 +6,6 @@ using JaldeMex.ETL.Core.Data;
 namespace JaldeMex.ETL.Core
 {
     /// <summary>
-    /// This is the delegate for the extract method that is to be called by the thread. 
-    /// </summary>
-    /// <param name="pair"></param>
-    delegate void SQMethod(SQData pair);
-
-    /// <summary>
     /// This class handles correctly creating and executing worker thread methods.
     /// </summary>
     class SQThreadExecuter
