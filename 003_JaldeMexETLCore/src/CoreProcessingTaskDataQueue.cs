@@ -1,4 +1,3 @@
-using JaldeMex.ETL.Core.Performance;
 using ValreNex.Tactical.Common.DataUtilities;
 
 namespace JaldeMex.ETL.Core

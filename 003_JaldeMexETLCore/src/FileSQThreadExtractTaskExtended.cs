@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JaldeMex.ETLEngine.Plugins;
 using System.ComponentModel;
 
 using System.Xml.Serialization;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using ValreNex.Tactical.EnterpriseSuite.DataResourceAttributesModeling;
 
 namespace JaldeMex.ETL.Core
 {

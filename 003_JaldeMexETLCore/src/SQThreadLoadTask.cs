@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using JaldeMex.ETL.Core.Performance;
 
 namespace JaldeMex.ETL.Core
 {

@@ -1640,6 +1640,14 @@ namespace JaldeMex.ETL.Core
 
         #endregion
 
+        #region Nested type: IDownstreamMappingManager
+
+        public interface IDownstreamMappingManager : IDownstreamMappingRules, IDownstreamMappingResults
+        {
+        }
+
+        #endregion
+
         #region Nested type: IDownstreamMappingResults
 
         public interface IDownstreamMappingResults

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using JaldeMex.ETL.Core.Performance;
 
 namespace JaldeMex.ETL.Core
 {

@@ -3,9 +3,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using ValreNex.Tactical.Common.DataUtilities;
-using ValreNex.Tactical.EnterpriseSuite.DataResourceAttributesModeling;
-using ValreNex.Tactical.EnterpriseSuite.DataResourceModeling.Utility;
-using ValreNex.Tactical.EnterpriseSuite.BasicDSS;
 
 namespace JaldeMex.ETL.Core
 {

@@ -1,5 +1,4 @@
 using System;
-using ValreNex.Tactical.BasicDSM.Common.Utilities;
 
 namespace JaldeMex.ETL.Core
 {
