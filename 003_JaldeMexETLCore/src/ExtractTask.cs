@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
-using ValreNex.Tactical.Common.Logging;
 
 namespace JaldeMex.ETL.Core
 {

@@ -5,7 +5,6 @@ using System.Text;
 using System.ComponentModel;
 using System.Collections.Generic;
 
-using ValreNex.Tactical.Common.Logging;
 using JaldeMex.ETL.Core.Data;
 using JaldeMex.ETL.Core.Interfaces;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using ValreNex.Tactical.Common.DataUtilities;
 using ValreNex.Tactical.Common.DateTimeUtilities;
-using ValreNex.Tactical.Common.Logging;
 using ValreNex.Tactical.Common.FileUtilities.FileManagement;
 using ValreNex.Tactical.Common.FileUtilities.FileManagement.ProcessedFileCleanupRoutines;
 using ValreNex.Tactical.Common.FileUtilities.FileManagement.FileProcessingBehaviors.Factory;

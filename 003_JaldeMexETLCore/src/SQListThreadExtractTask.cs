@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using ValreNex.Tactical.Common.Logging;
 
 namespace JaldeMex.ETL.Core
 {

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Web.UI.Design;
 using System.Data;
 
-using ValreNex.Tactical.Common.Logging;
 using ValreNex.Tactical.Common.DateTimeUtilities;
 using ValreNex.Tactical.Common.DataUtilities;
 

@@ -3,7 +3,6 @@ namespace JaldeMex.ETL.Core.Data
     using System.Collections.Generic;
     using JaldeMex.ETL.Core.DataAccess;
 
-    using Utility=ValreNex.Tactical.Common.DataUtilities.Utility;
     using DataUtilities=ValreNex.Tactical.Common.DataUtilities;
 
     /// <summary>

@@ -4,7 +4,6 @@ namespace JaldeMex.ETL.Core.Data
     using System.IO;
 
     using ValreNex.Tactical.Common.DataUtilities;
-    using RecordLayout = ValreNex.Tactical.Common.DataUtilities.RecordLayout;
 
     /// <summary>
     /// Source-quantity pair tied to one data file, with extraction flags and optional linked pairs.
