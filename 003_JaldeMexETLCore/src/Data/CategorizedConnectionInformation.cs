@@ -2,7 +2,6 @@ namespace JaldeMex.ETL.Core.Data
 {
     using System.Collections.Generic;
 
-    using Utility=ValreNex.Tactical.Common.DataUtilities.Utility;
     using DataUtilities=ValreNex.Tactical.Common.DataUtilities;
 
     /// <summary>
