@@ -1079,7 +1079,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
             // MAX over an empty table returns NULL, and the helper presumably maps that to a value
             // whose text is not an integer, so the method returns 0. A null result object would
             // throw at ToString.
-            if (StringUtilities.IsInteger(result.ToString()))
+            if (StringUtilities.StringUtilities.IsInteger(result.ToString()))
             {
                 return Int32.Parse(result.ToString());
             }

@@ -35,7 +35,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification
             //
             // Validate device name to meet ION Enterprise requirements prior to assigning it.
             //
-            string deviceName = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.Name.ToString());
+            string deviceName = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.DeviceName.ToString());
             // The validated name is what gets stored. The conversion message and the flag saying
             // whether the name was changed are not used here.
             string validatedDeviceName = "";
@@ -47,14 +47,14 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification
             networkDevice.DeviceName = validatedDeviceName;
 
             networkDevice.DeviceTypeName = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.DeviceType.ToString());
-            networkDevice.TcpIpAddress = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.IpAddress.ToString());
+            networkDevice.TcpIpAddress = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.IPAddress.ToString());
             networkDevice.CommunicationType = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.DeviceCommunicationType.ToString());
             networkDevice.CommunicationType = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.DeviceCommunicationType.ToString());
             networkDevice.CommunicationType = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.DeviceCommunicationType.ToString());
             networkDevice.CommunicationType = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.DeviceCommunicationType.ToString());
             // A missing key produces "" here as well, the same as the default.
             networkDevice.ConnectionName = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.ConnectionName.ToString());
-            networkDevice.ModbusUnitID = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.ModbusUnitID.ToString());
+            networkDevice.ModbusUnitID = GetMetadataValueAsString(networkDeviceMetadata, DeviceMetadata.DeviceMetadataLabels.ModbusID.ToString());
 
             return networkDevice;
         }
@@ -84,7 +84,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification
         public void SetDefaultValues()
         {
             // The initial communication type is the NONE member's name as a string.
-            m_CommunicationType = DeviceCommunicationType.NONE.ToString();
+            m_CommunicationType = DeviceCommunicationType.Unknown.ToString();
             DeviceName = "";
             DeviceDescription = "";
             DeviceTypeID = 0;

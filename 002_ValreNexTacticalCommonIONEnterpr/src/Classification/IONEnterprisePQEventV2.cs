@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using JaldeMex.Tactical.Common.PQEvents;
 using JaldeMex.Tactical.Common.Waveforms;
-using JaldeMex.Tactical.Common.Waveforms.Interfaces;
 using ValreNex.Tactical.Common.DateTimeUtilities;
 
 namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification

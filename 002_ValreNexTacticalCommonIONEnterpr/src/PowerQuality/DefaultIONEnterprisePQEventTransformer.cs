@@ -5,7 +5,6 @@ using JaldeMex.Tactical.Common.PQEvents;
 using ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification;
 using ValreNex.Tactical.Common.IONEnterpriseUtilities.SMSIntegration;
 using JaldeMex.Tactical.Common.Waveforms;
-using JaldeMex.Tactical.Common.Waveforms.Interfaces;
 
 namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
 {

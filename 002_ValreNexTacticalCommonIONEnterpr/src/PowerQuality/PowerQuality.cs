@@ -22,7 +22,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
         {
             switch (option)
             {
-                case PQEventTransformerFactoryOptions.DEFAULT:
+                case PQEventTransformerFactoryOptions.Transform_SMS_To_IONE:
                     return new DefaultIONEnterprisePQEventTransformer();
                 default:
                     throw new ApplicationException("Unsupported factory option.");
@@ -289,7 +289,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
             quantityDict.Add(v1, GetV1SagSwellQuantityNames());
             quantityDict.Add(v2, GetV2SagSwellQuantityNames());
             quantityDict.Add(v3, GetV3SagSwellQuantityNames());
-            quantityEventPhaseDict.Add(PQEventType.SAG.ToString(), quantityDict);
+            quantityEventPhaseDict.Add(PQEventType.Sags.ToString(), quantityDict);
 
             //no impulse quantities
             quantityDict = new Dictionary<string, IONEPQEventQuantityNames>();
@@ -298,7 +298,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
             quantityDict.Add(i1, null);
             quantityDict.Add(i2, null);
             quantityDict.Add(i3, null);
-            quantityEventPhaseDict.Add(PQEventType.IMPULSE.ToString(), quantityDict);
+            quantityEventPhaseDict.Add(PQEventType.Impulsive.ToString(), quantityDict);
 
             //swells
             //
@@ -311,14 +311,14 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
             quantityDict.Add(v1, GetV1SagSwellQuantityNames());
             quantityDict.Add(v2, GetV2SagSwellQuantityNames());
             quantityDict.Add(v3, GetV3SagSwellQuantityNames());
-            quantityEventPhaseDict.Add(PQEventType.SWELL.ToString(), quantityDict);
+            quantityEventPhaseDict.Add(PQEventType.Swells.ToString(), quantityDict);
 
             //no oscillatory transient quantities
             quantityDict = new Dictionary<string, IONEPQEventQuantityNames>();
             quantityDict.Add(i1, null);
             quantityDict.Add(i2, null);
             quantityDict.Add(i3, null);
-            quantityEventPhaseDict.Add(PQEventType.OSCILLATORYTRANSIENT.ToString(), quantityDict);
+            quantityEventPhaseDict.Add(PQEventType.Oscillatory.ToString(), quantityDict);
 
             return quantityEventPhaseDict;
         }

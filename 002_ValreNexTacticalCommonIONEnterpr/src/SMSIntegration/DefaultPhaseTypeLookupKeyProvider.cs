@@ -1,6 +1,5 @@
 using System;
 using JaldeMex.Tactical.Common.PQEvents;
-using JaldeMex.Tactical.Common.PQEvents.Classifications.Mapper.PhaseTypeLookupProviders;
 
 namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.SMSIntegration
 {
