@@ -24,8 +24,11 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
         private static readonly Regex s_DisplayNameOffsetPattern =
             new Regex(@"^\((?:UTC|GMT)(?:([+-])(\d{1,2}):(\d{2}))?\)", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
-        private static readonly Dictionary<string, IONTimeZoneBase> s_TimeZonesByName =
-            new Dictionary<string, IONTimeZoneBase>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>
+        /// Names already looked up, with the zone and display name found for each.
+        /// </summary>
+        private static readonly Dictionary<string, KeyValuePair<TimeZoneInfo, string>> s_TimeZonesByName =
+            new Dictionary<string, KeyValuePair<TimeZoneInfo, string>>(StringComparer.OrdinalIgnoreCase);
 
         private readonly TimeZoneInfo m_TimeZoneInfo;
         private readonly string m_Name;
@@ -44,6 +47,7 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
 
             m_TimeZoneInfo = timeZoneInfo;
             m_Name = name ?? BuildDisplayName(timeZoneInfo);
+            ObservesDaylightTime = true;
         }
 
         #region Static members
@@ -58,15 +62,10 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
                 TimeZoneInfo local = TimeZoneInfo.Local;
                 lock (s_TimeZonesByName)
                 {
-                    IONTimeZoneBase current;
-                    if (!s_TimeZonesByName.TryGetValue(local.Id, out current))
-                    {
-                        current = new IONTimeZoneBase(local, null);
-                        s_TimeZonesByName.Add(local.Id, current);
-                    }
-
-                    return current;
+                    s_TimeZonesByName[local.Id] = new KeyValuePair<TimeZoneInfo, string>(local, null);
                 }
+
+                return new IONTimeZoneBase(local, null);
             }
         }
 
@@ -84,7 +83,9 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
 
         /// <summary>
         /// Finds a time zone by id, standard name, daylight name or display name (with either the
-        /// "(GMT" or the "(UTC" prefix). A null or empty name gives the machine's zone.
+        /// "(GMT" or the "(UTC" prefix). A null or empty name gives the machine's zone. Each call
+        /// returns a new object, so changing <see cref="ObservesDaylightTime"/> on one affects no
+        /// other caller.
         /// </summary>
         /// <exception cref="TimeZoneNotFoundException">No zone has that name and the name carries no offset.</exception>
         public static IONTimeZoneBase GetTimeZone(string name)
@@ -95,12 +96,12 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
             }
 
             string trimmedName = name.Trim();
+            KeyValuePair<TimeZoneInfo, string> known;
             lock (s_TimeZonesByName)
             {
-                IONTimeZoneBase known;
                 if (s_TimeZonesByName.TryGetValue(trimmedName, out known))
                 {
-                    return known;
+                    return new IONTimeZoneBase(known.Key, known.Value);
                 }
             }
 
@@ -112,7 +113,7 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
 
             lock (s_TimeZonesByName)
             {
-                s_TimeZonesByName[trimmedName] = found;
+                s_TimeZonesByName[trimmedName] = new KeyValuePair<TimeZoneInfo, string>(found.m_TimeZoneInfo, found.m_Name);
             }
 
             return found;
@@ -204,6 +205,12 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
         }
 
         /// <summary>
+        /// True (the default) to follow the zone's daylight-saving rules; false to keep standard
+        /// time all year.
+        /// </summary>
+        public bool ObservesDaylightTime { get; set; }
+
+        /// <summary>
         /// The display name as the ION databases keep it, starting with "(UTC" or "(GMT".
         /// </summary>
         public string Name
@@ -243,6 +250,11 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
         /// </summary>
         public override TimeSpan GetUtcOffset(DateTime time)
         {
+            if (!ObservesDaylightTime)
+            {
+                return m_TimeZoneInfo.BaseUtcOffset;
+            }
+
             if (time.Kind == DateTimeKind.Utc)
             {
                 return m_TimeZoneInfo.GetUtcOffset(time);
@@ -268,7 +280,7 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
             }
 
             DateTime utc = DateTime.SpecifyKind(time, DateTimeKind.Utc);
-            return DateTime.SpecifyKind(SafeAdd(utc, m_TimeZoneInfo.GetUtcOffset(utc)), DateTimeKind.Unspecified);
+            return DateTime.SpecifyKind(SafeAdd(utc, GetUtcOffset(utc)), DateTimeKind.Unspecified);
         }
 
         /// <summary>
@@ -287,10 +299,15 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
         /// <summary>
         /// The daylight period of the year in local time: Start in standard time, End in daylight
         /// time, as <see cref="TimeZone"/> defines it. A year without daylight time gives
-        /// MinValue for both and a zero delta.
+        /// MinValue for both and a zero delta, as does a zone that does not observe daylight time.
         /// </summary>
         public override DaylightTime GetDaylightChanges(int year)
         {
+            if (!ObservesDaylightTime)
+            {
+                return new DaylightTime(DateTime.MinValue, DateTime.MinValue, TimeSpan.Zero);
+            }
+
             lock (m_DaylightChangesByYear)
             {
                 DaylightTime changes;
