@@ -339,11 +339,11 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
             {
                 return new IONTimeZoneBase(TimeZoneInfo.FindSystemTimeZoneById(name), null);
             }
-            catch (TimeZoneNotFoundException)
+            catch (Exception lookupError) when (lookupError is TimeZoneNotFoundException || lookupError is InvalidTimeZoneException
+                || lookupError is System.Security.SecurityException || lookupError is ArgumentException)
             {
-            }
-            catch (InvalidTimeZoneException)
-            {
+                // Not an id of this machine (Mono reports folder names and other files this way
+                // too); the names are searched next.
             }
 
             foreach (TimeZoneInfo zone in TimeZoneInfo.GetSystemTimeZones())
