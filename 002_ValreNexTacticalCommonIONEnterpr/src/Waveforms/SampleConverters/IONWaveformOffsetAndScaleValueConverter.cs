@@ -21,13 +21,5 @@ namespace JaldeMex.Tactical.Common.Waveforms.SampleConverters.OffsetAndScaleConv
         {
             return rawValue * m_Scale + m_Offset;
         }
-
-        /// <summary>
-        /// (value - offset) / scale; a zero scale gives NaN or an infinity.
-        /// </summary>
-        public double GetRawValue(double convertedValue)
-        {
-            return (convertedValue - m_Offset) / m_Scale;
-        }
     }
 }

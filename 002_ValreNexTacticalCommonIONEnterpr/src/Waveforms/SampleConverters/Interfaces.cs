@@ -17,12 +17,10 @@ namespace JaldeMex.Tactical.Common.Waveforms.SampleConverters.Interfaces
     }
 
     /// <summary>
-    /// Applies a waveform's offset and scale to a stored sample, and undoes it.
+    /// Applies a waveform's offset and scale to a stored sample.
     /// </summary>
     public interface IOffsetAndScaleValueConverter
     {
         double GetConvertedValue(double rawValue);
-
-        double GetRawValue(double convertedValue);
     }
 }
