@@ -193,7 +193,7 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
                     {
                         // Overwrite 
 
-                        case FileNamingStrategyType.Overwrite:
+                        case FileNamingStrategyType.UseFileNameTaskSettingAndOverwrite:
                             {
                                 // File.Move will not replace an existing file, so Overwrite
                                 // removes the old output first.
@@ -207,13 +207,13 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
                             }
 
                         // Timestamp with Date - allow time up to the second
-                        case FileNamingStrategyType.YYYYMMDDHHMMSS:
+                        case FileNamingStrategyType.DateCoded:
                             {
                                 outputFilePath = BuildUniqueDateCodedFileName();
                                 break;
                             }
 
-                        case FileNamingStrategyType.GUID:
+                        case FileNamingStrategyType.UniqueName:
                             {
                                 outputFilePath = BuildFileName();
                                 // A fresh GUID is drawn until the name is unused, so the move does
@@ -353,7 +353,7 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
             {
                 // A new convention object is built on each access, so nothing is kept between
                 // calls.
-                var naming = new SingleTimestampFileNamingConvention(SingleTimestampFileNamingConvention.FileNamingOptions.LimitNumberOfFiles);
+                var naming = new SingleTimestampFileNamingConvention(SingleTimestampFileNamingConvention.FileNamingOptions.SingleTimestampRepresentingFileCreationTime);
                 return naming;
             }
         }
@@ -372,7 +372,7 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
                 {
                     // Created on first use, and the sort flag is read only at that moment.
                     // Changing IsSortingEnabled later does not affect a cache that already exists.
-                    _pairAndValueDataCacheByTimestampUtc = new GroupedDataCache(includeQualityValues: false, includeSortIndicatorValues: IsSortingEnabled);
+                    _pairAndValueDataCacheByTimestampUtc = new GroupedDataCache(useSimpleDataStructure: false, isSortEnabled: IsSortingEnabled);
                 }
 
                 return _pairAndValueDataCacheByTimestampUtc;
@@ -681,14 +681,14 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
             switch (FileNamingStrategy)
             {
                 // GUID
-                case FileNamingStrategyType.GUID:
+                case FileNamingStrategyType.UniqueName:
                     {
                         fileName = System.Guid.NewGuid().ToString();
                         break;
                     }
 
                 // Timestamp
-                case FileNamingStrategyType.YYYYMMDDHHMMSS:
+                case FileNamingStrategyType.DateCoded:
                     {
                         // Uses local time, not UTC, formatted with TimeStampFormat.
                         fileName = DateTime.Now.ToString(TimeStampFormat);
@@ -696,7 +696,7 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
                     }
 
                 // Overwrite
-                case FileNamingStrategyType.Overwrite:
+                case FileNamingStrategyType.UseFileNameTaskSettingAndOverwrite:
                     {
                         fileName = base.FileName;
                         break;

@@ -49,7 +49,7 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
         private bool _isRequiredInputsOptionSetToNone = false;
         private bool _isRequiredInputsOptionSetToTimestampUtcAndValue = false;
         private NumericValueConverterFactory.NumericValueCultureType _numericValueToStringCultureOption = 
-            NumericValueConverterFactory.NumericValueCultureType.CurrentThread;
+            NumericValueConverterFactory.NumericValueCultureType.UseCurrentCulture;
         /// <summary>
         /// Per-reading input: the source-quantity pair and one reading.
         /// </summary>

@@ -192,7 +192,7 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
                         DateTime utc = dataRecord.Timestamp.TimestampUTC;
                         // Non-numeric readings are kept as null so every reading at a timestamp
                         // still occupies a slot in the list.
-                        double? val = dataRecord.IsValueNumeric ? dataRecord.Val : new Nullable<double>();
+                        double? val = dataRecord.IsValueNumeric ? Convert.ToDouble(dataRecord.Val) : new Nullable<double>();
                         if (ActiveCacheContainsKey(utc))
                         {
                             // An existing key may hold a null list, which is replaced rather than
