@@ -44,8 +44,8 @@ namespace JaldeMex.ETLEngine
             if (Has(StringResources.CL_SWITCH_REGISTERSERVICE))
             {
                 string exe = Path.Combine(StringResources.ApplicationFolder, StringResources.ENGINE_EXECUTABLENAME);
-                return RunServiceControl(string.Format("create \"{0}\" binPath= \"\\\"{1}\\\" {2} \\\"{3}\\\"\" start= demand DisplayName= \"{4} [{3}]\"",
-                           serviceName, exe, StringResources.CL_SWITCH_JOBNAME, jobName, StringResources.ENGINE_SERVICEDISPLAYNAME))
+                return RunServiceControl(string.Format("create \"{0}\" binPath= \"\\\"{1}\\\" {2} {3} \\\"{4}\\\"\" start= demand DisplayName= \"{5} [{4}]\"",
+                           serviceName, exe, StringResources.CL_SWITCH_RUNASSERVICE, StringResources.CL_SWITCH_JOBNAME, jobName, StringResources.ENGINE_SERVICEDISPLAYNAME))
                        ?? RunServiceControl(string.Format("description \"{0}\" \"{1}\"", serviceName, StringResources.ENGINE_SERVICEDDESCRIPTION))
                        ?? 0;
             }
@@ -58,25 +58,21 @@ namespace JaldeMex.ETLEngine
             bool singleRun = Has(StringResources.CL_SWITCH_SINGLERUN) || Has(StringResources.CL_SWITCH_WAITSINGLERUN);
             if (Has(StringResources.CL_SWITCH_RUNASSERVICE))
             {
+                var service = new ETLEngineService(jobName) { ServiceName = serviceName };
                 if (!singleRun)
                 {
-                    return Usage(StringResources.CL_SWITCH_RUNASSERVICE + " is only used with " + StringResources.CL_SWITCH_SINGLERUN + ".");
+                    // The registered service's command line: started by the service control manager.
+                    ServiceBase.Run(service);
+                    return 0;
                 }
 
-                new ETLEngineService(jobName).RunLoop();
+                service.RunLoop();
                 return 0;
             }
 
             if (singleRun)
             {
                 return RunJob(jobName) ? 0 : 1;
-            }
-
-            if (!Environment.UserInteractive)
-            {
-                // Started by the service control manager with the registered command line.
-                ServiceBase.Run(new ETLEngineService(jobName) { ServiceName = serviceName });
-                return 0;
             }
 
             return Usage("Nothing to do for the given switches.");
