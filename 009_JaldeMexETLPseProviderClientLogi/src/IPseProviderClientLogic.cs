@@ -9,9 +9,14 @@ namespace JaldeMex.ETL.PseProviderClientLogic
     ///     Defines the functionality that any implementor wanting to interact with PSE must implement.  The
     ///     functionality is super set to what could be required by a publish or subscribe scenario.
     /// </summary>
+    /// <remarks>
+    /// Client for the provider engine: connect, check availability, find recommended pairs and
+    /// fetch compressed data.
+    /// </remarks>
     [SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Pse", Justification = "Using the 'Pse' casing for consistency with other parts of the codebase.")]
     public interface IPseProviderClientLogic
     {
+        #region Properties
         /// <summary>
         /// Connection settings are read only when the first connection is made, so changing them
         /// afterwards has no effect on an existing connection.
@@ -27,6 +32,14 @@ namespace JaldeMex.ETL.PseProviderClientLogic
         /// nothing is recorded either way.
         /// </summary>
         bool IsInstrumentationEnabled { get; set; }
+        #endregion Properties
+
+        #region Methods
+        /// <summary>
+        /// Connects to the engine named by the server, port and endpoint properties, so those
+        /// should be set first.
+        /// </summary>
+        void ConnectToProviderEngine();
 
         /// <summary>
         ///     Invokes the PSE provider TransportDataObjectByTimeRange using the specified invokeGetDataCompressedParameters.
@@ -41,6 +54,9 @@ namespace JaldeMex.ETL.PseProviderClientLogic
         ///     PSE provider invocation
         ///     based on the input parameters; any other returns result in null.
         /// </returns>
+        /// <remarks>
+        /// Fetches compressed data for the stream range described by the parameters.
+        /// </remarks>
         TransportDataObject InvokeGetDataByStreamRangeCompressedProvider(InvokeGetDataByStreamRangeCompressedProviderParameters invokeGetDataCompressedParameters);
 
         /// <summary>
@@ -52,6 +68,10 @@ namespace JaldeMex.ETL.PseProviderClientLogic
         ///     Container holding the XObject pairs. This results parameter will only be used with this method and
         ///     once the invocation is complete the results parameter will contain the desired results.
         /// </param>
+        /// <remarks>
+        /// Results are written into the passed results object rather than returned; the name
+        /// retriever and the device and topic providers are passed in for the client to use.
+        /// </remarks>
         void GetRecommendedPairs(IDeviceNameRetriever deviceNameRetriever, IDeviceObjectProvider deviceObjectProvider, ITopicObjectProvider topicObjectProvider,
             IGetRecommendedPairsResults results, TimerManager timers);
 
@@ -68,5 +88,6 @@ namespace JaldeMex.ETL.PseProviderClientLogic
         ///     errors.
         /// </returns>
         DeviceTopicAvailability GetSampleAvailability(TimerManager timers);
+        #endregion Methods
     }
 }
