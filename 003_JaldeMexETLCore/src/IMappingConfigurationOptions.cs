@@ -6,6 +6,13 @@ namespace JaldeMex.ETL.Core
     /// <summary>
     /// Choose which mapping fields are shown.
     /// </summary>
+    /// <summary>
+    /// All the mapping configuration options an extract task offers the mapping editors.
+    /// </summary>
+    public interface IMappingConfigurationOptions : IMappingConfigurationCoreOptions, IMappingConfigurationFieldNameOptions, IMappingConfigurationVisibleFieldOptions
+    {
+    }
+
     public interface IMappingConfigurationVisibleFieldOptions
     {
         bool IsSourceTagFieldEnabled { get; set; }

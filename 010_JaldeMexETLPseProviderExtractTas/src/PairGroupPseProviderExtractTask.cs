@@ -14,6 +14,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
     using System.Linq;
     using System.Xml.Serialization;
     using Core;
+    using Timestamp = Core.Timestamp;
     using Core.Data.Exceptions;
     using Framework.Interfaces.CommonDataStructures;
     using Framework.Interfaces.Extract;
@@ -105,7 +106,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
                 return;
             }
 
-            pairGroup.PairDataLocation = PairDataLocationType.InMemory; // Inside the pairs list
+            pairGroup.PairDataLocation = PairDataLocationType.InDistinctPairsTuplesLists; // Inside the pairs list
 
             var pairsByDeviceIds = new Dictionary<long, List<long>>();
             
@@ -1163,7 +1164,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
             }
         }
 
-        private SQThreadingMode _threadingMode = SQThreadingMode.SingleThreaded;
+        private SQThreadingMode _threadingMode = SQThreadingMode.MultipleSQPairsPerThread;
 
         private DataQuality _dataQualityFilter = DataQuality.Unknown;
 

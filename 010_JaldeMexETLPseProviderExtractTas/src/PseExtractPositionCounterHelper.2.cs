@@ -33,7 +33,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
     /// being extracted are the designed approach for encoding the position.
     /// </remarks>
     [SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Pse", Justification = "Using the 'Pse' casing for consistency with other parts of the codebase.")]
-    public class PseExtractPositionCounterHelper : IPseExtractPositionCounterValueRetriever
+    public partial class PseExtractPositionCounterHelper : IPseExtractPositionCounterValueRetriever
     {
         #region Fields
         // The position counter will appear at a relatively high rate when performing

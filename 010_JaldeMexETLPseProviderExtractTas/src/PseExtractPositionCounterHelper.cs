@@ -7,7 +7,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
     /// <summary>
     /// A class used extensively by the PSE Extract tasks to assist with position counter related operations.
     /// </summary>
-    internal class PseExtractPositionCounterHelper : IPseExtractPositionCounterValueRetriever
+    public partial class PseExtractPositionCounterHelper : IPseExtractPositionCounterValueRetriever
     {
         #region Instance Methods
 
@@ -52,36 +52,6 @@ namespace JaldeMex.ETL.PseProviderExtractTask
         #endregion
 
         #region Static Methods
-
-        /// <summary>
-        /// Parse <paramref name="posCounterValue"/> into a valid DateTime.
-        /// </summary>
-        /// <param name="posCounterValue">
-        /// A string containing valid timestamp.  If this string cannot be converted to a timestamp correctly, <paramref name="defaultTimestamp"/>
-        /// is returned instead.
-        /// </param>
-        /// <param name="defaultTimestamp">If <paramref name="posCounterValue"/> cannot be converted to a timestamp correctly, this default value is returned.</param>
-        /// <returns>If <paramref name="posCounterValue"/> is null or empty, <paramref name="defaultTimestamp"/> is returned instead.</returns>
-        internal static DateTime ParsePositionCounter(string posCounterValue, DateTime defaultTimestamp)
-        {
-            DateTime counter;
-
-            // An exception will be thrown later during Post-Job Validation or Extraction since a position counter is required.  
-            // In fact an exception will be thrown in this call stack also.  
-            // Still, we can't allow a null reference exception here for obvious reasons, 
-            // so this method returns the optional parameter instead.
-            if (string.IsNullOrEmpty(posCounterValue))
-            {
-                return defaultTimestamp;
-            }
-
-            if (Utilities.TryParseISO8601TimestampFullAccuracy(posCounterValue, out counter))
-            {
-                return counter;
-            }
-
-            return defaultTimestamp;
-        }
 
         private static void CreateDefaultPositionCounterValue(SQData pair, DateTime defaultTimestamp, JaldeMex.ETL.PseProviderExtractTask.PairGroupPseProviderExtractTask task)
         {
