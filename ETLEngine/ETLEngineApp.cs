@@ -100,6 +100,12 @@ namespace JaldeMex.ETLEngine
 
                 Console.WriteLine("Running job '{0}'.", job.Name);
                 bool ok = job.Execute();
+                if (ok)
+                {
+                    // The job file keeps the position counters, so the next run starts after this one.
+                    Job.SaveJob(jobFile, job);
+                }
+
                 Console.WriteLine(ok ? "The job '{0}' completed successfully." : "The job '{0}' failed.", job.Name);
                 return ok;
             }
