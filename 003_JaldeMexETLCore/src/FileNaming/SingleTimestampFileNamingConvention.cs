@@ -105,8 +105,8 @@ namespace JaldeMex.ETL.Core.FileNaming
             // Parameters that might not have to be used
             var directoryPath = string.Empty;
             var fileExtension = string.Empty;
-            // Reset by ValidateParameters; the format string that is used is the FormatString
-            // property, not this value.
+            // Filled by ValidateParameters from the DateTimeFormatString parameter; GetFileName
+            // hands it on through the FormatString property.
             var dateTimeFormatString = string.Empty;
 
             bool parametersWereValid = this.ValidateParameters(parameters, ref singleTimestampToUseInFileName, ref directoryPath, ref dateTimeFormatString, ref fileExtension);
@@ -118,6 +118,7 @@ namespace JaldeMex.ETL.Core.FileNaming
                 // Attempt to create a base name from the timestamp.
                 string dateTimeFormattedString;
                 string formatStringErrorMessage;
+                this.FormatString = dateTimeFormatString;
                 // A failed format still builds a name from an empty base, but the result is then
                 // flagged unsuccessful with the exception text.
                 bool formattedCorrectly = this.GetFormattedDateTimeString(singleTimestampToUseInFileName, out dateTimeFormattedString, out formatStringErrorMessage);
