@@ -137,7 +137,7 @@ namespace JaldeMexETL.Tests
             return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:HH:mm:ss} {1} {2}", p.TimestampUtc.ToDateTime(), p.Value, p.Quality);
         }
 
-        private static ushort FreePort()
+        internal static ushort FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
