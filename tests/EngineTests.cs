@@ -98,5 +98,24 @@ namespace JaldeMexETL.Tests
             Assert.Equal(1, Run(out string output, "-singlerun", "-job", "engine-refused"));
             Assert.Contains("There are not enough tasks to run", output);
         }
+
+        private class FieldEditorProbe : JaldeMex.ETL.DelimitedFileLoadV2.TypeEditors.DelimitedFileFieldEditorV2
+        {
+            public FieldEditorProbe() : base(typeof(System.Collections.Generic.List<FieldBase>)) { }
+
+            public Type[] Offered => CreateNewItemTypes();
+        }
+
+        [Fact]
+        public void FieldEditorOffersEveryConcreteFieldTypeFromTheApplicationFolder()
+        {
+            Type[] offered = new FieldEditorProbe().Offered;
+            foreach (var type in new[] { typeof(SourceNameField), typeof(QuantityNameField), typeof(DateTimeField), typeof(NumericValueField), typeof(ConstantValueField), typeof(TimeZoneNameField) })
+            {
+                Assert.Contains(type, offered);
+            }
+
+            Assert.DoesNotContain(offered, t => t.IsAbstract);
+        }
     }
 }
