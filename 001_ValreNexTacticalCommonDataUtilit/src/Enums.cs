@@ -54,10 +54,10 @@ namespace ValreNex.Tactical.Common.DataUtilities
 		  /// Description text is what a user sees; the member name is what code compares.
 		  /// </summary>
 		  [Description( "Windows Authentication" )]
-		  ActiveDirectoryIntegrated,
+		  Windows,
 
 		  [Description( "SQL Server Authentication" )]
-		  SqlPassword,
+		  SqlServer,
 	 }
 
 	 /// <summary>
@@ -115,6 +115,16 @@ namespace ValreNex.Tactical.Common.DataUtilities
 		  Micrologic_H,
 		  BCPM,
 		  CompactNSX_A,
-		  CompactNSX_E
+		  CompactNSX_E,
+		  FOP,
+		  Capacitor,
+		  Load,
+		  Instrument_Transformer,
+		  Switch,
+		  Other_Device,
+		  IED,
+		  Meter_Other,
+		  Meter_Basic,
+		  Meter_Power_Quality,
 	 }
 }

@@ -11,7 +11,7 @@ namespace ValreNex.Tactical.Common.DataUtilities
 	 /// The UITypeEditor brings in the user interface to allow the user to configure the value with a dialog.
 	 /// </summary>
 	 [TypeConverter( typeof( SingleConfigurationItemConverter ) )]
-	 [Editor( typeof( ConfigureSingleItemForm ), typeof( UITypeEditor ) )]
+	 [Editor( typeof( SingleConfigurationItemEditor ), typeof( UITypeEditor ) )]
 	 public class SingleConfigurationItem
 	 {
 		  #region Public Members

@@ -34,6 +34,16 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
 	    MICROLOGIC_P,
 	    MICROLOGIC_H,
 	    COMPACTNSX_A,
-	    COMPACTNSX_E
+	    COMPACTNSX_E,
+        FOP,
+        Capacitor,
+        Load,
+        Instrument_Transformer,
+        Switch,
+        Other_Device,
+        IED,
+        Meter_Other,
+        Meter_Basic,
+        Meter_Power_Quality,
     }
 }

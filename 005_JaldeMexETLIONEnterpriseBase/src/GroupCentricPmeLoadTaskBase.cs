@@ -68,7 +68,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
         protected bool m_IsQuantityMappingEnabled = true;
         protected bool _IsReplaceNaNAndInfiniteValuesWithNull = true;
         protected bool _IsDisableConstraintsOnLoadDataEnabled = true;
-        protected DuplicateSourceStrategyType m_DuplicateSourceStrategy = DuplicateSourceStrategyType.UseExistingSource;
+        protected DuplicateSourceStrategyType m_DuplicateSourceStrategy = DuplicateSourceStrategyType.KeepOriginalNamespaceAndName;
         protected string m_DefaultSourceType = "presumed downstream device";
         protected string m_DefaultSourceNamespace = "IONEnterprise";
         protected bool m_IsSourceTypeIDOverrideEnabled = true;
@@ -193,7 +193,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
                     var parser = new SqlConnectionStringBuilder();
                     parser.DataSource = IonDataSqlServer;
                     parser.InitialCatalog = IonDataInitialCatalog;
-                    parser.IntegratedSecurity = IonDataAuthenticationMode == SqlServerAuthenticationMode.WindowsAuthentication;
+                    parser.IntegratedSecurity = IonDataAuthenticationMode == SqlServerAuthenticationMode.Windows;
                     if (!parser.IntegratedSecurity)
                     {
                         parser.UserID = IonDataSqlUserName;
@@ -230,13 +230,13 @@ namespace JaldeMex.ETL.IONEnterprise.Base
 
                     if (parser.IntegratedSecurity)
                     {
-                        IonDataAuthenticationMode = SqlServerAuthenticationMode.WindowsAuthentication;
+                        IonDataAuthenticationMode = SqlServerAuthenticationMode.Windows;
                         IonDataSqlUserName = string.Empty;
                         IonDataCredentialItem = new SingleConfigurationItem();
                     }
                     else
                     {
-                        IonDataAuthenticationMode = SqlServerAuthenticationMode.SqlServerAuthentication;
+                        IonDataAuthenticationMode = SqlServerAuthenticationMode.SqlServer;
                         IonDataSqlUserName = parser.UserID;
                         var pwd = parser.Password;
                         if (!pwd.Equals("_h&Y8@+&!&"))
@@ -254,7 +254,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
         {
             get
             {
-                return SQThreadingMode.ParallelWithThrottling;
+                return SQThreadingMode.MultipleSQPairsPerThread;
             }
 
             set
@@ -280,7 +280,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
         {
             get
             {
-                var useWindowsAuthentication = IonDataAuthenticationMode.Equals(SqlServerAuthenticationMode.WindowsAuthentication);
+                var useWindowsAuthentication = IonDataAuthenticationMode.Equals(SqlServerAuthenticationMode.Windows);
                 return new DataStoreConnectionInfo(IonDataSqlServer, 
                                                    IonDataInitialCatalog, 
                                                    useWindowsAuthentication, 
@@ -356,7 +356,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
                 try
                 {
                     //Cannot decrypt a pure SQL connection string, only those that have been previously encrypted: that is, may be invalid cipher text
-                    IONDataDatabaseConnectionStringTaskSetting = value.IsPlainTextSqlConnectionString() ? value : Utils.Decrypt(value, "");
+                    IONDataDatabaseConnectionStringTaskSetting = SqlUtilities.IsPlainTextSqlConnectionString(value) ? value : Utils.Decrypt(value, "ENCRYPTION_KEY_PLACEHOLDER");
                 }
                 catch (CryptographicException)
                 {
@@ -384,7 +384,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
                     var parser = new SqlConnectionStringBuilder();
                     parser.DataSource = IonNetworkSqlServer;
                     parser.InitialCatalog = IonNetworkInitialCatalog;
-                    parser.IntegratedSecurity = IonNetworkAuthenticationMode == SqlServerAuthenticationMode.WindowsAuthentication;
+                    parser.IntegratedSecurity = IonNetworkAuthenticationMode == SqlServerAuthenticationMode.Windows;
                     if (!parser.IntegratedSecurity)
                     {
                         parser.UserID = IonNetworkSqlUserName;
@@ -420,13 +420,13 @@ namespace JaldeMex.ETL.IONEnterprise.Base
 
                     if (parser.IntegratedSecurity)
                     {
-                        IonNetworkAuthenticationMode = SqlServerAuthenticationMode.WindowsAuthentication;
+                        IonNetworkAuthenticationMode = SqlServerAuthenticationMode.Windows;
                         IonNetworkSqlUserName = string.Empty;
                         IonNetworkCredentialItem = new SingleConfigurationItem();
                     }
                     else
                     {
-                        IonNetworkAuthenticationMode = SqlServerAuthenticationMode.SqlServerAuthentication;
+                        IonNetworkAuthenticationMode = SqlServerAuthenticationMode.SqlServer;
                         IonNetworkSqlUserName = parser.UserID;
                         var pwd = parser.Password;
                         if (!pwd.Equals("_h&Y8@+&!&"))
@@ -442,7 +442,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
         {
             get
             {
-                var useWindowsAuthentication = IonNetworkAuthenticationMode.Equals(SqlServerAuthenticationMode.WindowsAuthentication);
+                var useWindowsAuthentication = IonNetworkAuthenticationMode.Equals(SqlServerAuthenticationMode.Windows);
                 return new DataStoreConnectionInfo(IonNetworkSqlServer,
                                                    IonNetworkInitialCatalog,
                                                    useWindowsAuthentication,
@@ -919,12 +919,12 @@ namespace JaldeMex.ETL.IONEnterprise.Base
         {
             get
             {
-                DuplicateDataHandlingOptions result = DuplicateDataHandlingOptions.AllowDuplicateData;
+                DuplicateDataHandlingOptions result = DuplicateDataHandlingOptions.None;
                 if (IsBulkTableStoredProcedureInsertionEnabled 
                     || IsMultiValueStoredProcedureInsertionEnabled 
                     || IsDuplicateCheckEnabled) 
                 {
-                    result = DuplicateDataHandlingOptions.IgnoreDuplicateData;
+                    result = DuplicateDataHandlingOptions.HandlesDuplicateEtlRuns;
                 }
                 return result;
             }
@@ -963,7 +963,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
             }
             set
             {
-                if (!value.IsPlainTextSqlConnectionString())
+                if (!SqlUtilities.IsPlainTextSqlConnectionString(value))
                 {
                     throw new ApplicationException("Database connection string is not properly formed.");
                 }

@@ -1,10 +1,8 @@
 using ValreNex.Tactical.Common.DataUtilities;
 using ValreNex.Tactical.Common.DateTimeUtilities;
 using ValreNex.Tactical.Common.IONEnterpriseUtilities;
-using JaldeMex.ETL.Core.BaseClasses;
 using JaldeMex.ETL.Core.Common;
 using JaldeMex.ETL.Core.Common.DataResourceMapping;
-using JaldeMex.ETL.IONEnterpriseCommonV2;
 
 namespace JaldeMex.ETL.IONEnterprise.Base
 {

@@ -166,7 +166,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
                     }
                     else
                     {
-                        IonDataAuthenticationMode = SqlServerAuthenticationMode.SQLServer;
+                        IonDataAuthenticationMode = SqlServerAuthenticationMode.SqlServer;
                         IonDataSqlUserName = conBuilder.UserID;
                         var passwordValue = conBuilder.Password;
 
@@ -274,7 +274,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
             {
                 try
                 {
-                    IONDataDatabaseConnectionStringTaskSetting = SqlUtilities.IsPlainTextSqlConnectionString(value) ? value : Utils.Decrypt(value, "");
+                    IONDataDatabaseConnectionStringTaskSetting = SqlUtilities.IsPlainTextSqlConnectionString(value) ? value : Utils.Decrypt(value, c_decryption_key);
                 }
                 catch (CryptographicException)
                 {
@@ -348,7 +348,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
                     }
                     else
                     {
-                        IonNetworkAuthenticationMode = SqlServerAuthenticationMode.SQLServer;
+                        IonNetworkAuthenticationMode = SqlServerAuthenticationMode.SqlServer;
                         IonNetworkSqlUserName = conBuilder.UserID;
                         var passwordValue = conBuilder.Password;
 
@@ -440,7 +440,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
                 string encryptedConnectionString = CryptoHelper.Encrypt(
                     ApplicationModulesDatabaseConnectionString, 
                     c_DefaultConnectionString_ApplicationModules,
-                    ref tryIntegratedSecurity);
+                    out tryIntegratedSecurity);
 
                 if (!tryIntegratedSecurity)
                 {
@@ -727,7 +727,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
 
         // ReSharper disable once InconsistentNaming
         protected DuplicateSourceStrategyType m_DuplicateSourceStrategy =
-            DuplicateSourceStrategyType.SourceConfigurationMatching;
+            DuplicateSourceStrategyType.KeepOriginalNamespaceAndName;
 
         // ReSharper disable once InconsistentNaming
         protected string m_DefaultSourceType = "presumed downstream device";
@@ -1090,7 +1090,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
                 var handling = default(DuplicateDataHandlingOptions);
                 if (IsBulkTableStoredProcedureInsertionEnabled || IsMultiValueStoredProcedureInsertionEnabled || IsDuplicateCheckEnabled)
                 {
-                    handling = DuplicateDataHandlingOptions.Ignore;
+                    handling = DuplicateDataHandlingOptions.HandlesDuplicateEtlRuns;
                 }
                 
                 return handling;

@@ -83,7 +83,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base {
     protected bool m_ExcludeUnsuccesfullyMappedQuantitiesFromRecommendedPairs = true;
     protected bool m_IsGroupNameEnabled = false;
     protected string m_GroupName = c_DefaultGroupName;
-    protected DuplicateSourceStrategyType m_DuplicateSourceStrategy = DuplicateSourceStrategyType.Merge;
+    protected DuplicateSourceStrategyType m_DuplicateSourceStrategy = DuplicateSourceStrategyType.KeepOriginalNamespaceAndName;
     protected bool m_IsNullValueInsertionEnabled = false;
     protected bool m_IsRecorderAndChannelCreationEnabled = false;
     protected bool m_IsQuantityMappingEnabled = true;
@@ -768,7 +768,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base {
       List<SQData> fullPairs = null;
       // Grouped task data takes priority: when pairs can be gathered from pair groups, the flat
       // Pairs list is replaced.
-      if (Core.Data.TaskDataConversion.GatherPairsFromPairGroupTaskData(data, ref fullPairs)) {
+      if (Core.Data.TaskDataConversion.GatherPairsFromPairGroupTaskData(data, out fullPairs)) {
         pairs = fullPairs;
       }
 
@@ -1305,7 +1305,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base {
       // An existing channel is left unchanged. Only a failed insert of a new channel throws.
       if (!DataLogDao.DoesChannelExist(connectionInfo, recorderID, quantityID)) {
         if (!DataLogDao.AddNewChannel(recorderID, name, quantityID, quantityName,
-          connectionInfo, CommandTimeout, valueOfIsCurrentConfigurationFlag, ref channelID)) {
+          connectionInfo, CommandTimeout, valueOfIsCurrentConfigurationFlag, out channelID)) {
           string message = string.Format("Could not add a new channel under recorder [ID={0}] to the {1} database.", recorderID, c_IONData_DatabaseName);
           throw new ApplicationException(message);
         }

@@ -7,6 +7,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common
     using ValreNex.Tactical.Common;
     using ValreNex.Tactical.Common.DataUtilities;
     using ValreNex.Tactical.Common.DateTimeUtilities;
+    using ValreNex.Tactical.Common.StringUtilities;
 
     public class IONEnterpriseDataLogDAO
     {
@@ -377,7 +378,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                 PositionCounterValue positionCounterValue,
                 bool extractNulls)
             {
-               var connectionParameters = connectionInfo.GetConnectionStringBuilderIfValid();
+               var connectionParameters = DataStoreConnectionUtils.GetConnectionStringBuilderIfValid(connectionInfo);
                 var nullExclusion = extractNulls ? string.Empty : CSqlNullExcluded70AndLater;
 
                 // Accept only integer identifiers

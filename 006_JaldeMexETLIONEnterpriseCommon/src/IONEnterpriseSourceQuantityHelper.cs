@@ -1011,7 +1011,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common
 
                 string displayName = GetDisplayNameForNewIonTimeZone(ionTimeZone);
 
-                int newTzId;
+                short newTzId;
                 if (!DataLogDao.AddNewTimeZone(displayName, zoneBiasMinutes, daylightOffsetMinutes, IonDataConnectionInfo, CommandTimeout, out newTzId))
                 {
                     string msg = string.Format("Could not add timezone {0} to the {1} database.", displayName, c_IONData_DatabaseName);
@@ -1455,10 +1455,10 @@ namespace JaldeMex.ETL.IONEnterprise.Common
 
                 // A missing namespace in ION_Network is created using the same name for both name
                 // arguments.
-                if (!IONNetworkDAO.GetIonNetworkNamespaceByName(networkDatabaseOptions.NetworkDatabaseConnectionInfo, ionSource.SourceNamespace, ref networkSourceNamespaceId))
+                if (!IONEnterpriseDAO.GetIonNetworkNamespaceByName(networkDatabaseOptions.NetworkDatabaseConnectionInfo, ionSource.SourceNamespace, out networkSourceNamespaceId))
                 {
                     string sourceNamespaceName = ionSource.SourceNamespace;
-                    if (!IONNetworkDAO.AddSourceNamespace(networkDatabaseOptions.NetworkDatabaseConnectionInfo, CommandTimeout, sourceNamespaceName, sourceNamespaceName, ref networkSourceNamespaceId))
+                    if (!IONNetworkDAO.AddSourceNamespace(networkDatabaseOptions.NetworkDatabaseConnectionInfo, CommandTimeout, sourceNamespaceName, sourceNamespaceName, out networkSourceNamespaceId))
                     {
                         throw new ApplicationException(c_ExceptionMsg_NetworkDatabaseNamespaceLookup);
                     }
@@ -1590,7 +1590,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                         continue;
                     }
 
-                    string extractMetadataKey = SQMetadataKeys.ExtractionMetadata.ToString();
+                    string extractMetadataKey = SQMetadataKeys.ExtractStartAndEndInfo.ToString();
                     // With the check disabled, every pair is skipped and an empty cache is
                     // returned.
                     if (!IsPreLoadDuplicateCheckEnabled)

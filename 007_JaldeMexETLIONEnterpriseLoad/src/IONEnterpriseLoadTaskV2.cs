@@ -64,7 +64,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                         DataSource = ApplicationModulesSqlServer,
                         InitialCatalog = ApplicationModulesInitialCatalog,
                         IntegratedSecurity = (ApplicationModulesAuthenticationMode ==
-                                              SqlServerAuthenticationMode.WindowsAuthentication)
+                                              SqlServerAuthenticationMode.Windows)
                     };
 
                     if (!appModsBuilder.IntegratedSecurity)
@@ -119,7 +119,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                     {
                         ApplicationModulesAuthenticationMode =
                             SqlServerAuthenticationMode
-                                .WindowsAuthentication;
+                                .Windows;
 
                         ApplicationModulesSqlUserName = string.Empty;
                         ApplicationModulesCredentialItem = new SingleConfigurationItem();
@@ -129,7 +129,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                     {
                         ApplicationModulesAuthenticationMode =
                             SqlServerAuthenticationMode
-                                .SqlServerAuthentication;
+                                .SqlServer;
                         ApplicationModulesSqlUserName =
                             appModsBuilder.UserID;
 

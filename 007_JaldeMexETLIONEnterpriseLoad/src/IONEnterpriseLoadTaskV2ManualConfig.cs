@@ -82,7 +82,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                         DataSource = ApplicationModulesSqlServer,
                         InitialCatalog = ApplicationModulesInitialCatalog,
                         IntegratedSecurity = (ApplicationModulesAuthenticationMode ==
-                                              SqlServerAuthenticationMode.WindowsAuthentication)
+                                              SqlServerAuthenticationMode.Windows)
                     };
 
                     if (!appModsBuilder.IntegratedSecurity)
@@ -128,7 +128,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                     // If it's an integrated security account, no credentials are needed
                     if (appModsBuilder.IntegratedSecurity)
                     {
-                        ApplicationModulesAuthenticationMode = SqlServerAuthenticationMode.WindowsAuthentication;
+                        ApplicationModulesAuthenticationMode = SqlServerAuthenticationMode.Windows;
 
                         ApplicationModulesSqlUserName = string.Empty;
                         ApplicationModulesCredentialItem = new SingleConfigurationItem();
@@ -136,7 +136,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                     // Otherwise, set credentials too
                     else
                     {
-                        ApplicationModulesAuthenticationMode = SqlServerAuthenticationMode.SqlServerAuthentication;
+                        ApplicationModulesAuthenticationMode = SqlServerAuthenticationMode.SqlServer;
                         ApplicationModulesSqlUserName = appModsBuilder.UserID;
 
                         // If the password is a default password we don't want to set it.

@@ -62,7 +62,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                         DataSource = ApplicationModulesSqlServer,
                         InitialCatalog = ApplicationModulesInitialCatalog,
                         IntegratedSecurity = (ApplicationModulesAuthenticationMode ==
-                                              SqlServerAuthenticationMode.WindowsAuthentication)
+                                              SqlServerAuthenticationMode.Windows)
                     };
 
                     if (!appModsBuilder.IntegratedSecurity)
@@ -117,7 +117,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                     {
                         ApplicationModulesAuthenticationMode =
                             SqlServerAuthenticationMode
-                                .WindowsAuthentication;
+                                .Windows;
 
                         ApplicationModulesSqlUserName = string.Empty;
                         ApplicationModulesCredentialItem = new SingleConfigurationItem();
@@ -127,7 +127,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
                     {
                         ApplicationModulesAuthenticationMode =
                             SqlServerAuthenticationMode
-                                .SqlServerAuthentication;
+                                .SqlServer;
                         ApplicationModulesSqlUserName =
                             appModsBuilder.UserID;
 

@@ -164,7 +164,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base.Extract
         {
             // Null extraction is on by default, and counters default to data log ids.
             IsExtractNullValuesEnabled = true;
-            PositionCounterStrategy = PositionCounterStrategy.DataLogId;
+            PositionCounterStrategy = PositionCounterStrategy.DatalogId;
             // Going through the setter fills the server, database and authentication fields from
             // the default.
             DatabaseConnectionString = DefaultDatabaseConnectionString;
@@ -639,7 +639,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base.Extract
         {
             switch (PositionCounterStrategy)
             {
-                case PositionCounterStrategy.DataLogId:
+                case PositionCounterStrategy.DatalogId:
                     // This defaults to 0, so every record is read.
                     return new PositionCounterValue(DataLogIdExtractionStartingPoint);
 
@@ -728,7 +728,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base.Extract
                         // widen the position counter boundaries for every record with a time stamp and data log id
                         switch (PositionCounterStrategy)
                         {
-                            case PositionCounterStrategy.DataLogId:
+                            case PositionCounterStrategy.DatalogId:
                                 // The counter follows the largest data log id seen, whatever the
                                 // order of the rows.
                                 if (upperBoundaryPositionCounter.DataLogId < dataLogId)

@@ -213,7 +213,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common.ListProviders
                 {
                     // Only the two ID columns are verified. The name and type columns are read
                     // without a check, so their absence throws.
-                    if (DataTransformationUtilities.IsAnyColumnMissing(SourceQuantityTable, "SourceID", "QuantityID") == false)
+                    if (DataTransformationUtilities.IsAnyColumnMissing(SourceQuantityTable, new[] { "SourceID", "QuantityID" }) == false)
                     {
                         foreach (DataRow sqRow in SourceQuantityTable.Rows)
                         {

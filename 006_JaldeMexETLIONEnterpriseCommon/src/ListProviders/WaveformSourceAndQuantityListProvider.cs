@@ -24,12 +24,12 @@ namespace JaldeMex.ETL.IONEnterprise.Common.ListProviders
             {
                 string sourceName = null;
                 string sourceNamespace = null;
-                if (!IONEnterpriseUtilities.GetNamespaceAndSourceFromKVPString(sourceAsKVPString, ref sourceName, ref sourceNamespace))
+                if (!IONEnterpriseUtilities.GetNamespaceAndSourceFromKVPString(sourceAsKVPString, out sourceName, out sourceNamespace))
                     throw new ApplicationException($"Could not retrieve either the name or namespace from source {sourceAsKVPString}");
                 // Entries with a null namespace, name or ID are left out silently; the integer ID
                 // becomes the resource ID as a string.
                 if (!NullChecking.IsAnyNull(true, sourceNamespace, retrievedSources[sourceAsKVPString], sourceName))
-                    returnList.Add(new DataResource(sourceNamespace, sourceName, retrievedSources[sourceAsKVPString].ToString()));
+                    returnList.Add(new DataResource(sourceNamespace, sourceName, retrievedSources[sourceAsKVPString].ToString(), string.Empty));
             }
             return returnList;
         }

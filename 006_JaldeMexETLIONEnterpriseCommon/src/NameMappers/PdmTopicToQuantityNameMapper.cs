@@ -36,7 +36,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common.NameMappers
             {
                 // IonDataConnectionString is never assigned in this class, so it is passed as its
                 // default value.
-                _databaseTopicEntries = IONEnterpriseUtilities.GetAllPmeTopics(TopicLookupConnectionInfo, IonDataConnectionString, includeFormulas: true, includeVariables: true);
+                _databaseTopicEntries = IONEnterpriseUtilities.GetAllPmeTopics(TopicLookupConnectionInfo, IonDataConnectionString, isLookupDataSourceBusTopicInfoEnabled: true, isLookupQuantityInfoEnabled: true);
             }
         }
 
@@ -76,10 +76,10 @@ namespace JaldeMex.ETL.IONEnterprise.Common.NameMappers
 
             // Only the ApplicationModules entry is required. A key that is present but holds null
             // counts as missing.
-            if (ConnectionInfoByName != null && ConnectionInfoByName.ContainsKey(ConnectionType.ApplicationModules) &&
-                ConnectionInfoByName[ConnectionType.ApplicationModules] != null)
+            if (ConnectionInfoByName != null && ConnectionInfoByName.ContainsKey(CommonConnectionKeys.PmeApplicationModulesDatabaseConnectionString) &&
+                ConnectionInfoByName[CommonConnectionKeys.PmeApplicationModulesDatabaseConnectionString] != null)
             {
-                TopicLookupConnectionInfo = ConnectionInfoByName[ConnectionType.ApplicationModules];
+                TopicLookupConnectionInfo = ConnectionInfoByName[CommonConnectionKeys.PmeApplicationModulesDatabaseConnectionString];
 
                 returnTopicLookupConnectionInfoSuccess = true;
             }

@@ -38,7 +38,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common.NameMappers
             string errorMessage;
             // A load failure is turned into an exception, so the mapper is never constructed with
             // an empty map.
-            bool retVal = DataTransformationUtilities.PopulateMappingDictionaryFromXmlFile(enterpriseMappingFileReader, ref m_TopicIDMeasurementMap, out errorMessage);
+            bool retVal = DataTransformationUtilities.PopulateMappingDictionaryFromXmlFile(enterpriseMappingFileReader, out m_TopicIDMeasurementMap, out errorMessage);
             if (retVal == false)
             {
                 string errMessage = string.Format("{0}{1}", "Error initializing an SmsIonEnterpriseQuantityNameMapper object. Could not retrieve mapping information from the XML file. Details: ", errorMessage);
