@@ -134,6 +134,10 @@ namespace JaldeMexETL.Tests
             Assert.Equal(SqlServerAuthenticationMode.SqlServer, (SqlServerAuthenticationMode)task.ApplicationModulesAuthenticationMode);
             Assert.Equal("p", Plain(task.ApplicationModulesCredentialItem));
             Assert.Equal(Placeholder, new SqlConnectionStringBuilder((string)task.ApplicationModulesDatabaseConnectionString).Password);
+            task.IsMapQuantitiesUsingPdmTopicEnabled = true;
+            IDataStoreConnectionInfo topics = ((IConnectionInfoByName)task.GetQuantityNameMapper("any"))
+                .ConnectionInfoByName[CommonConnectionKeys.PmeApplicationModulesDatabaseConnectionString];
+            Assert.Equal("p", CryptoUtilities.ConvertSecureStringToString(topics.Credentials.Password));
         }
 
         [Theory]

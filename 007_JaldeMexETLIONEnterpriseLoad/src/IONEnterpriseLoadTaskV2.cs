@@ -44,7 +44,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
         #endregion
         protected override IDataStoreConnectionInfo ApplicationModulesDatabaseConnectionInfo
         {
-            get { return  DataStoreConnectionInfo.FromConnectionString(ApplicationModulesDatabaseConnectionString); }
+            get { return new DataStoreConnectionInfo(ApplicationModulesSqlServer, ApplicationModulesInitialCatalog, ApplicationModulesAuthenticationMode == SqlServerAuthenticationMode.Windows, ApplicationModulesSqlUserName, ApplicationModulesCredentialItem.ConfigurationItemValue); }
         }
 
         /// <summary>

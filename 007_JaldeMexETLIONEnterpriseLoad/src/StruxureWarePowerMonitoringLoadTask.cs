@@ -42,7 +42,7 @@ namespace JaldeMex.ETL.IONEnterprise.Load
 
         protected override IDataStoreConnectionInfo ApplicationModulesDatabaseConnectionInfo
         {
-            get { return  DataStoreConnectionInfo.FromConnectionString(ApplicationModulesDatabaseConnectionString); }
+            get { return new DataStoreConnectionInfo(ApplicationModulesSqlServer, ApplicationModulesInitialCatalog, ApplicationModulesAuthenticationMode == SqlServerAuthenticationMode.Windows, ApplicationModulesSqlUserName, ApplicationModulesCredentialItem.ConfigurationItemValue); }
         }
 
         /// <summary>
