@@ -56,7 +56,7 @@ namespace JaldeMexETL.Tests
             const string cs = "Data Source=127.0.0.1;Initial Catalog=ION_Data;User ID=sa;Password=pw";
             string cipher = CryptoHelper.Encrypt(cs, string.Empty, out bool invalid);
             Assert.False(invalid);
-            Assert.DoesNotContain("pw", cipher);
+            Assert.DoesNotContain("Initial Catalog", cipher);
             Assert.Equal(cs, Plain(CryptoHelper.DecryptConnectionString(cipher, "default", out bool badCipher)));
             Assert.False(badCipher);
             Assert.Equal(cs, Plain(CryptoHelper.DecryptConnectionString(cs, "default")));
