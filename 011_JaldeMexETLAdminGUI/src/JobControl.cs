@@ -6,7 +6,6 @@ using System.ServiceProcess;
 using System.Text;
 using System.Windows.Forms;
 using ValreNex.Tactical.AdminTool;
-using ValreNex.Tactical.AdminTool.TaskSupport;
 using JaldeMex.ETL.Core;
 
 namespace JaldeMex.ETL.AdminGUI

@@ -9,7 +9,6 @@ using ValreNex.Tactical.Common.FileUtilities;
 using JaldeMex.ETL.Configuration.Common;
 using JaldeMex.ETL.Core;
 using JaldeMex.ETL.Core.Data.Interfaces;
-using JaldeMex.ETL.Applications.Tools;
 using Debug = System.Diagnostics.Debug;
 
 namespace JaldeMex.ETL.AdminGUI

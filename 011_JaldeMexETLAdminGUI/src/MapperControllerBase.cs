@@ -4,22 +4,15 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Globalization;
-using JaldeMex.ETL.Configuration.Mapping.Common;
 using JaldeMex.ETL.Configuration.Common;
-using JaldeMex.ETL.Configuration.Mapping;
 using JaldeMex.ETL.Core;
-using JaldeMex.ETL.FileHandlers;
 using JaldeMex.ETL.Core.Data.Interfaces;
 using ValreNex.Tactical.Common.DateTimeUtilities;
 using ValreNex.Tactical.Common.DataUtilities;
-using JaldeMex.ETL.Mapping;
-using JaldeMex.ETL.Core.Security;
 using JaldeMex.ETL.Configuration.Common.Implementations;
-using JaldeMex.ETL.Applications.Common.Data;
 using System.Diagnostics;
 using JaldeMex.ETL.Core.Discovery;
 using ValreNex.Tactical.Common;
-using JaldeMex.ETL.Core.FileBasedDialogConfigurations;
 
 namespace JaldeMex.ETL.AdminGUI
 {
@@ -704,11 +697,11 @@ namespace JaldeMex.ETL.AdminGUI
 		    var extractTask = _extractTask as ISourceAndQuantityMapperExtractTask;
 			if( extractTask != null )
 			{
-				extractTask.GetEndSourceName(source, ref sourceName);
+				extractTask.GetEndSourceName(source, out sourceName);
 			}
 			if (sourceNameMapper != null)
 			{
-				sourceNameMapper.MapSourceName(sourceName, source, ref sourceName);
+				sourceNameMapper.MapSourceName(sourceName, source, out sourceName);
 			}
 			return sourceName;
 		}

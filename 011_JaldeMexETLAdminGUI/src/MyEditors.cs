@@ -4,9 +4,6 @@ using DevExpress.XtraEditors.ViewInfo;
 using DevExpress.XtraEditors.Drawing;
 using JaldeMex.ETL.Core;
 using System.Windows.Forms;
-using JaldeMex.ETL.Common.UI;
-using ValreNex.Utilities;
-using JaldeMex.ETL.Common;
 
 
 namespace JaldeMex.ETL.AdminGUI

@@ -5,11 +5,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using ValreNex.Tactical.Common.DataUtilities;
 using JaldeMex.ETL.Core;
-using JaldeMex.ETL.Core.Configuration;
 using JaldeMex.ETL.Core.Data;
 using JaldeMex.ETL.Core.Data.Exceptions;
-using JaldeMex.ETL.Configuration.Common.Data;
-using IExtensionDataProvider = JaldeMex.ETL.Applications.Common.Interfaces.IExtensionDataProvider;
 using System.Windows.Forms;
 
 namespace JaldeMex.ETL.AdminGUI
@@ -348,7 +345,7 @@ namespace JaldeMex.ETL.AdminGUI
                     double newScalingFactor = 1.0;
                     // A name is recorded only when the mapper reports success and returns a name
                     // that is not blank.
-                    if (quantNameMapper.MapQuantityName(extractQuant, ref newEndName, ref newScalingFactor))
+                    if (quantNameMapper.MapQuantityName(extractQuant, out newEndName, out newScalingFactor))
                     {
                         if (!string.IsNullOrWhiteSpace(newEndName))
                         {

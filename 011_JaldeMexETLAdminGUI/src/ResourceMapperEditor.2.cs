@@ -11,7 +11,6 @@ using JaldeMex.ETL.Core.Interfaces;
 using ValreNex.Tactical.AdminTool;
 using ValreNex.Tactical.Common.DateTimeUtilities;
 using ValreNex.Tactical.Common.FileUtilities;
-using JaldeMex.ETL.Core.ConfigurationObjects;
 
 namespace JaldeMex.ETL.AdminGUI
 {
@@ -186,7 +185,7 @@ namespace JaldeMex.ETL.AdminGUI
 							_staticMapper.SourceQuantityMappings = sourceQuantityMappings;
 							// The state flag is set only in replace mode. The add path here does
 							// not set it.
-							SetSourceQuantityMappingsState(MappingState.AddedOrChanged);
+							SetSourceQuantityMappingsState(MappingState.Modified);
 						}
 					}
 				}
@@ -271,7 +270,7 @@ namespace JaldeMex.ETL.AdminGUI
 			{
 				// The extract task's rename is applied first. A source name mapper then receives
 				// that result as its input, so the mapper has the last word.
-				extractTask.GetEndSourceName(source, ref sourceEndName);
+				extractTask.GetEndSourceName(source, out sourceEndName);
 			}
 
 			if (sourceNameMapper != null)
@@ -307,7 +306,7 @@ namespace JaldeMex.ETL.AdminGUI
 			{
 				// A scaling factor returned by the extract task takes priority over any factor
 				// from a name mapper.
-				extractTask.GetEndQuantityName(quantity, ref quantityEndName, out overrideScalingFactor);
+				extractTask.GetEndQuantityName(quantity, out quantityEndName, out overrideScalingFactor);
 			}
 
 			// With no name mapper at all, the quantity is always reported as mapped.
@@ -392,7 +391,7 @@ namespace JaldeMex.ETL.AdminGUI
 		            IEndNameGenerationOptionProvider endNameProvider = LoadTask as IEndNameGenerationOptionProvider;
 
 		            //Source Start/End names are only generated in the normal resource mapping mode
-		            bool isResourceMappingModeNormal = _mapper.ResourceMappingMode == ResourceMappingMode.Normal;
+		            bool isResourceMappingModeNormal = _mapper.ResourceMappingMode == ResourceMappingMode.Manual;
 
 		            if (_extractTask != null)
 		            {

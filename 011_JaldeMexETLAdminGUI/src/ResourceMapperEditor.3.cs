@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 using Equin.ApplicationFramework;
 using ValreNex.Tactical.AdminTool;
-using ValreNex.Tactical.AdminTool.TaskSupport;
 using ValreNex.Tactical.Common.DataUtilities;
 using ValreNex.Tactical.Common.DateTimeUtilities;
 using JaldeMex.ETL.Core;
@@ -98,17 +97,17 @@ namespace JaldeMex.ETL.AdminGUI
 
         private void rbSourceMapper_AutoMap_CheckedChanged(object sender, EventArgs e)
         {
-            UpdateFormBasedOnMappingMode(ResourceMappingMode.AutoMap);
+            UpdateFormBasedOnMappingMode(ResourceMappingMode.AutoSourceDiscovery);
         }
 
         private void rbSourceMapper_UseList_CheckedChanged(object sender, EventArgs e)
         {
-            UpdateFormBasedOnMappingMode(ResourceMappingMode.UseList);
+            UpdateFormBasedOnMappingMode(ResourceMappingMode.Manual);
         }
 
         private void rbSourceMapper_AutoPair_CheckedChanged(object sender, EventArgs e)
         {
-            UpdateFormBasedOnMappingMode(ResourceMappingMode.AutoPair);
+            UpdateFormBasedOnMappingMode(ResourceMappingMode.AutoPairDiscovery);
         }
 
         /// <summary>
@@ -589,7 +588,7 @@ namespace JaldeMex.ETL.AdminGUI
         {
             switch (mode)
             {
-                case ResourceMappingMode.UseList:
+                case ResourceMappingMode.Manual:
 
                     lblAutoSourceMappings.Visible = false;
                     _sourceFilterPanel.Enabled = true;
@@ -604,11 +603,11 @@ namespace JaldeMex.ETL.AdminGUI
                     btnPopulate.Enabled = true;
                     // Only UseList leaves chkDiscoverNewOnly's checked state as it is. Both
                     // automatic modes force it unchecked and disable it.
-                    _mapper.ResourceMappingMode = ResourceMappingMode.UseList;
+                    _mapper.ResourceMappingMode = ResourceMappingMode.Manual;
                     chkDiscoverNewOnly.Enabled = true;
                     break;
 
-                case ResourceMappingMode.AutoMap:
+                case ResourceMappingMode.AutoSourceDiscovery:
                     lblAutoSourceMappings.Text = "     You have elected to allow the ETL Engine to automatically detect and map all sources in the system. \r\n\r\n     Some implications of this are:\r\n           - No source names can be aliased. Start names will match end names for the sources.\r\n           - Quantity mappings must be present.\r\n           - For every source the engine finds, data will be extracted based on all quantity mappings listed. If no data is found, the engine will simply skip that pairing.";
                     lblAutoSourceMappings.Visible = true;
                     lblAutoSourceMappings.Dock = DockStyle.Fill;
@@ -622,12 +621,12 @@ namespace JaldeMex.ETL.AdminGUI
                     btnPopulate.Enabled = true;
                     _quantityFilterPanel.Enabled = true;
                     dgvQuantityMappings.Enabled = true;
-                    _mapper.ResourceMappingMode = ResourceMappingMode.AutoMap;
+                    _mapper.ResourceMappingMode = ResourceMappingMode.AutoSourceDiscovery;
                     chkDiscoverNewOnly.Checked = false;
                     chkDiscoverNewOnly.Enabled = false;
                     break;
 
-                case ResourceMappingMode.AutoPair:
+                case ResourceMappingMode.AutoPairDiscovery:
                     lblAutoSourceMappings.Text = "     You have elected to allow the ETL Engine to automatically detect and map all pairs in the system. \r\n\r\n     Some implications of this are:\r\n           - No source or quantity names can be aliased through this page. Start names will match end names for the sources unless mapped by the extract task itself.";
                     lblAutoSourceMappings.Visible = true;
                     lblAutoSourceMappings.Dock = DockStyle.Fill;
@@ -643,7 +642,7 @@ namespace JaldeMex.ETL.AdminGUI
                     btnPopulate.Enabled = false;
                     _quantityFilterPanel.Enabled = false;
                     dgvQuantityMappings.Enabled = false;
-                    _mapper.ResourceMappingMode = ResourceMappingMode.AutoPair;
+                    _mapper.ResourceMappingMode = ResourceMappingMode.AutoPairDiscovery;
                     chkDiscoverNewOnly.Checked = false;
                     chkDiscoverNewOnly.Enabled = false;
                     break;
@@ -761,7 +760,7 @@ namespace JaldeMex.ETL.AdminGUI
                         img.Tag = selected ? "add_sel" : "add";
                         break;
 
-                    case MappingState.Changed:
+                    case MappingState.Modified:
                         img = selected ? AdminGUIResource.edit_sel : AdminGUIResource.edit;
                         img.Tag = selected ? "edit_sel" : "edit";
                         break;

@@ -5,18 +5,13 @@ using System.Windows.Forms;
 using System.Globalization;
 
 using ValreNex.Tactical.AdminTool;
-using ValreNex.Tactical.AdminTool.TaskSupport;
-using ValreNex.Tactical.Common.Data;
-using ValreNex.Tactical.Common.File;
 using Equin.ApplicationFramework;
 using DevExpress.XtraGrid.Columns;
 using JaldeMex.ETL.AdminGUI.Dialogs;
 using DevExpress.XtraGrid.Views.Grid;
 
 using JaldeMex.ETL.Core;
-using JaldeMex.ETL.Core.Feature;
 using JaldeMex.ETL.Core.Interfaces;
-using JaldeMex.ETL.Core.Logging;
 
 namespace JaldeMex.ETL.AdminGUI
 {
@@ -530,7 +525,7 @@ namespace JaldeMex.ETL.AdminGUI
                             foreach (var qm in quantitiesWithTargetStartName)
                             {
                                 qm.EndName = newQuantityEndName;
-                                SetMappingState(sqm, MappingState.Updated);
+                                SetMappingState(sqm, MappingState.Modified);
                                 sourcesWithQuantitiesThatWereUpdated.Add(sourceStartName);
                                 numberOfQuantityEndNamesUpdated++;
                             }
@@ -757,7 +752,7 @@ namespace JaldeMex.ETL.AdminGUI
                 {
                     selectedQuantityMappingItem.EndName = newQuantityEndName;
                     // Marks the source as Updated so a save writes out the new end name.
-                    SetMappingState(selectedSourceQuantityMappingItem, MappingState.Updated);
+                    SetMappingState(selectedSourceQuantityMappingItem, MappingState.Modified);
 
                     sourceQuantityMappingBindingSource.ResetBindings(false); // force a grid redraw for quantity mapping state changes
 

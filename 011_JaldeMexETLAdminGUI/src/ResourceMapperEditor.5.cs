@@ -5,15 +5,9 @@ using System.Linq;
 using System.Windows.Forms;
 using Equin.ApplicationFramework;
 using ValreNex.Tactical.AdminTool;
-using ValreNex.Tactical.DataUtilities;
-using ValreNex.Tactical.FileUtilities;
-using JaldeMex.ETL.Applications.Tools;
 using JaldeMex.ETL.Configuration.Common;
 using JaldeMex.ETL.Core;
-using JaldeMex.ETL.Core.Constants;
 using JaldeMex.ETL.Core.Data.Interfaces;
-using JaldeMex.ETL.Core.Utils;
-using JaldeMex.ETL.Tactical.Common;
 
 namespace JaldeMex.ETL.AdminGUI
 {

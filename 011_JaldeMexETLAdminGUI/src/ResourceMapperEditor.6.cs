@@ -2,11 +2,8 @@
 
 using ValreNex.Tactical.AdminTool;
 using JaldeMex.ETL.AdminGUI;
-using JaldeMex.ETL.Applications.Tools.DataObjects;
 using JaldeMex.ETL.Core;
 using JaldeMex.ETL.Core.Data.Exceptions;
-using JaldeMex.ETL.Core.Parameters;
-using JaldeMex.Tactical.ToolManagerBase;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 

@@ -6,6 +6,7 @@ using ValreNex.Tactical.AdminTool;
 using JaldeMex.ETL.Core;
 using System.Windows.Forms;
 using Equin.ApplicationFramework;
+using ValreNex.Tactical.Common.SolutionTemplate.Components.DataGridViewControls;
 using System.Drawing;
 using System.Linq;
 
@@ -176,11 +177,11 @@ namespace JaldeMex.ETL.AdminGUI
                 if (_staticMapper != null)
                 {
                     if (rbSourceMapper_AutoMap.Checked)
-                        _staticMapper.ResourceMappingMode = ResourceMappingMode.AutoMap;
+                        _staticMapper.ResourceMappingMode = ResourceMappingMode.AutoSourceDiscovery;
                     else if (rbSourceMapper_UseList.Checked)
-                        _staticMapper.ResourceMappingMode = ResourceMappingMode.UseList;
+                        _staticMapper.ResourceMappingMode = ResourceMappingMode.Manual;
                     else if (rbSourceMapper_AutoPair.Checked)
-                        _staticMapper.ResourceMappingMode = ResourceMappingMode.AutoPair;
+                        _staticMapper.ResourceMappingMode = ResourceMappingMode.AutoPairDiscovery;
                     else
                         throw new ApplicationException("None of the expected mapping modes radio buttons were selected.");
 
@@ -275,17 +276,17 @@ namespace JaldeMex.ETL.AdminGUI
 
             switch (_staticMapper.ResourceMappingMode)
             {
-                case ResourceMappingMode.UseList:
+                case ResourceMappingMode.Manual:
                     rbSourceMapper_UseList.Checked = true;
                     rbSourceMapper_AutoMap.Checked = false;
                     rbSourceMapper_AutoPair.Checked = false;
                     break;
-                case ResourceMappingMode.AutoMap:
+                case ResourceMappingMode.AutoSourceDiscovery:
                     rbSourceMapper_UseList.Checked = false;
                     rbSourceMapper_AutoMap.Checked = true;
                     rbSourceMapper_AutoPair.Checked = false;
                     break;
-                case ResourceMappingMode.AutoPair:
+                case ResourceMappingMode.AutoPairDiscovery:
                     rbSourceMapper_UseList.Checked = false;
                     rbSourceMapper_AutoMap.Checked = false;
                     rbSourceMapper_AutoPair.Checked = true;
@@ -347,7 +348,7 @@ namespace JaldeMex.ETL.AdminGUI
                 chkDiscoverNewOnly.Visible = false;
                 rbSourceMapper_AutoPair.Visible = false;
                 //if AutoPair mode is enabled in MappingConfigurationView Load
-                if (rbSourceMapper_AutoPair.Checked) { UpdateFormBasedOnMappingMode(ResourceMappingMode.UseList); }
+                if (rbSourceMapper_AutoPair.Checked) { UpdateFormBasedOnMappingMode(ResourceMappingMode.Manual); }
             }
         }
 

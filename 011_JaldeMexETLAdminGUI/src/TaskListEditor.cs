@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using JaldeMex.ETL.Core;
 using System.Drawing;
 using System.Linq;
-using JaldeMex.ETL.Common.UI;
 
 namespace JaldeMex.ETL.AdminGUI
 {
@@ -148,19 +147,19 @@ namespace JaldeMex.ETL.AdminGUI
                         // tasks get no group and no combo entry.
                         switch (attribute.Order)
                         {
-                            case CategoryOrdering.Source:
+                            case CategoryOrdering.First:
                                 {
-                                    sortedCategoriesDictionary.Add(CategoryOrdering.Source, attribute);
+                                    sortedCategoriesDictionary.Add(CategoryOrdering.First, attribute);
                                     break;
                                 }
-                            case CategoryOrdering.Process:
+                            case CategoryOrdering.Middle:
                                 {
-                                    sortedCategoriesDictionary.Add(CategoryOrdering.Process, attribute);
+                                    sortedCategoriesDictionary.Add(CategoryOrdering.Middle, attribute);
                                     break;
                                 }
-                            case CategoryOrdering.Destination:
+                            case CategoryOrdering.Last:
                                 {
-                                    sortedCategoriesDictionary.Add(CategoryOrdering.Destination, attribute);
+                                    sortedCategoriesDictionary.Add(CategoryOrdering.Last, attribute);
                                     break;
                                 }
                             default:
@@ -173,21 +172,21 @@ namespace JaldeMex.ETL.AdminGUI
             }
 
             // Add any present to the sorted collection in order
-            if (sortedCategoriesDictionary.ContainsKey(CategoryOrdering.Destination))
+            if (sortedCategoriesDictionary.ContainsKey(CategoryOrdering.Last))
             {
                 // Each insert goes at index 0 and the steps run in reverse, so the list ends up as
                 // Source, Process, Destination with any missing ones left out.
-                sortedCategories.Insert(0, sortedCategoriesDictionary[CategoryOrdering.Destination].Category);
+                sortedCategories.Insert(0, sortedCategoriesDictionary[CategoryOrdering.Last].Category);
             }
 
-            if (sortedCategoriesDictionary.ContainsKey(CategoryOrdering.Process))
+            if (sortedCategoriesDictionary.ContainsKey(CategoryOrdering.Middle))
             {
-                sortedCategories.Insert(0, sortedCategoriesDictionary[CategoryOrdering.Process].Category);
+                sortedCategories.Insert(0, sortedCategoriesDictionary[CategoryOrdering.Middle].Category);
             }
 
-            if (sortedCategoriesDictionary.ContainsKey(CategoryOrdering.Source))
+            if (sortedCategoriesDictionary.ContainsKey(CategoryOrdering.First))
             {
-                sortedCategories.Insert(0, sortedCategoriesDictionary[CategoryOrdering.Source].Category);
+                sortedCategories.Insert(0, sortedCategoriesDictionary[CategoryOrdering.First].Category);
             }
 
             // Use the Sorted collection to populate the task groups on the task list
