@@ -901,7 +901,7 @@ namespace JaldeMex.ETL.AdminGUI
                     // new view.
                     _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
                     sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings;
-                    quantitiesBindingSource.DataMember = "QuantitiesView";
+                    quantitiesBindingSource.DataMember = "Quantities";
                 }
             }
         }

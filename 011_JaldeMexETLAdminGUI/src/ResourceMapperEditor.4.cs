@@ -264,7 +264,7 @@ namespace JaldeMex.ETL.AdminGUI
                     // rows, and the quantities view is rebound to its data member.
                     _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
                     sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings; // rebind
-                    quantitiesBindingSource.DataMember = "QuantitiesView"; // setup the quantities view
+                    quantitiesBindingSource.DataMember = "Quantities"; // setup the quantities view
                 }
                 return;
             }

@@ -257,7 +257,7 @@ namespace JaldeMex.ETL.AdminGUI
 
             // DataMember is set after the parent source is rebound so the quantities grid follows
             // the selected pair's QuantitiesView.
-            quantitiesBindingSource.DataMember = "QuantitiesView";
+            quantitiesBindingSource.DataMember = "Quantities";
 
             endSourceSelectionsBindingSource.DataSource = _staticMapper.EndSourceSelections;
             endQuantitySelectionsBindingSource.DataSource = _staticMapper.EndQuantitySelections;
@@ -422,7 +422,7 @@ namespace JaldeMex.ETL.AdminGUI
         {
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
             sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings;
-            quantitiesBindingSource.DataMember = "QuantitiesView";
+            quantitiesBindingSource.DataMember = "Quantities";
             OnStatusBarUpdate(this, new StatusArgs(String.Empty));
             Enabled = true;
         }
@@ -434,7 +434,7 @@ namespace JaldeMex.ETL.AdminGUI
         {
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
             sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings;
-            quantitiesBindingSource.DataMember = "QuantitiesView";
+            quantitiesBindingSource.DataMember = "Quantities";
             Enabled = true;
         }
 

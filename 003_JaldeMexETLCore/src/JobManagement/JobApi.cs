@@ -1276,7 +1276,7 @@ namespace JaldeMex.ETL.Core.JobManagement
         {
             if (fileName == null) throw new ArgumentNullException();
 
-            int indexOfLastForwardSlash = fileName.LastIndexOf('\\');
+            int indexOfLastForwardSlash = fileName.LastIndexOf(Path.DirectorySeparatorChar);
             // The length test never fails because LastIndexOf returns at most Length - 1; a path
             // ending in a backslash becomes an empty name and fails the prefix check.
             if (indexOfLastForwardSlash >= 0 && indexOfLastForwardSlash != fileName.Length)

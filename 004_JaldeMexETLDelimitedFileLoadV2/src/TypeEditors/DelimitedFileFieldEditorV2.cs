@@ -46,6 +46,14 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2.TypeEditors
         }
         protected override Type[] CreateNewItemTypes()
         {
+            // Mono's CollectionEditor asks for the new item types from its own constructor, before
+            // the constructor above has loaded them, so they are loaded here in that case.
+            if (types == null)
+            {
+                var pm = new PluginManager(typeof(FieldBase));
+                pm.Load(AppDomain.CurrentDomain.BaseDirectory);
+                types = pm.GetTypes();
+            }
             return types;
         }
     }
