@@ -321,7 +321,17 @@ namespace JaldeMex.ETL.AdminGUI
 
         private ServiceController GetJobService()
         {
-            var servicesArray = ServiceController.GetServices();
+            ServiceController[] servicesArray;
+            try
+            {
+                servicesArray = ServiceController.GetServices();
+            }
+            catch (NotImplementedException)
+            {
+                // Mono's ServiceController can't list the services; that counts as no service
+                // registered for the job.
+                return null;
+            }
             foreach (var service in servicesArray)
             {
                 // Matches the first service whose name contains both "ETL_Engine" and the job name

@@ -373,8 +373,6 @@ namespace JaldeMex.ETL.AdminGUI
 
         private bool TryToSaveJob(JaldeMex.ETL.Core.Job job)
         {
-            // The path is built from the job, so a renamed job is written to a new file.
-            string jobPath = JaldeMex.ETL.Core.JobManagement.JobApi.GetJobXmlFileFullPath(job);
 
 
             string msg;
@@ -385,6 +383,8 @@ namespace JaldeMex.ETL.AdminGUI
                 MessageBox.Show(msg + "\n\nJob Not Saved.", "Job Name Not Valid", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
+            // The path is built from the job, so a renamed job is written to a new file.
+            string jobPath = JaldeMex.ETL.Core.JobManagement.JobApi.GetJobXmlFileFullPath(job);
             // The duplicate check runs only when the name differs from the loaded or last saved
             // name; saving an unchanged name overwrites its own file.
             if (previousJobName != job.Name)
