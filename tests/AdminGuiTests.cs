@@ -113,10 +113,11 @@ namespace JaldeMexETL.Tests
             var changes = new List<OnTaskListChangedEventArgs>();
             editor.OnTaskListChanged += changes.Add;
 
-            // Add takes the type chosen in the category's list: the only Load type found.
+            // Add takes the type chosen in the first category's list: the only Extract type found.
             Call(editor, "btnAdd_Click", null, EventArgs.Empty);
-            Task added = Assert.IsType<DelimitedFileLoadTaskV2>(Assert.Single(tasks));
-            Assert.True(changes.Last().IsLoadTaskPresent);
+            Task added = Assert.IsType<JaldeMex.ETL.PseProviderExtractTask.PairGroupPseProviderExtractTask>(Assert.Single(tasks));
+            Assert.True(changes.Last().IsExtractTaskPresent);
+            Assert.False(changes.Last().IsLoadTaskPresent);
 
             Task second = new DelimitedFileLoadTaskV2();
             tasks.Add(second);
