@@ -900,6 +900,7 @@ namespace JaldeMex.ETL.AdminGUI
                     // underlying list. Rebinding means the active filters are not reapplied to the
                     // new view.
                     _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
+                    quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
                     sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings;
                     quantitiesBindingSource.DataMember = "QuantitiesView";
                 }

@@ -263,6 +263,7 @@ namespace JaldeMex.ETL.AdminGUI
                     // The binding list is rebuilt from the mapper so the grid shows the upserted
                     // rows, and the quantities view is rebound to its data member.
                     _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
+                    quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
                     sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings; // rebind
                     quantitiesBindingSource.DataMember = "QuantitiesView"; // setup the quantities view
                 }

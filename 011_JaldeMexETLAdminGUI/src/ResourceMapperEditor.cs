@@ -252,6 +252,7 @@ namespace JaldeMex.ETL.AdminGUI
             this.ApplyQuantityMappingTextFilter();
 
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
+            quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
             sourceQuantityMappingBindingSource.DataSource = this._sourceQuantityMappings;
             this.ApplySourceQuantityFilter();
 
@@ -421,6 +422,7 @@ namespace JaldeMex.ETL.AdminGUI
         void addPairsWorkerTask_TaskComplete(object sender, EventArgs e)
         {
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
+            quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
             sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings;
             quantitiesBindingSource.DataMember = "QuantitiesView";
             OnStatusBarUpdate(this, new StatusArgs(String.Empty));
@@ -433,6 +435,7 @@ namespace JaldeMex.ETL.AdminGUI
         void addPairsWorkerTask_TaskComplete2(object sender, EventArgs e)
         {
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
+            quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
             sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings;
             quantitiesBindingSource.DataMember = "QuantitiesView";
             Enabled = true;

@@ -120,11 +120,13 @@ namespace ValreNex.Tactical.Common.DateTimeUtilities
         }
 
         /// <summary>
-        /// All time zones of this machine, ordered by offset and then by name.
+        /// All time zones of this machine, ordered by offset and then by name. The machine's own zone is
+        /// always among them (Mono's list holds only the geographic zones, so "Etc/UTC" would be missing).
         /// </summary>
         public static IONTimeZoneBase[] GetSystemTimeZones()
         {
-            return TimeZoneInfo.GetSystemTimeZones()
+            var zones = TimeZoneInfo.GetSystemTimeZones();
+            return zones.Concat(zones.Any(zone => zone.Id == TimeZoneInfo.Local.Id) ? new TimeZoneInfo[0] : new[] { TimeZoneInfo.Local })
                 .OrderBy(zone => zone.BaseUtcOffset)
                 .ThenBy(zone => zone.Id, StringComparer.Ordinal)
                 .Select(zone => new IONTimeZoneBase(zone, null))

@@ -14,6 +14,7 @@ namespace Equin.ApplicationFramework
     /// The source list itself is not changed by the view.
     /// </summary>
     /// <typeparam name="T">The type of the source items.</typeparam>
+    [TypeDescriptionProvider(typeof(BindingListViewTypeDescriptionProvider))]
     public class BindingListView<T> : IBindingList, ITypedList
     {
         private readonly IList<T> _source;
@@ -30,11 +31,29 @@ namespace Equin.ApplicationFramework
         public BindingListView(IList<T> list)
         {
             _source = list;
-            var properties = TypeDescriptor.GetProperties(typeof(T)).Cast<PropertyDescriptor>()
-                .Select(property => (PropertyDescriptor)new ObjectViewPropertyDescriptor<T>(property))
-                .ToArray();
-            _itemProperties = new PropertyDescriptorCollection(properties, true);
+            _itemProperties = CreateItemProperties();
             Rebuild();
+        }
+
+        /// <summary>
+        /// The properties the rows show: the browsable ones of <typeparamref name="T"/> (as a grid lists them
+        /// for a list of T) and, for each one holding an
+        /// <see cref="IList{U}"/>, a view of that list named after it with "View" appended.
+        /// </summary>
+        internal static PropertyDescriptorCollection CreateItemProperties()
+        {
+            var properties = new List<PropertyDescriptor>();
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(typeof(T), new Attribute[] { BrowsableAttribute.Yes }))
+            {
+                properties.Add(new ObjectViewPropertyDescriptor<T>(property));
+                var listType = new[] { property.PropertyType }.Concat(property.PropertyType.GetInterfaces())
+                    .FirstOrDefault(type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IList<>));
+                if (listType != null)
+                {
+                    properties.Add(new ProvidedViewPropertyDescriptor<T>(property, listType.GetGenericArguments()[0]));
+                }
+            }
+            return new PropertyDescriptorCollection(properties.ToArray(), true);
         }
 
         /// <summary>
@@ -240,7 +259,8 @@ namespace Equin.ApplicationFramework
 
         /// <summary>
         /// The rows show the properties of <typeparamref name="T"/>; with list accessors (a child binding
-        /// source's DataMember), the properties of the items of the list the last accessor returns.
+        /// source's DataMember), the properties of the items of the list (or list view) the last accessor
+        /// returns.
         /// </summary>
         public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
         {
@@ -250,6 +270,10 @@ namespace Equin.ApplicationFramework
             }
 
             var listType = listAccessors[listAccessors.Length - 1].PropertyType;
+            if (listType.IsGenericType && listType.GetGenericTypeDefinition() == typeof(BindingListView<>))
+            {
+                return TypeDescriptor.GetProperties(listType);
+            }
             var itemType = new[] { listType }.Concat(listType.GetInterfaces())
                 .Where(type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
                 .Select(type => type.GetGenericArguments()[0])
