@@ -11,7 +11,7 @@ namespace Equin.ApplicationFramework
     /// A bindable view over a source list: shows the items that pass the filter given to
     /// <see cref="ApplyFilter"/>, in source order or sorted by a grid column (<see cref="IBindingList"/> sorting).
     /// Rows are <see cref="ObjectView{T}"/> wrappers; edits through a bound grid go to the source items.
-    /// The source list itself is not changed by the view.
+    /// Removing a row (or an item) through the view removes the item from the source list.
     /// </summary>
     /// <typeparam name="T">The type of the source items.</typeparam>
     [TypeDescriptionProvider(typeof(BindingListViewTypeDescriptionProvider))]
@@ -132,7 +132,7 @@ namespace Equin.ApplicationFramework
 
         public bool AllowEdit => true;
 
-        public bool AllowRemove => false;
+        public bool AllowRemove => true;
 
         public bool SupportsChangeNotification => true;
 
@@ -195,7 +195,7 @@ namespace Equin.ApplicationFramework
 
         public bool IsReadOnly => false;
 
-        public bool IsFixedSize => true;
+        public bool IsFixedSize => false;
 
         public int Count
         {
@@ -229,14 +229,31 @@ namespace Equin.ApplicationFramework
             throw new NotSupportedException("Items are added to the source list, not to the view.");
         }
 
+        /// <summary>
+        /// Removes the item of the row <paramref name="value"/> (or the item <paramref name="value"/>
+        /// itself) from the source list, and its row from the view.
+        /// </summary>
         public void Remove(object value)
         {
-            throw new NotSupportedException("Items are removed from the source list, not from the view.");
+            EnsureCurrent();
+            var row = value as ObjectView<T> ?? _rows.FirstOrDefault(shown => value is T && Equals(shown.Object, (T)value));
+            var item = row != null ? row.Object : value is T ? (T)value : default(T);
+            if ((row == null && !(value is T)) || !_source.Remove(item))
+            {
+                return;
+            }
+            _sourceCount = _source.Count;
+            var index = _rows.IndexOf(row);
+            if (index >= 0)
+            {
+                _rows.RemoveAt(index);
+                ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemDeleted, index));
+            }
         }
 
         public void RemoveAt(int index)
         {
-            throw new NotSupportedException("Items are removed from the source list, not from the view.");
+            Remove(this[index]);
         }
 
         public void CopyTo(Array array, int index)
