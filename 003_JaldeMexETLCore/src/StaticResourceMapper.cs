@@ -1098,26 +1098,6 @@ namespace JaldeMex.ETL.Core
             return sqmList;
         }
 
-        /// <summary>
-        /// Flattens this.SourceQuantityMappings like <see cref="GetFlattenedPairs(bool)"/>. With
-        /// <paramref name="includeSourceQuantityMappingsWithNoQuantities"/> a mapping that has a source but no
-        /// quantities is kept as well, as one entry of a clone of its source and no quantities.
-        /// </summary>
-        public IEnumerable<SourceQuantityMapping> GetFlattenedPairs(bool includeDiscoveredEntries = false, bool includeSourceQuantityMappingsWithNoQuantities = false)
-        {
-            List<SourceQuantityMapping> sqmList = GetFlattenedPairs(includeDiscoveredEntries).ToList();
-            if (includeSourceQuantityMappingsWithNoQuantities && SourceQuantityMappings != null)
-            {
-                foreach (SourceQuantityMapping sqm in SourceQuantityMappings.Where(sqm => sqm != null && sqm.Source != null && (sqm.Quantities == null || sqm.Quantities.Count == 0)))
-                {
-                    SourceQuantityMapping newSqm = new SourceQuantityMapping(sqm.Source.Clone(), new List<QuantityMapping>());
-                    newSqm.Import = sqm.Import;
-                    sqmList.Add(newSqm);
-                }
-            }
-            return sqmList;
-        }
-
         private void PopulateNewMappingsWithNonMatchedExistingEndNames<T>(IEnumerable<ResourceMapping> currentMappings, IList<T> newMappings) where T : ResourceMapping, new()
         {
             if (currentMappings == null)

@@ -391,7 +391,7 @@ namespace JaldeMex.ETL.AdminGUI
             // Mappings with no quantities are included. Rows whose pair key is blank are dropped
             // from the grid.
             var pairsFlat = Mapper
-                .GetFlattenedPairs(includeSourceQuantityMappingsWithNoQuantities: true)
+                .GetFlattenedPairs(includeDiscoveredEntries: true)
                 .Select(item => new TagToPairResourceMapping(item))
                 .Where(item => !string.IsNullOrWhiteSpace(item.PairKey))
                 .OrderBy(item => (string)item.SortKey) // levels (like drives in the TACTICAL load task) don't sort correctly without orderby
@@ -485,7 +485,7 @@ namespace JaldeMex.ETL.AdminGUI
         private List<TagToPairResourceMapping> GetFlattenedPairsList()
         {
             var flatPairs =
-                Controller.Mapper.GetFlattenedPairs(includeSourceQuantityMappingsWithNoQuantities: true).Select(item => new TagToPairResourceMapping(item)).ToList();
+                Controller.Mapper.GetFlattenedPairs(includeDiscoveredEntries: true).Select(item => new TagToPairResourceMapping(item)).ToList();
             return flatPairs;
         }
         public void SaveSourceMapping(SourceMapping sourceMapping)

@@ -9,7 +9,7 @@ namespace JaldeMex.ETL.AdminGUI.Dialogs
     /// </summary>
     public class EditDialogBase : Form
     {
-        private readonly TableLayoutPanel _rows = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoSize = true, Padding = new Padding(8) };
+        private readonly TableLayoutPanel _rows = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 2, AutoSize = true, Padding = new Padding(8) };
 
         /// <summary>
         /// Creates the dialog with the title <paramref name="title"/>.

@@ -45,7 +45,7 @@ namespace DevExpress.XtraGrid
 
         public GridControl()
         {
-            Grid = new DataGridView
+            Grid = new SelectionKeepingDataGridView
             {
                 Dock = DockStyle.Fill,
                 VirtualMode = true,
@@ -160,6 +160,23 @@ namespace DevExpress.XtraGrid
                 UnhookList();
             }
             base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// A right click on a selected row keeps the selection (Mono's grid would select only that row), so
+        /// a pop-up menu acts on every selected row.
+        /// </summary>
+        private sealed class SelectionKeepingDataGridView : DataGridView
+        {
+            protected override void OnMouseDown(MouseEventArgs e)
+            {
+                var hit = HitTest(e.X, e.Y);
+                if (e.Button == MouseButtons.Right && hit.RowIndex >= 0 && Rows[hit.RowIndex].Selected)
+                {
+                    return;
+                }
+                base.OnMouseDown(e);
+            }
         }
     }
 }

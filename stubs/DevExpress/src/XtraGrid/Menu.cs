@@ -43,14 +43,16 @@ namespace DevExpress.XtraGrid.Menu
     }
 
     /// <summary>
-    /// The menu of a column header: clear sorting, best fit, clear the column's filter, and edit the
-    /// column's filter (in the auto-filter row).
+    /// The menu of a column header: sort ascending or descending by the column, clear sorting, best fit,
+    /// clear the column's filter, and edit the column's filter (in the auto-filter row).
     /// </summary>
     public class GridViewColumnMenu : GridViewMenu
     {
         internal GridViewColumnMenu(GridView view, GridColumn column)
         {
             var localizer = GridLocalizer.Active;
+            Items.Add(new DXMenuItem("Sort Ascending", () => view.SortBy(column, System.ComponentModel.ListSortDirection.Ascending)));
+            Items.Add(new DXMenuItem("Sort Descending", () => view.SortBy(column, System.ComponentModel.ListSortDirection.Descending)));
             Items.Add(new DXMenuItem(localizer.GetLocalizedString(GridStringId.MenuColumnUnsort), view.ClearSorting));
             Items.Add(new DXMenuItem(localizer.GetLocalizedString(GridStringId.MenuColumnBestFit), () => view.BestFitColumn(column)));
             Items.Add(new DXMenuItem(localizer.GetLocalizedString(GridStringId.MenuColumnClearFilter), () => view.ClearColumnFilter(column)));

@@ -724,6 +724,13 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         #region Column menu commands
 
+        internal void SortBy(GridColumn column, ListSortDirection direction)
+        {
+            _sortColumn = column;
+            _sortDirection = direction;
+            RefreshRows();
+        }
+
         internal void ClearSorting()
         {
             _sortColumn = null;
