@@ -252,12 +252,13 @@ namespace JaldeMex.ETL.AdminGUI
             this.ApplyQuantityMappingTextFilter();
 
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
+            quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
             sourceQuantityMappingBindingSource.DataSource = this._sourceQuantityMappings;
             this.ApplySourceQuantityFilter();
 
             // DataMember is set after the parent source is rebound so the quantities grid follows
             // the selected pair's QuantitiesView.
-            quantitiesBindingSource.DataMember = "Quantities";
+            quantitiesBindingSource.DataMember = "QuantitiesView";
 
             endSourceSelectionsBindingSource.DataSource = _staticMapper.EndSourceSelections;
             endQuantitySelectionsBindingSource.DataSource = _staticMapper.EndQuantitySelections;
@@ -421,8 +422,9 @@ namespace JaldeMex.ETL.AdminGUI
         void addPairsWorkerTask_TaskComplete(object sender, EventArgs e)
         {
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
+            quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
             sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings;
-            quantitiesBindingSource.DataMember = "Quantities";
+            quantitiesBindingSource.DataMember = "QuantitiesView";
             OnStatusBarUpdate(this, new StatusArgs(String.Empty));
             Enabled = true;
         }
@@ -433,8 +435,9 @@ namespace JaldeMex.ETL.AdminGUI
         void addPairsWorkerTask_TaskComplete2(object sender, EventArgs e)
         {
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
+            quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
             sourceQuantityMappingBindingSource.DataSource = _sourceQuantityMappings;
-            quantitiesBindingSource.DataMember = "Quantities";
+            quantitiesBindingSource.DataMember = "QuantitiesView";
             Enabled = true;
         }
 

@@ -11,9 +11,10 @@ namespace Equin.ApplicationFramework
     /// A bindable view over a source list: shows the items that pass the filter given to
     /// <see cref="ApplyFilter"/>, in source order or sorted by a grid column (<see cref="IBindingList"/> sorting).
     /// Rows are <see cref="ObjectView{T}"/> wrappers; edits through a bound grid go to the source items.
-    /// The source list itself is not changed by the view.
+    /// Removing a row (or an item) through the view removes the item from the source list.
     /// </summary>
     /// <typeparam name="T">The type of the source items.</typeparam>
+    [TypeDescriptionProvider(typeof(BindingListViewTypeDescriptionProvider))]
     public class BindingListView<T> : IBindingList, ITypedList
     {
         private readonly IList<T> _source;
@@ -30,11 +31,29 @@ namespace Equin.ApplicationFramework
         public BindingListView(IList<T> list)
         {
             _source = list;
-            var properties = TypeDescriptor.GetProperties(typeof(T)).Cast<PropertyDescriptor>()
-                .Select(property => (PropertyDescriptor)new ObjectViewPropertyDescriptor<T>(property))
-                .ToArray();
-            _itemProperties = new PropertyDescriptorCollection(properties, true);
+            _itemProperties = CreateItemProperties();
             Rebuild();
+        }
+
+        /// <summary>
+        /// The properties the rows show: the browsable ones of <typeparamref name="T"/> (as a grid lists them
+        /// for a list of T) and, for each one holding an
+        /// <see cref="IList{U}"/>, a view of that list named after it with "View" appended.
+        /// </summary>
+        internal static PropertyDescriptorCollection CreateItemProperties()
+        {
+            var properties = new List<PropertyDescriptor>();
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(typeof(T), new Attribute[] { BrowsableAttribute.Yes }))
+            {
+                properties.Add(new ObjectViewPropertyDescriptor<T>(property));
+                var listType = new[] { property.PropertyType }.Concat(property.PropertyType.GetInterfaces())
+                    .FirstOrDefault(type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IList<>));
+                if (listType != null)
+                {
+                    properties.Add(new ProvidedViewPropertyDescriptor<T>(property, listType.GetGenericArguments()[0]));
+                }
+            }
+            return new PropertyDescriptorCollection(properties.ToArray(), true);
         }
 
         /// <summary>
@@ -113,7 +132,7 @@ namespace Equin.ApplicationFramework
 
         public bool AllowEdit => true;
 
-        public bool AllowRemove => false;
+        public bool AllowRemove => true;
 
         public bool SupportsChangeNotification => true;
 
@@ -176,7 +195,7 @@ namespace Equin.ApplicationFramework
 
         public bool IsReadOnly => false;
 
-        public bool IsFixedSize => true;
+        public bool IsFixedSize => false;
 
         public int Count
         {
@@ -210,14 +229,31 @@ namespace Equin.ApplicationFramework
             throw new NotSupportedException("Items are added to the source list, not to the view.");
         }
 
+        /// <summary>
+        /// Removes the item of the row <paramref name="value"/> (or the item <paramref name="value"/>
+        /// itself) from the source list, and its row from the view.
+        /// </summary>
         public void Remove(object value)
         {
-            throw new NotSupportedException("Items are removed from the source list, not from the view.");
+            EnsureCurrent();
+            var row = value as ObjectView<T> ?? _rows.FirstOrDefault(shown => value is T && Equals(shown.Object, (T)value));
+            var item = row != null ? row.Object : value is T ? (T)value : default(T);
+            if ((row == null && !(value is T)) || !_source.Remove(item))
+            {
+                return;
+            }
+            _sourceCount = _source.Count;
+            var index = _rows.IndexOf(row);
+            if (index >= 0)
+            {
+                _rows.RemoveAt(index);
+                ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemDeleted, index));
+            }
         }
 
         public void RemoveAt(int index)
         {
-            throw new NotSupportedException("Items are removed from the source list, not from the view.");
+            Remove(this[index]);
         }
 
         public void CopyTo(Array array, int index)
@@ -240,7 +276,8 @@ namespace Equin.ApplicationFramework
 
         /// <summary>
         /// The rows show the properties of <typeparamref name="T"/>; with list accessors (a child binding
-        /// source's DataMember), the properties of the items of the list the last accessor returns.
+        /// source's DataMember), the properties of the items of the list (or list view) the last accessor
+        /// returns.
         /// </summary>
         public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
         {
@@ -250,6 +287,10 @@ namespace Equin.ApplicationFramework
             }
 
             var listType = listAccessors[listAccessors.Length - 1].PropertyType;
+            if (listType.IsGenericType && listType.GetGenericTypeDefinition() == typeof(BindingListView<>))
+            {
+                return TypeDescriptor.GetProperties(listType);
+            }
             var itemType = new[] { listType }.Concat(listType.GetInterfaces())
                 .Where(type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
                 .Select(type => type.GetGenericArguments()[0])
