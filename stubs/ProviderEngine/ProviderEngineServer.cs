@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -49,6 +50,8 @@ namespace ProviderEngine
             var transport = new TcpTransportBindingElement { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue };
             var host = new ServiceHost(new ProviderEngineServer(dataFile));
             host.AddServiceEndpoint(typeof(IRequest), new CustomBinding(encoding, transport), string.Format("net.tcp://127.0.0.1:{0}/{1}", port, EndpointName));
+            // Mono keeps a session counted until the client's close arrives; don't let a busy client run out of sessions.
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 10000, MaxConcurrentCalls = 10000, MaxConcurrentInstances = 10000 });
             host.Open();
             return host;
         }
