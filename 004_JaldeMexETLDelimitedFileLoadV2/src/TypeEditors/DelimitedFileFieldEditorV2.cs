@@ -16,9 +16,14 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2.TypeEditors
         {
             // Field types are loaded from the application directory once, when the editor is
             // constructed.
+            this.types = this.types ?? LoadFieldTypes();
+        }
+
+        private static Type[] LoadFieldTypes()
+        {
             var pm = new PluginManager(typeof(FieldBase));
             pm.Load(AppDomain.CurrentDomain.BaseDirectory);
-            this.types = pm.GetTypes();
+            return pm.GetTypes();
         }
         /// <summary>
         /// Falls back to the field's DisplayName when the base text is empty, e.g. when Header is
@@ -48,13 +53,7 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2.TypeEditors
         {
             // Mono's CollectionEditor asks for the new item types from its own constructor, before
             // the constructor above has loaded them, so they are loaded here in that case.
-            if (types == null)
-            {
-                var pm = new PluginManager(typeof(FieldBase));
-                pm.Load(AppDomain.CurrentDomain.BaseDirectory);
-                types = pm.GetTypes();
-            }
-            return types;
+            return types ?? (types = LoadFieldTypes());
         }
     }
 }
