@@ -101,7 +101,7 @@ namespace JaldeMexETL.Tests
                 Directory.CreateDirectory(JobApi.GetJobFolder());
                 Job.SaveJob(JobApi.GetJobXmlFileFullPath(jobName), job);
 
-                Assert.Equal(0, RunEngine(jobName, out string output));
+                Assert.True(RunEngine(jobName, out string output) == 0, output);
                 Assert.Equal(new[]
                 {
                     "Feeder2,kW,00:00,21000", "Feeder2,kW,00:15,21015",
@@ -111,7 +111,7 @@ namespace JaldeMexETL.Tests
 
                 WriteRows("2024-01-01T00:30:00Z");
                 File.AppendAllLines(_dataFile, new[] { "1,MeterA,10,kW,2024-01-01T00:45:00Z,9,Bad" });
-                Assert.Equal(0, RunEngine(jobName, out output));
+                Assert.True(RunEngine(jobName, out output) == 0, output);
                 Assert.Equal(new[] { "Feeder2,kW,00:30,21030", "MeterA,kW,00:30,11030", "MeterA,kWh,00:30,11130" }.OrderBy(l => l), TakeOutput());
             }
             finally

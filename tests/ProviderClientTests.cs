@@ -18,6 +18,10 @@ using JaldeMex.ETL.PseProviderClientLogic;
 using ProviderEngine;
 using Xunit;
 
+// The provider stand-in runs in the test process; under Mono its WCF host shares the thread pool with
+// the tests, so test classes run one after another rather than side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace JaldeMexETL.Tests
 {
     /// <summary>
