@@ -39,7 +39,7 @@ namespace JaldeMexETL.Tests
             File.AppendAllLines(_dataFile, rows);
         }
 
-        private static int RunEngine(string jobName, out string output)
+        internal static int RunEngine(string jobName, out string output)
         {
             var console = Console.Out;
             var captured = new StringWriter();
