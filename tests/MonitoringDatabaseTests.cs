@@ -1,19 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using JaldeMex.ETL.AdminGUI;
 using Framework.Interfaces.CommonDataStructures;
 using JaldeMex.ETL.Core;
 using JaldeMex.ETL.Core.JobManagement;
 using JaldeMex.ETL.IONEnterprise.Base;
 using JaldeMex.ETL.IONEnterprise.Load;
+using JaldeMex.ETL.PowerMonitoringExpert.Load;
 using JaldeMex.ETL.PseProviderExtractTask;
 using JaldeMex.ETLEngine;
 using ProviderEngine;
-using ValreNex.Tactical.Common.DataUtilities;
+using ValreNex.Tactical.Common.DateTimeUtilities;
 using Xunit;
 
 namespace JaldeMexETL.Tests
@@ -55,10 +59,11 @@ namespace JaldeMexETL.Tests
             return string.Format("Data Source=127.0.0.1,{0};Initial Catalog={1};User ID=etl;Password=etl", Port, catalog);
         }
 
-        public void PointAt(PairCentricPmeLoadTaskBase task)
+        public void PointAt(dynamic task)
         {
             task.IONDataDatabaseConnectionStringTaskSetting = ConnectionString("ION_Data");
             task.IONNetworkDatabaseConnectionStringTaskSetting = ConnectionString("ION_Network");
+            task.TopicInfoDatabaseConnectionString = ConnectionString("ApplicationModules");
         }
 
         public List<string> Query(string catalog, string sql)
@@ -82,11 +87,15 @@ namespace JaldeMexETL.Tests
     /// </summary>
     public class MonitoringDatabaseTests : IDisposable
     {
-        private const string Seed = @"USE ION_Data
+        // The tasks that create sources need the ION_Network time zone of the pairs' time zone (UTC).
+        private static readonly string Seed = @"USE ION_Data
 INSERT INTO Namespace (ID, Name, Description) VALUES (1, N'', N'');
 INSERT INTO SourceType (ID, Name) VALUES (1, N'Meter');
 INSERT INTO Quantity (ID, Name) VALUES (1, N'kW'), (2, N'kWh');
-";
+USE ION_Network
+INSERT INTO SRC_TimeZone (TimeZoneID, DisplayName) VALUES (1, N'" + IONTimeZoneBase.GetTimeZone("UTC").Name + "');";
+
+        private const string DataLogRows = "SELECT s.SourceID, s.TimestampUTC, d.QuantityID, d.Value FROM DataLog d JOIN DataLogStamp s ON s.ID = d.DataLogStampID ORDER BY s.TimestampUTC, d.QuantityID";
 
         private readonly string _dataFile = Path.GetTempFileName();
 
@@ -102,7 +111,7 @@ INSERT INTO Quantity (ID, Name) VALUES (1, N'kW'), (2, N'kWh');
                                            select string.Join(",", "1,MeterA", q, t, q.Substring(0, 2) + t.Substring(14, 2), "Good"));
         }
 
-        private static string SaveJob(ushort providerPort, PairCentricPmeLoadTaskBase load, params string[] quantityEndNames)
+        private static string SaveJob(ushort providerPort, LoadTask load, params string[] quantityEndNames)
         {
             var extract = new PairGroupPseProviderExtractTask
             {
@@ -129,19 +138,21 @@ INSERT INTO Quantity (ID, Name) VALUES (1, N'kW'), (2, N'kWh');
         }
 
         [Theory]
-        [InlineData(typeof(IONEnterpriseLoadTaskV2))]
-        [InlineData(typeof(IONEnterpriseLoadTaskV2ManualConfig))]
-        public void IonEnterpriseLoadWritesTheExtractedValuesThenOnlyNewOnes(Type loadTaskType)
+        [InlineData(typeof(IONEnterpriseLoadTaskV2), DataLogRows, false)]
+        [InlineData(typeof(IONEnterpriseLoadTaskV2ManualConfig), DataLogRows, false)]
+        [InlineData(typeof(StruxureWarePowerMonitoringLoadTask), DataLogRows, true)]
+        [InlineData(typeof(PowerMonitoringExpertLoadTask), DataLogRows, true)]
+        [InlineData(typeof(PairGroupPowerMonitoringExpertLoadTask), "SELECT SourceID, TimestampUTC, QuantityID, Value FROM DataLog2 ORDER BY TimestampUTC, QuantityID", true)]
+        public void LoadWritesTheExtractedValuesThenOnlyNewOnes(Type loadTaskType, string written, bool createsSources)
         {
             WriteRows("2024-01-01T00:00:00Z", "2024-01-01T00:15:00Z");
             ushort port = ProviderClientTests.FreePort();
             using (var server = new SqlServerStandIn(Seed))
             using (var provider = ProviderEngineServer.Open(_dataFile, port))
             {
-                var load = (PairCentricPmeLoadTaskBase)Activator.CreateInstance(loadTaskType);
+                var load = (LoadTask)Activator.CreateInstance(loadTaskType);
                 server.PointAt(load);
                 string jobName = SaveJob(port, load, "kW", "kWh");
-                const string written = "SELECT s.SourceID, s.TimestampUTC, d.QuantityID, d.Value FROM DataLog d JOIN DataLogStamp s ON s.ID = d.DataLogStampID ORDER BY s.TimestampUTC, d.QuantityID";
 
                 Assert.True(ExtractToCsvTests.RunEngine(jobName, out string output) == 0, output);
                 Assert.Equal(new[]
@@ -149,6 +160,10 @@ INSERT INTO Quantity (ID, Name) VALUES (1, N'kW'), (2, N'kWh');
                     "1,01/01/2024 00:00:00,1,1000", "1,01/01/2024 00:00:00,2,1100",
                     "1,01/01/2024 00:15:00,1,1015", "1,01/01/2024 00:15:00,2,1115",
                 }, server.Query("ION_Data", written));
+
+                // The tasks that create sources create the device once, in both databases, keyed by its extracted name.
+                Assert.Equal(createsSources ? new[] { "1,MeterA,ETL::::MeterA" } : new string[0], server.Query("ION_Data", "SELECT ID, Name, Description FROM Source"));
+                Assert.Equal(createsSources ? new[] { "MeterA" } : new string[0], server.Query("ION_Network", "SELECT Name FROM SRC_Source"));
 
                 provider.Close();
                 WriteRows("2024-01-01T00:30:00Z");
@@ -159,6 +174,83 @@ INSERT INTO Quantity (ID, Name) VALUES (1, N'kW'), (2, N'kWh');
 
                 Assert.Equal(6, server.Query("ION_Data", written).Count);
                 Assert.Equal(new[] { "1,01/01/2024 00:30:00,1,1030", "1,01/01/2024 00:30:00,2,1130" }, server.Query("ION_Data", written).Skip(4));
+                Assert.Equal(createsSources ? 1 : 0, server.Query("ION_Data", "SELECT ID FROM Source").Count);
+            }
+        }
+
+        [Fact]
+        public void DuplicateCheckSkipsValuesTheDatabaseHoldsForTheExtractedRange()
+        {
+            WriteRows("2024-01-01T00:00:00Z", "2024-01-01T00:15:00Z");
+            ushort port = ProviderClientTests.FreePort();
+            using (var server = new SqlServerStandIn(Seed))
+            using (ProviderEngineServer.Open(_dataFile, port))
+            {
+                var load = new IONEnterpriseLoadTaskV2 { IsDuplicateCheckEnabled = true };
+                server.PointAt(load);
+                string jobName = SaveJob(port, load, "kW", "kWh");
+                Assert.True(ExtractToCsvTests.RunEngine(jobName, out string output) == 0, output);
+
+                // Read the same range again: the values are stored already, so none is written twice.
+                string jobFile = JobApi.GetJobXmlFileFullPath(jobName);
+                Job job = Job.LoadJob(jobFile);
+                job.PositionManager.Clear();
+                Job.SaveJob(jobFile, job);
+                Assert.True(ExtractToCsvTests.RunEngine(jobName, out output) == 0, output);
+                Assert.Equal(4, server.Query("ION_Data", DataLogRows).Count);
+            }
+        }
+
+        [Fact]
+        public void PairGroupLoadSendsEveryValueOnceWhenGroupsAndInsertsAreSplit()
+        {
+            // Each pair its own group (two requests a run), 101 values a pair: with at most 100 values a call, each group takes two calls.
+            DateTime start = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            DateTime[] times = Enumerable.Range(0, 101).Select(i => start.AddMinutes(i)).ToArray();
+            WriteRows(times.Select(t => t.ToString("yyyy-MM-ddTHH:mm:ssZ")).ToArray());
+            ushort port = ProviderClientTests.FreePort();
+            using (var server = new SqlServerStandIn(Seed))
+            using (ProviderEngineServer.Open(_dataFile, port))
+            {
+                var load = new PairGroupPowerMonitoringExpertLoadTask { IsLimitRecordsPerInsertEnabled = true, MaxRecordsPerInsert = 100 };
+                server.PointAt(load);
+                string jobName = SaveJob(port, load, "kW", "kWh");
+                string jobFile = JobApi.GetJobXmlFileFullPath(jobName);
+                Job job = Job.LoadJob(jobFile);
+                job.PositionManager.GroupPositionCounterInfo.MaxNumberOfPairsPerGroup = 1;
+                ((PairGroupPseProviderExtractTask)job.Tasks[0]).MaxRequests = 2;
+                Job.SaveJob(jobFile, job);
+
+                Assert.True(ExtractToCsvTests.RunEngine(jobName, out string output) == 0, output);
+                var expected = from q in new[] { 1, 2 }
+                               from t in times
+                               select string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1:MM/dd/yyyy HH:mm:ss},{2}{3:mm}", q, t, q == 1 ? 10 : 11, t);
+                Assert.Equal(expected, server.Query("ION_Data", "SELECT QuantityID, TimestampUTC, Value FROM DataLog2 ORDER BY QuantityID, TimestampUTC"));
+            }
+        }
+
+        [Fact]
+        public void PopulateListsTheMonitoringDatabaseSourcesAndQuantitiesAsEndNames()
+        {
+            using (var server = new SqlServerStandIn(Seed + @"
+USE ION_Data
+INSERT INTO Source (ID, Name, NamespaceID, SourceTypeID, TimeZoneID, Description) VALUES (7, N'Feeder7', 1, 1, 1, N''), (8, N'Pump8', 1, 1, 1, N'');"))
+            using (var editor = new ResourceMapperEditor())
+            {
+                var load = new PowerMonitoringExpertLoadTask();
+                server.PointAt(load);
+                var mapper = new StaticResourceMapper();
+                editor.Mapper = mapper;
+                editor.LoadTask = load;
+
+                // The Populate button's work, on a thread of its own: a lookup error stops it at a message box.
+                var worker = AdminGuiTests.Field<BackgroundWorker>(editor, "bwPopulate");
+                var populate = new Thread(() => AdminGuiTests.Call(editor, "bwPopulate_DoWork", worker, new DoWorkEventArgs(null))) { IsBackground = true };
+                populate.Start();
+                Assert.True(populate.Join(TimeSpan.FromSeconds(60)), "Populate showed a lookup error.");
+
+                Assert.Equal(new[] { "Feeder7", "Pump8" }, mapper.EndSourceSelections);
+                Assert.Equal(new[] { "kW", "kWh" }, mapper.EndQuantitySelections);
             }
         }
 

@@ -1360,6 +1360,8 @@ namespace JaldeMex.ETL.IONEnterprise.Common
             {
                 ionSourceDescriptionString = source.ResourceMetaDataDictionary["Description"].ToString();
             }
+            // Without a description of its own, a new source carries its ETL key, by which later pairs and runs match it.
+            ionSource.Description = ionSourceDescriptionString ?? GetEtlNamespaceSourceKey(source);
 
             int newIonEnterpriseSourceID;
             string newIonEnterpriseNetworkUidFromNewlyCreatedSource;

@@ -121,6 +121,16 @@ namespace JaldeMex.ETL.PseProviderExtractTask
 
             IDictionary<long, Dictionary<long, StreamRange>> streamRanges = StreamRangeUtilities.GetStreamRangeInfoDictionary(pairsByDeviceIds, positionManager);
 
+            // Each pair carries the time range it is extracted for, which a load task's duplicate check reads.
+            foreach (var device in streamRanges)
+            {
+                foreach (var range in device.Value)
+                {
+                    GetPairObject(pairObjectsByDeviceAndTopicId, device.Key, range.Key).Metadata[SQMetadataKeys.ExtractStartAndEndInfo.ToString()] =
+                        new ExtractionMetadataProvider(range.Value.StartTime.ToDateTime(), range.Value.EndTime.ToDateTime());
+                }
+            }
+
             var invokeGetDataByStreamRangeCompressedProviderParameters = new InvokeGetDataByStreamRangeCompressedProviderParameters(streamRanges);
             invokeGetDataByStreamRangeCompressedProviderParameters.Timers = Timers;
 
