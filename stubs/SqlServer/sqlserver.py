@@ -191,15 +191,14 @@ class Databases:
     def run_batch(self, database, sql):
         cursor = self.database(database).execute(rewrite(sql))
         if cursor.description is None:
-            return [(None, None, cursor.rowcount)]
-        return [([d[0] for d in cursor.description], cursor.fetchall(), None)]
+            return None, None, cursor.rowcount
+        return [d[0] for d in cursor.description], cursor.fetchall(), None
 
     def run_procedure(self, database, name, params):
         procedure = PROCEDURES.get(database.lower(), {}).get(name.split('.')[-1].strip('[]').lower())
         if procedure is None:
             raise tds.SqlError("Could not find stored procedure '%s'." % name, 2812)
         procedure(self.database(database), params)
-        return []
 
     def dump(self, table):
         for name, db in self.connections.items():

@@ -271,16 +271,11 @@ def result_set(names, rows):
     return bytes(out)
 
 
-def results(sets, in_procedure=False):
-    """Result sets (names, rows or None, row count) with a DONE (DONEINPROC in a procedure) after each."""
-    out = bytearray()
-    for i, (names, rows, count) in enumerate(sets):
-        if names is not None:
-            out += result_set(names, rows)
-            count = len(rows)
-        last = i == len(sets) - 1 and not in_procedure
-        out += done(0xFF if in_procedure else 0xFD, 0 if last else 0x01, 0xC1 if names is not None else 0, count)
-    return bytes(out) if sets or in_procedure else done()
+def results(names, rows, count):
+    """A batch's answer: its result set (when names are given) or its row count, and the DONE token."""
+    if names is None:
+        return done(count=count)
+    return result_set(names, rows) + done(command=0xC1, count=len(rows))
 
 
 def skip_all_headers(r):
@@ -366,7 +361,7 @@ class Connection(threading.Thread):
             if kind == 0x01:
                 sql = r.text((len(message) - r.pos) // 2)
                 with self.server.lock:
-                    return results(self.server.run_batch(self.database, sql))
+                    return results(*self.server.run_batch(self.database, sql))
             return self.rpc(r)
         except Exception as e:
             return error(str(e), getattr(e, 'number', 50000)) + done(0xFE if kind == 0x03 else 0xFD, 0x02)
@@ -384,9 +379,8 @@ class Connection(threading.Thread):
             params.append((param_name, status, type_info, read_value(r, type_info)))
         values = {p[0].lstrip('@').lower(): p[3] for p in params}
         with self.server.lock:
-            sets = self.server.run_procedure(self.database, name, values)
-        out = bytearray(results(sets, True))
-        out += b'\x79' + struct.pack('<i', 0)
+            self.server.run_procedure(self.database, name, values)
+        out = bytearray(b'\x79' + struct.pack('<i', 0))
         for ordinal, (param_name, status, type_info, _) in enumerate(params):
             if status & 0x01:
                 out += b'\xAC' + struct.pack('<H', ordinal) + b_varchar(param_name) + b'\x01' + struct.pack('<IH', 0, 1)
