@@ -91,6 +91,37 @@ namespace JaldeMexETL.Tests
             Assert.Empty(editor.CurrentJob.PositionManager.PositionCounters);
         }
 
+        [Fact]
+        public void PositionCounterDeletedInTheEditorOfALoadedJobIsGoneFromTheSavedJob()
+        {
+            string name = "gui_" + Guid.NewGuid().ToString("N");
+            var manager = new JobManager();
+            Job job = EditedJob(name);
+            job.PositionManager.AddPositionCounter("meter1:kWh", "2024-01-01");
+            job.PositionManager.AddPositionCounter("meter2:kWh", "2024-01-02");
+            Job.SaveJob(JobApi.GetJobXmlFileFullPath(name), job);
+            try
+            {
+                var editor = new JobEditor { CurrentJob = (Job)Call(manager, "TryToLoadJob", name) };
+                var positions = Field<PositionManagerEditor>(editor, "positionManagerEditor");
+                using (var form = new Form { Controls = { positions } })
+                {
+                    var grid = Field<DataGridView>(positions, "_grid");
+                    Assert.NotEqual(IntPtr.Zero, grid.Handle);
+                    grid.ClearSelection();
+                    grid.Rows[0].Selected = true;
+                    Call(positions, "DeleteSelected");
+                }
+                Job.SaveJob(JobApi.GetJobXmlFileFullPath(name), editor.CurrentJob);
+                Job reloaded = (Job)Call(manager, "TryToLoadJob", name);
+                Assert.Equal(new[] { "meter2:kWh" }, reloaded.PositionManager.PositionCounters.Select(counter => counter.Key));
+            }
+            finally
+            {
+                File.Delete(JobApi.GetJobXmlFileFullPath(name));
+            }
+        }
+
         [Theory]
         [InlineData(typeof(string), "ETL Admin Error - No category information for Task being Added.")]
         [InlineData(typeof(DelimitedFileLoadTaskV2), "Delimited File Load - V2 cannot be added more than once.")]

@@ -114,8 +114,8 @@ namespace JaldeMex.ETL.Core
         }
 
         /// <summary>
-        /// Deletes only when the key is cached; a counter that is in the list but not cached is not
-        /// removed. A null key throws.
+        /// Fills the cache from the list first, as the indexer does, so a counter loaded with the
+        /// job is found. A null key throws.
         /// </summary>
         public bool DeletePositionCounter(PositionCounter pc)
         {
@@ -124,6 +124,7 @@ namespace JaldeMex.ETL.Core
                 return false;
             }
 
+            PopulateCache();
             bool deleted = false;
             string key = pc.Key;
             if (positionCountersCache.ContainsKey(key))
