@@ -19,14 +19,45 @@ namespace JaldeMexETL.Tests
     /// </summary>
     public class AdminGuiTests
     {
-        private static object Call(object target, string method, params object[] args)
+        internal static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
         }
 
-        private static T Field<T>(object target, string name)
+        internal static T Field<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        /// <summary>
+        /// Runs <paramref name="show"/>, which opens a modal dialog, and from the dialog's message loop calls each step
+        /// with the form then on top (the dialog or a message box it opened); a form still open a while after the last
+        /// step is closed, so a test never waits on it.
+        /// </summary>
+        internal static void WhileModal(Action show, params Action<Form>[] steps)
+        {
+            int next = 0, idle = 0;
+            using (var timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form top = Application.OpenForms.Cast<Form>().LastOrDefault();
+                    if (top == null || (next == steps.Length && ++idle < 10))
+                    {
+                        return;
+                    }
+                    if (next == steps.Length)
+                    {
+                        top.Close();
+                        return;
+                    }
+                    Action<Form> step = steps[next++];
+                    // Begun from the loop, so a step that opens another modal form does not stop the ticks.
+                    top.BeginInvoke((Action)(() => step(top)));
+                };
+                timer.Start();
+                show();
+            }
         }
 
         private static Job EditedJob(string name)

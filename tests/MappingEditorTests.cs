@@ -2,18 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using JaldeMex.ETL.AdminGUI;
 using JaldeMex.ETL.AdminGUI.Dialogs;
+using JaldeMex.ETL.Configuration.Common.Implementations;
 using JaldeMex.ETL.Core;
 using JaldeMex.ETL.PseProviderExtractTask;
 using ProviderEngine;
 using Xunit;
+using static JaldeMexETL.Tests.AdminGuiTests;
 
 namespace JaldeMexETL.Tests
 {
     /// <summary>
-    /// The mapping rules behind the mapping tab: the grid controller with its pair-to-pair and tag-to-pair logic, and the
-    /// bulk edit of downstream mappings.
+    /// The mapping rules behind the mapping tab: the grid controller with its pair-to-pair and tag-to-pair logic, the
+    /// bulk edit of downstream mappings, and commands of the two mapping editors.
     /// </summary>
     public class MappingEditorTests : IDisposable
     {
@@ -128,6 +131,29 @@ namespace JaldeMexETL.Tests
 
             controller.RemovePair(controller.CellData[0]);
             Assert.Equal(new[] { "T3", "T2" }, mapper.SourceQuantityMappings.Select(m => m.SourceStartName));
+        }
+
+        [Fact]
+        public void SelectOpensTheMeasurementDialogFoundInTheApplicationFolderAndTheNameTypedThereCompletesTheRow()
+        {
+            var mapper = new StaticResourceMapper();
+            mapper.SourceQuantityMappings.Add(Pair("Feeder7", "Main", "Ia", string.Empty, false));
+            var editor = new TagToPairResourceMapperEditor { Mapper = mapper };
+            using (var form = new Form { Controls = { editor } })
+            {
+                Assert.NotEqual(IntPtr.Zero, editor.Handle);
+                Assert.IsType<MeasurementSelectionAndCreationDialogProvider>(Field<object>(editor, "_measurementSelectionAndCreationDialogProvider"));
+
+                WhileModal(() => Call(editor, "repositoryItemButtonEdit1_ButtonClick", null, null), dialog =>
+                {
+                    Field<ComboBox>(dialog, "_measurement").Text = "Current";
+                    ((Button)dialog.AcceptButton).PerformClick();
+                });
+            }
+
+            TagToPairResourceMapping row = Field<MapperControllerBase>(editor, "_controller").CellData.Single();
+            Assert.Equal("Current", row.TargetMeasurement);
+            Assert.True(row.IsMappingComplete);
         }
 
         [Fact]
