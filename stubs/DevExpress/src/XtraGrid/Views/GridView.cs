@@ -784,6 +784,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             grid.EditingControlShowing += OnEditingControlShowing;
             grid.CurrentCellDirtyStateChanged += OnCurrentCellDirtyStateChanged;
             grid.CellMouseClick += OnCellMouseClick;
+            grid.CellContentClick += OnCellContentClick;
             grid.CellFormatting += OnCellFormatting;
             grid.CellPainting += OnCellPainting;
             grid.RowLeave += OnRowLeave;
@@ -807,6 +808,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             grid.EditingControlShowing -= OnEditingControlShowing;
             grid.CurrentCellDirtyStateChanged -= OnCurrentCellDirtyStateChanged;
             grid.CellMouseClick -= OnCellMouseClick;
+            grid.CellContentClick -= OnCellContentClick;
             grid.CellFormatting -= OnCellFormatting;
             grid.CellPainting -= OnCellPainting;
             grid.RowLeave -= OnRowLeave;
@@ -954,6 +956,28 @@ namespace DevExpress.XtraGrid.Views.Grid
                 editor.Dispose();
             }
             Grid?.InvalidateRow(e.RowIndex);
+        }
+
+        /// <summary>
+        /// Under Mono a click toggles a check box without raising its dirty state, even when its edit
+        /// was refused: an open box posts the toggled value at once, and the box then shows the row's
+        /// value.
+        /// </summary>
+        private void OnCellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            var grid = Grid;
+            var checkBox = grid[e.ColumnIndex, e.RowIndex] as DataGridViewCheckBoxCell;
+            if (checkBox == null || IsAutoFilterRow(e.RowIndex))
+            {
+                return;
+            }
+            if (checkBox.IsInEditMode)
+            {
+                OnCellValuePushed(grid, new DataGridViewCellValueEventArgs(e.ColumnIndex, e.RowIndex) { Value = checkBox.EditingCellFormattedValue });
+                grid.CancelEdit();
+            }
+            checkBox.EditingCellValueChanged = false;
+            grid.InvalidateCell(checkBox);
         }
 
         private AppearanceObject RaiseCustomDrawCell(int gridRowIndex, GridColumn column, out BaseEditViewInfo viewInfo)
