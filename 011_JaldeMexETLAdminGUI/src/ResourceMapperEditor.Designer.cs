@@ -1167,7 +1167,8 @@ namespace JaldeMex.ETL.AdminGUI
             // 
             // quantityColState
             // 
-            this.quantityColState.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.ColumnHeader;
+            // A fixed width: Mono's Fill leaves a ColumnHeader-sized column out of the width it shares, which hid Scaling.
+            this.quantityColState.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.None;
             this.quantityColState.DataPropertyName = "StartID";
             this.quantityColState.HeaderText = "State";
             this.quantityColState.Name = "quantityColState";
