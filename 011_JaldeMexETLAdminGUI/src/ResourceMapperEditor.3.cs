@@ -129,7 +129,13 @@ namespace JaldeMex.ETL.AdminGUI
                 return;
             }
 
+            // Under Mono the grid (EditOnEnter) focuses itself when the filter's reset ends its edit
+            // and focuses the cell editor it then opens; the edit is left without focus and none is
+            // opened, so the filter box keeps the focus.
+            dgvSourceMappings.EndEdit(DataGridViewDataErrorContexts.LeaveControl);
+            dgvSourceMappings.EditMode = DataGridViewEditMode.EditProgrammatically;
             _sourceMappings.ApplyFilter(ApplySourceFilters);
+            dgvSourceMappings.EditMode = DataGridViewEditMode.EditOnEnter;
         }
 
         /// <summary>
@@ -189,7 +195,10 @@ namespace JaldeMex.ETL.AdminGUI
             {
                 return;
             }
+            dgvQuantityMappings.EndEdit(DataGridViewDataErrorContexts.LeaveControl);
+            dgvQuantityMappings.EditMode = DataGridViewEditMode.EditProgrammatically;
             _quantityMappings.ApplyFilter(QuantityFilter);
+            dgvQuantityMappings.EditMode = DataGridViewEditMode.EditOnEnter;
         }
 
         /// <summary>
