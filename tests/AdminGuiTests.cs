@@ -153,6 +153,28 @@ namespace JaldeMexETL.Tests
             }
         }
 
+        [Fact]
+        public void EditDialogStaysOpenWithTheInputAfterARefusalAndClosesOnAnAcceptedInput()
+        {
+            var dialog = new TimezoneChangeDialog(null);
+            var result = DialogResult.None;
+            bool openAfterWarning = false;
+
+            WhileModal(() => result = dialog.ShowDialog(),
+                shown => ((Button)shown.AcceptButton).PerformClick(),
+                warning => warning.Close(),
+                shown =>
+                {
+                    openAfterWarning = shown == dialog && dialog.Visible;
+                    Field<ComboBox>(dialog, "_timeZones").SelectedIndex = 0;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                });
+
+            Assert.True(openAfterWarning);
+            Assert.Equal(DialogResult.OK, result);
+            Assert.NotNull(dialog.TimeZone);
+        }
+
         [Theory]
         [InlineData(typeof(string), "ETL Admin Error - No category information for Task being Added.")]
         [InlineData(typeof(DelimitedFileLoadTaskV2), "Delimited File Load - V2 cannot be added more than once.")]

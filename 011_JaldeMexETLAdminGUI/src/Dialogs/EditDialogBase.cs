@@ -26,13 +26,15 @@ namespace JaldeMex.ETL.AdminGUI.Dialogs
             _rows.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             _rows.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
 
-            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+            // OK sets the result itself: under Mono a button's DialogResult closes the dialog before
+            // its Click handlers run.
+            var ok = new Button { Text = "OK" };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             ok.Click += (sender, e) =>
             {
-                if (!ValidateInput())
+                if (ValidateInput())
                 {
-                    DialogResult = DialogResult.None;
+                    DialogResult = DialogResult.OK;
                 }
             };
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(8) };
