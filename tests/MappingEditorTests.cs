@@ -156,6 +156,41 @@ namespace JaldeMexETL.Tests
             Assert.True(row.IsMappingComplete);
         }
 
+        /// <summary>
+        /// The full mapping editor showing <paramref name="mapper"/>, in a form so that its grids hold rows.
+        /// </summary>
+        private static ResourceMapperEditor FullEditor(Form form, StaticResourceMapper mapper)
+        {
+            var editor = new ResourceMapperEditor();
+            form.Controls.Add(editor);
+            editor.Mapper = mapper;
+            Assert.NotEqual(IntPtr.Zero, editor.Handle);
+            return editor;
+        }
+
+        [Fact]
+        public void AddSelectedGivesEachSelectedSourceItsOwnQuantities()
+        {
+            var mapper = new StaticResourceMapper();
+            mapper.SourceMappings.Add(new SourceMapping { StartName = "Feeder7" });
+            mapper.SourceMappings.Add(new SourceMapping { StartName = "Pump8" });
+            mapper.QuantityMappings.Add(new QuantityMapping { StartName = "Ia" });
+            using (var form = new Form())
+            {
+                ResourceMapperEditor editor = FullEditor(form, mapper);
+                foreach (DataGridViewRow row in Field<DataGridView>(editor, "dgvSourceMappings").Rows.Cast<DataGridViewRow>()
+                    .Concat(Field<DataGridView>(editor, "dgvQuantityMappings").Rows.Cast<DataGridViewRow>()))
+                {
+                    row.Selected = true;
+                }
+
+                Call(editor, "PairsAdd_DoWork");
+            }
+
+            Assert.Equal(new[] { "Feeder7/Ia", "Pump8/Ia" }, mapper.SourceQuantityMappings.Select(m => m.SourceStartName + "/" + m.Quantities.Single().StartName).OrderBy(n => n));
+            Assert.NotSame(mapper.SourceQuantityMappings[0].Quantities[0], mapper.SourceQuantityMappings[1].Quantities[0]);
+        }
+
         [Fact]
         public void BulkEditBuildsOneDownstreamMappingPerQuantityReusingExistingOnesAndCommitsNewOnesToTheMapper()
         {

@@ -473,15 +473,17 @@ namespace JaldeMex.ETL.AdminGUI
                 if (dgvQuantityMappings.SelectedRows[count].DataBoundItem != null)
                 {
                     QuantityMapping selectedQuantity = (QuantityMapping)((ObjectView<QuantityMapping>)dgvQuantityMappings.SelectedRows[count].DataBoundItem).Object;
-                    // Each quantity is cloned before pairing, but sources are passed as the same
-                    // objects. Pairs built here therefore do not share QuantityMapping instances
-                    // with the quantity working list.
-                    QuantityMapping selectedQuantityClone = selectedQuantity.Clone();
-                    srcQuantities.Add(selectedQuantityClone);
+                    srcQuantities.Add(selectedQuantity);
                 }
             }
 
-            _staticMapper.AddSourceQuantityMappings(srcSources, srcQuantities);
+            // Each source gets its own clones of the quantities, but sources are passed as the same
+            // objects. Pairs built here therefore share no QuantityMapping instances, neither with
+            // each other nor with the quantity working list.
+            foreach (SourceMapping source in srcSources)
+            {
+                _staticMapper.AddSourceQuantityMappings(new List<SourceMapping> { source }, srcQuantities.ConvertAll(quantity => quantity.Clone()));
+            }
         }
 
         private void btnAddOneToOneSelected_Click(object sender, EventArgs e)
