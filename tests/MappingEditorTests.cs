@@ -192,6 +192,33 @@ namespace JaldeMexETL.Tests
         }
 
         [Fact]
+        public void DeletingAQuantityDeletesTheDownstreamMappingMadeForItEarlierInTheSameSession()
+        {
+            var mapper = new StaticResourceMapper();
+            mapper.SourceQuantityMappings.Add(Pair("Feeder7", string.Empty, "Ia", string.Empty, true));
+            using (var form = new Form())
+            {
+                ResourceMapperEditor editor = FullEditor(form, mapper);
+                Call(editor, "dgvMappings_Enter", Field<DataGridView>(editor, "quantitesDataGridView"), EventArgs.Empty);
+                WhileModal(() => Call(editor, "setEditDownstreamDeviceToolStripMenuItem_Click", null, EventArgs.Empty),
+                    dialog => ((Button)dialog.AcceptButton).PerformClick());
+                Assert.Equal(new[] { "Feeder7", "Feeder7.Ia" }, mapper.SourceQuantityMappings.Select(m => m.SourceStartName));
+
+                Field<DataGridView>(editor, "quantitesDataGridView").Rows[0].Selected = true;
+                WhileModal(() => Call(editor, "deleteToolStripMenuItem_Click", null, EventArgs.Empty),
+                    warning => ((Button)warning.AcceptButton).PerformClick());
+                for (DateTime until = DateTime.Now.AddSeconds(10); !editor.Enabled && DateTime.Now < until;)
+                {
+                    Application.DoEvents();
+                }
+            }
+
+            SourceQuantityMapping left = Assert.Single(mapper.SourceQuantityMappings);
+            Assert.Equal("Feeder7", left.SourceStartName);
+            Assert.Empty(left.Quantities);
+        }
+
+        [Fact]
         public void BulkEditBuildsOneDownstreamMappingPerQuantityReusingExistingOnesAndCommitsNewOnesToTheMapper()
         {
             var mapper = new StaticResourceMapper();

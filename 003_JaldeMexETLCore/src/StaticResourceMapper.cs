@@ -595,6 +595,8 @@ namespace JaldeMex.ETL.Core
             {
                 sourceQuantityMappingDictionary.AddQuantitiesForSource(sources[sourceIndex], quantities);
             }
+            // An added downstream mapping must be found by the next LookupDownstreamDevice.
+            m_DownstreamSqmByStartName = null;
         }
 
         [Obsolete(@"This method is deprecated and should not be used.
