@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Equin.ApplicationFramework;
@@ -557,6 +558,26 @@ namespace JaldeMex.ETL.AdminGUI
             if (e.Button.ToString() == "Right")
             {
                 cmQuantityColumnChooser.Show(dgvQuantityMappings, e.Location);
+            }
+        }
+
+        /// <summary>
+        /// A left click on a row header makes that row the current row, as on Windows (Mono only
+        /// selects it), since the menu commands and the Associated Quantities grid follow the current
+        /// row. The selection the click made is kept.
+        /// </summary>
+        private void dgvMappings_MouseClick(object sender, MouseEventArgs e)
+        {
+            var grid = (DataGridView)sender;
+            var hit = grid.HitTest(e.X, e.Y);
+            if (e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.RowHeader)
+            {
+                var selected = grid.SelectedRows.Cast<DataGridViewRow>().ToList();
+                grid.CurrentCell = grid[grid.Columns.Cast<DataGridViewColumn>().First(column => column.Visible).Index, hit.RowIndex];
+                foreach (DataGridViewRow row in grid.Rows)
+                {
+                    row.Selected = selected.Contains(row);
+                }
             }
         }
 

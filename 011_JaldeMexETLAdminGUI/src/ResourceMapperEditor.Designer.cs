@@ -1049,6 +1049,7 @@ namespace JaldeMex.ETL.AdminGUI
             this.sourceQuantityMappingDataGridView.DataError += new System.Windows.Forms.DataGridViewDataErrorEventHandler(this.dgvMappings_DataError);
             this.sourceQuantityMappingDataGridView.RowPrePaint += new System.Windows.Forms.DataGridViewRowPrePaintEventHandler(this.sourceQuantityMappingDataGridView_RowPrePaint);
             this.sourceQuantityMappingDataGridView.MouseEnter += new System.EventHandler(this.dgvMappings_Enter);
+            this.sourceQuantityMappingDataGridView.MouseClick += new System.Windows.Forms.MouseEventHandler(this.dgvMappings_MouseClick);
             // 
             // sourceColState
             // 
@@ -1164,6 +1165,7 @@ namespace JaldeMex.ETL.AdminGUI
             this.quantitesDataGridView.DataError += new System.Windows.Forms.DataGridViewDataErrorEventHandler(this.dgvMappings_DataError);
             this.quantitesDataGridView.RowPrePaint += new System.Windows.Forms.DataGridViewRowPrePaintEventHandler(this.sourceQuantityMappingDataGridView_RowPrePaint);
             this.quantitesDataGridView.MouseEnter += new System.EventHandler(this.dgvMappings_Enter);
+            this.quantitesDataGridView.MouseClick += new System.Windows.Forms.MouseEventHandler(this.dgvMappings_MouseClick);
             // 
             // quantityColState
             // 
