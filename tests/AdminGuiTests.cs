@@ -29,6 +29,37 @@ namespace JaldeMexETL.Tests
             return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
+        /// <summary>
+        /// Runs <paramref name="show"/>, which opens a modal dialog, and from the dialog's message loop calls each step
+        /// with the form then on top (the dialog or a message box it opened); a form still open a while after the last
+        /// step is closed, so a test never waits on it.
+        /// </summary>
+        internal static void WhileModal(Action show, params Action<Form>[] steps)
+        {
+            int next = 0, idle = 0;
+            using (var timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form top = Application.OpenForms.Cast<Form>().LastOrDefault();
+                    if (top == null || (next == steps.Length && ++idle < 10))
+                    {
+                        return;
+                    }
+                    if (next == steps.Length)
+                    {
+                        top.Close();
+                        return;
+                    }
+                    Action<Form> step = steps[next++];
+                    // Begun from the loop, so a step that opens another modal form does not stop the ticks.
+                    top.BeginInvoke((Action)(() => step(top)));
+                };
+                timer.Start();
+                show();
+            }
+        }
+
         private static Job EditedJob(string name)
         {
             var load = new DelimitedFileLoadTaskV2 { OutputFolder = Path.Combine(Path.GetTempPath(), "gui-out"), Delimiter = ";" };
@@ -89,6 +120,59 @@ namespace JaldeMexETL.Tests
             Call(editor, "btnClearPositionCounters_Click", null, EventArgs.Empty);
 
             Assert.Empty(editor.CurrentJob.PositionManager.PositionCounters);
+        }
+
+        [Fact]
+        public void PositionCounterDeletedInTheEditorOfALoadedJobIsGoneFromTheSavedJob()
+        {
+            string name = "gui_" + Guid.NewGuid().ToString("N");
+            var manager = new JobManager();
+            Job job = EditedJob(name);
+            job.PositionManager.AddPositionCounter("meter1:kWh", "2024-01-01");
+            job.PositionManager.AddPositionCounter("meter2:kWh", "2024-01-02");
+            Job.SaveJob(JobApi.GetJobXmlFileFullPath(name), job);
+            try
+            {
+                var editor = new JobEditor { CurrentJob = (Job)Call(manager, "TryToLoadJob", name) };
+                var positions = Field<PositionManagerEditor>(editor, "positionManagerEditor");
+                using (var form = new Form { Controls = { positions } })
+                {
+                    var grid = Field<DataGridView>(positions, "_grid");
+                    Assert.NotEqual(IntPtr.Zero, grid.Handle);
+                    grid.ClearSelection();
+                    grid.Rows[0].Selected = true;
+                    Call(positions, "DeleteSelected");
+                }
+                Job.SaveJob(JobApi.GetJobXmlFileFullPath(name), editor.CurrentJob);
+                Job reloaded = (Job)Call(manager, "TryToLoadJob", name);
+                Assert.Equal(new[] { "meter2:kWh" }, reloaded.PositionManager.PositionCounters.Select(counter => counter.Key));
+            }
+            finally
+            {
+                File.Delete(JobApi.GetJobXmlFileFullPath(name));
+            }
+        }
+
+        [Fact]
+        public void EditDialogStaysOpenWithTheInputAfterARefusalAndClosesOnAnAcceptedInput()
+        {
+            var dialog = new TimezoneChangeDialog(null);
+            var result = DialogResult.None;
+            bool openAfterWarning = false;
+
+            WhileModal(() => result = dialog.ShowDialog(),
+                shown => ((Button)shown.AcceptButton).PerformClick(),
+                warning => warning.Close(),
+                shown =>
+                {
+                    openAfterWarning = shown == dialog && dialog.Visible;
+                    Field<ComboBox>(dialog, "_timeZones").SelectedIndex = 0;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                });
+
+            Assert.True(openAfterWarning);
+            Assert.Equal(DialogResult.OK, result);
+            Assert.NotNull(dialog.TimeZone);
         }
 
         [Theory]

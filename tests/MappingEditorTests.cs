@@ -2,18 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using JaldeMex.ETL.AdminGUI;
 using JaldeMex.ETL.AdminGUI.Dialogs;
+using JaldeMex.ETL.Configuration.Common.Implementations;
 using JaldeMex.ETL.Core;
 using JaldeMex.ETL.PseProviderExtractTask;
 using ProviderEngine;
 using Xunit;
+using static JaldeMexETL.Tests.AdminGuiTests;
 
 namespace JaldeMexETL.Tests
 {
     /// <summary>
-    /// The mapping rules behind the mapping tab: the grid controller with its pair-to-pair and tag-to-pair logic, and the
-    /// bulk edit of downstream mappings.
+    /// The mapping rules behind the mapping tab: the grid controller with its pair-to-pair and tag-to-pair logic, the
+    /// bulk edit of downstream mappings, and commands of the two mapping editors.
     /// </summary>
     public class MappingEditorTests : IDisposable
     {
@@ -128,6 +131,91 @@ namespace JaldeMexETL.Tests
 
             controller.RemovePair(controller.CellData[0]);
             Assert.Equal(new[] { "T3", "T2" }, mapper.SourceQuantityMappings.Select(m => m.SourceStartName));
+        }
+
+        [Fact]
+        public void SelectOpensTheMeasurementDialogFoundInTheApplicationFolderAndTheNameTypedThereCompletesTheRow()
+        {
+            var mapper = new StaticResourceMapper();
+            mapper.SourceQuantityMappings.Add(Pair("Feeder7", "Main", "Ia", string.Empty, false));
+            var editor = new TagToPairResourceMapperEditor { Mapper = mapper };
+            using (var form = new Form { Controls = { editor } })
+            {
+                Assert.NotEqual(IntPtr.Zero, editor.Handle);
+                Assert.IsType<MeasurementSelectionAndCreationDialogProvider>(Field<object>(editor, "_measurementSelectionAndCreationDialogProvider"));
+
+                WhileModal(() => Call(editor, "repositoryItemButtonEdit1_ButtonClick", null, null), dialog =>
+                {
+                    Field<ComboBox>(dialog, "_measurement").Text = "Current";
+                    ((Button)dialog.AcceptButton).PerformClick();
+                });
+            }
+
+            TagToPairResourceMapping row = Field<MapperControllerBase>(editor, "_controller").CellData.Single();
+            Assert.Equal("Current", row.TargetMeasurement);
+            Assert.True(row.IsMappingComplete);
+        }
+
+        /// <summary>
+        /// The full mapping editor showing <paramref name="mapper"/>, in a form so that its grids hold rows.
+        /// </summary>
+        private static ResourceMapperEditor FullEditor(Form form, StaticResourceMapper mapper)
+        {
+            var editor = new ResourceMapperEditor();
+            form.Controls.Add(editor);
+            editor.Mapper = mapper;
+            Assert.NotEqual(IntPtr.Zero, editor.Handle);
+            return editor;
+        }
+
+        [Fact]
+        public void AddSelectedGivesEachSelectedSourceItsOwnQuantities()
+        {
+            var mapper = new StaticResourceMapper();
+            mapper.SourceMappings.Add(new SourceMapping { StartName = "Feeder7" });
+            mapper.SourceMappings.Add(new SourceMapping { StartName = "Pump8" });
+            mapper.QuantityMappings.Add(new QuantityMapping { StartName = "Ia" });
+            using (var form = new Form())
+            {
+                ResourceMapperEditor editor = FullEditor(form, mapper);
+                foreach (DataGridViewRow row in Field<DataGridView>(editor, "dgvSourceMappings").Rows.Cast<DataGridViewRow>()
+                    .Concat(Field<DataGridView>(editor, "dgvQuantityMappings").Rows.Cast<DataGridViewRow>()))
+                {
+                    row.Selected = true;
+                }
+
+                Call(editor, "PairsAdd_DoWork");
+            }
+
+            Assert.Equal(new[] { "Feeder7/Ia", "Pump8/Ia" }, mapper.SourceQuantityMappings.Select(m => m.SourceStartName + "/" + m.Quantities.Single().StartName).OrderBy(n => n));
+            Assert.NotSame(mapper.SourceQuantityMappings[0].Quantities[0], mapper.SourceQuantityMappings[1].Quantities[0]);
+        }
+
+        [Fact]
+        public void DeletingAQuantityDeletesTheDownstreamMappingMadeForItEarlierInTheSameSession()
+        {
+            var mapper = new StaticResourceMapper();
+            mapper.SourceQuantityMappings.Add(Pair("Feeder7", string.Empty, "Ia", string.Empty, true));
+            using (var form = new Form())
+            {
+                ResourceMapperEditor editor = FullEditor(form, mapper);
+                Call(editor, "dgvMappings_Enter", Field<DataGridView>(editor, "quantitesDataGridView"), EventArgs.Empty);
+                WhileModal(() => Call(editor, "setEditDownstreamDeviceToolStripMenuItem_Click", null, EventArgs.Empty),
+                    dialog => ((Button)dialog.AcceptButton).PerformClick());
+                Assert.Equal(new[] { "Feeder7", "Feeder7.Ia" }, mapper.SourceQuantityMappings.Select(m => m.SourceStartName));
+
+                Field<DataGridView>(editor, "quantitesDataGridView").Rows[0].Selected = true;
+                WhileModal(() => Call(editor, "deleteToolStripMenuItem_Click", null, EventArgs.Empty),
+                    warning => ((Button)warning.AcceptButton).PerformClick());
+                for (DateTime until = DateTime.Now.AddSeconds(10); !editor.Enabled && DateTime.Now < until;)
+                {
+                    Application.DoEvents();
+                }
+            }
+
+            SourceQuantityMapping left = Assert.Single(mapper.SourceQuantityMappings);
+            Assert.Equal("Feeder7", left.SourceStartName);
+            Assert.Empty(left.Quantities);
         }
 
         [Fact]

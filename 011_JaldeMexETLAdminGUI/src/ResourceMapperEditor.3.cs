@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Equin.ApplicationFramework;
@@ -129,7 +130,13 @@ namespace JaldeMex.ETL.AdminGUI
                 return;
             }
 
+            // Under Mono the grid (EditOnEnter) focuses itself when the filter's reset ends its edit
+            // and focuses the cell editor it then opens; the edit is left without focus and none is
+            // opened, so the filter box keeps the focus.
+            dgvSourceMappings.EndEdit(DataGridViewDataErrorContexts.LeaveControl);
+            dgvSourceMappings.EditMode = DataGridViewEditMode.EditProgrammatically;
             _sourceMappings.ApplyFilter(ApplySourceFilters);
+            dgvSourceMappings.EditMode = DataGridViewEditMode.EditOnEnter;
         }
 
         /// <summary>
@@ -189,7 +196,10 @@ namespace JaldeMex.ETL.AdminGUI
             {
                 return;
             }
+            dgvQuantityMappings.EndEdit(DataGridViewDataErrorContexts.LeaveControl);
+            dgvQuantityMappings.EditMode = DataGridViewEditMode.EditProgrammatically;
             _quantityMappings.ApplyFilter(QuantityFilter);
+            dgvQuantityMappings.EditMode = DataGridViewEditMode.EditOnEnter;
         }
 
         /// <summary>
@@ -548,6 +558,26 @@ namespace JaldeMex.ETL.AdminGUI
             if (e.Button.ToString() == "Right")
             {
                 cmQuantityColumnChooser.Show(dgvQuantityMappings, e.Location);
+            }
+        }
+
+        /// <summary>
+        /// A left click on a row header makes that row the current row, as on Windows (Mono only
+        /// selects it), since the menu commands and the Associated Quantities grid follow the current
+        /// row. The selection the click made is kept.
+        /// </summary>
+        private void dgvMappings_MouseClick(object sender, MouseEventArgs e)
+        {
+            var grid = (DataGridView)sender;
+            var hit = grid.HitTest(e.X, e.Y);
+            if (e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.RowHeader)
+            {
+                var selected = grid.SelectedRows.Cast<DataGridViewRow>().ToList();
+                grid.CurrentCell = grid[grid.Columns.Cast<DataGridViewColumn>().First(column => column.Visible).Index, hit.RowIndex];
+                foreach (DataGridViewRow row in grid.Rows)
+                {
+                    row.Selected = selected.Contains(row);
+                }
             }
         }
 
