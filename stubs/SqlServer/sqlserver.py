@@ -181,7 +181,7 @@ class Databases:
             with open(seed, encoding='utf-8-sig') as f:
                 sections = re.split(r'^\s*USE\s+\[?(\w+)\]?\s*;?\s*$', f.read(), flags=re.IGNORECASE | re.MULTILINE)
             for name, script in zip(sections[1::2], sections[2::2]):
-                self.database(name).executescript(rewrite(re.sub(r'^\s*GO\s*$', '', script, flags=re.I | re.M)))
+                self.database(name).executescript(rewrite(script))
 
     def database(self, name):
         if name.lower() not in self.connections:
@@ -195,7 +195,7 @@ class Databases:
         return [d[0] for d in cursor.description], cursor.fetchall(), None
 
     def run_procedure(self, database, name, params):
-        procedure = PROCEDURES.get(database.lower(), {}).get(name.split('.')[-1].strip('[]').lower())
+        procedure = PROCEDURES.get(database.lower(), {}).get(name.lower())
         if procedure is None:
             raise tds.SqlError("Could not find stored procedure '%s'." % name, 2812)
         procedure(self.database(database), params)

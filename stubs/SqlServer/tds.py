@@ -10,9 +10,7 @@ import threading
 PACKET_SIZE = 4096
 COLLATION = bytes([0x09, 0x04, 0xD0, 0x00, 0x34])  # Latin1_General_CI_AS
 DAY0 = datetime.datetime(1900, 1, 1)
-FIXED = {0x30: 1, 0x32: 1, 0x34: 2, 0x38: 4, 0x7F: 8, 0x3B: 4, 0x3E: 8, 0x3D: 8}
-INTEGERS = (0x26, 0x30, 0x34, 0x38, 0x7F)
-STRINGS = (0xE7, 0xEF, 0xA7, 0xAF)
+STRINGS = (0xE7, 0xEF)  # nvarchar, nchar
 
 
 class SqlError(Exception):
@@ -84,23 +82,15 @@ def format_datetime(value):
 
 
 def read_type(r):
-    """Reads a TYPE_INFO; a table-valued parameter's column metadata comes with it."""
+    """Reads a TYPE_INFO (SqlClient sends the nullable types); a table-valued parameter's column metadata comes with it."""
     start = r.pos
     t = r.u8()
-    if t in FIXED:
-        info = FIXED[t]
-    elif t in (0x26, 0x6D, 0x68, 0x6F, 0x2A, 0x29):  # INTN, FLTN, BITN, DATETIMN, DATETIME2N, TIMEN
+    if t in (0x26, 0x6D, 0x68, 0x6F, 0x2A):  # INTN, FLTN, BITN, DATETIMN, DATETIME2N
         info = r.u8()
-    elif t == 0x28:  # DATEN
-        info = 3
     elif t in STRINGS:
         info = r.u16()
         r.take(5)
-    elif t in (0xA5, 0xAD):  # varbinary, binary
-        info = r.u16()
-    elif t in (0x6A, 0x6C):  # decimal, numeric: length, precision, scale
-        info = (r.u8(), r.u8(), r.u8())
-    elif t == 0xF3:  # table-valued parameter: type name, columns, optional order tokens
+    elif t == 0xF3:  # table-valued parameter: type name, columns
         r.text(r.u8()), r.text(r.u8()), r.text(r.u8())
         columns = []
         count = r.u16()
@@ -108,12 +98,7 @@ def read_type(r):
             r.u32(), r.u16()
             columns.append(read_type(r))
             r.text(r.u8())
-        while True:
-            token = r.u8()
-            if token == 0x00:
-                break
-            count = r.u16()
-            r.take(count * (3 if token == 0x10 else 2))
+        r.u8()  # end of the metadata (no sort order is sent)
         info = columns
     else:
         raise SqlError('Parameter type 0x%02X is not supported.' % t)
@@ -139,9 +124,7 @@ def read_value(r, type_info):
         while r.u8() == 0x01:
             rows.append([read_value(r, column) for column in info])
         return rows
-    if t in FIXED:
-        raw = r.take(info)
-    elif t in STRINGS + (0xA5, 0xAD):
+    if t in STRINGS:
         if info == 0xFFFF:
             raw = read_plp(r)
         else:
@@ -152,32 +135,19 @@ def read_value(r, type_info):
         raw = r.take(size) if size else None
     if raw is None:
         return None
-    if t in INTEGERS:
+    if t == 0x26:
         return int.from_bytes(raw, 'little', signed=True)
-    if t in (0x6D, 0x3B, 0x3E):
+    if t == 0x6D:
         return struct.unpack('<f' if len(raw) == 4 else '<d', raw)[0]
-    if t in (0x68, 0x32):
+    if t == 0x68:
         return raw[0] != 0
-    if t in (0x6F, 0x3D):
-        if len(raw) == 4:
-            days, minutes = struct.unpack('<HH', raw)
-            return DAY0 + datetime.timedelta(days=days, minutes=minutes)
+    if t == 0x6F:
         days, ticks = struct.unpack('<iI', raw)
         return DAY0 + datetime.timedelta(days=days, milliseconds=ticks * 10 / 3)
-    if t in (0x2A, 0x28):
-        days = int.from_bytes(raw[-3:], 'little')
-        value = datetime.datetime(1, 1, 1) + datetime.timedelta(days=days)
-        if t == 0x2A:
-            value += datetime.timedelta(microseconds=int.from_bytes(raw[:-3], 'little') * 10 ** 6 // 10 ** info)
-        return value
-    if t in (0xE7, 0xEF):
-        return raw.decode('utf-16-le')
-    if t in (0xA7, 0xAF):
-        return raw.decode('cp1252')
-    if t in (0x6A, 0x6C):
-        value = int.from_bytes(raw[1:], 'little') / 10 ** info[2]
-        return value if raw[0] else -value
-    return raw
+    if t == 0x2A:
+        value = datetime.datetime(1, 1, 1) + datetime.timedelta(days=int.from_bytes(raw[-3:], 'little'))
+        return value + datetime.timedelta(microseconds=int.from_bytes(raw[:-3], 'little') * 10 ** 6 // 10 ** info)
+    return raw.decode('utf-16-le')
 
 
 def kind_of(values):
@@ -187,8 +157,6 @@ def kind_of(values):
             continue
         if isinstance(v, (Small, Big, Bit, Real, datetime.datetime)):
             return type(v)
-        if isinstance(v, bool):
-            return Bit
         if isinstance(v, int):
             return int if -2 ** 31 <= v < 2 ** 31 else Big
         if isinstance(v, float):
@@ -213,32 +181,29 @@ def encode(type_bytes, value):
     """A value in the form its TYPE_INFO (as the client sent it, or as a result column) gives."""
     t = type_bytes[0]
     if t in STRINGS:
-        if t in (0xA7, 0xAF):
-            data = None if value is None else str(value).encode('cp1252')
-        else:
-            data = None if value is None else str(value).encode('utf-16-le')
+        data = None if value is None else str(value).encode('utf-16-le')
         if type_bytes[1:3] == b'\xFF\xFF':
             if data is None:
                 return b'\xFF' * 8
             return struct.pack('<Q', len(data)) + (struct.pack('<I', len(data)) + data if data else b'') + b'\0\0\0\0'
         return b'\xFF\xFF' if data is None else struct.pack('<H', len(data)) + data
-    size = FIXED.get(t) or type_bytes[1]
+    size = type_bytes[1]
     if value is None:
         return b'\0'
-    if t in INTEGERS:
+    if t == 0x26:
         data = int(value).to_bytes(size, 'little', signed=True)
-    elif t in (0x6D, 0x3B, 0x3E):
+    elif t == 0x6D:
         data = struct.pack('<f' if size == 4 else '<d', float(value))
-    elif t in (0x68, 0x32):
+    elif t == 0x68:
         data = bytes([1 if value else 0])
-    elif t in (0x6F, 0x3D):
+    elif t == 0x6F:
         if not isinstance(value, datetime.datetime):
             value = parse_datetime(str(value))
         delta = value - DAY0
         data = struct.pack('<iI', delta.days, round((delta.seconds * 1000 + delta.microseconds / 1000) * 0.3))
     else:
         raise SqlError('Output type 0x%02X is not supported.' % t)
-    return data if t in FIXED else bytes([size]) + data
+    return bytes([size]) + data
 
 
 def token(kind, body):
@@ -327,8 +292,6 @@ class Connection(threading.Thread):
                     self.send(self.prelogin())
                 elif kind == 0x10:
                     self.send(self.login(message))
-                elif kind == 0x06:
-                    self.send(done(status=0x20))
                 else:
                     self.send(self.execute(kind, message))
         except OSError:
@@ -367,10 +330,7 @@ class Connection(threading.Thread):
             return error(str(e), getattr(e, 'number', 50000)) + done(0xFE if kind == 0x03 else 0xFD, 0x02)
 
     def rpc(self, r):
-        size = r.u16()
-        if size == 0xFFFF:
-            raise SqlError('Procedure calls by ID are not supported.')
-        name = r.text(size)
+        name = r.text(r.u16())
         r.u16()
         params = []
         while r.more() and r.data[r.pos] not in (0x80, 0xFF, 0xFE):
