@@ -155,6 +155,7 @@ INSERT INTO SRC_TimeZone (TimeZoneID, DisplayName) VALUES (1, N'" + IONTimeZoneB
                 string jobName = SaveJob(port, load, "kW", "kWh");
 
                 Assert.True(ExtractToCsvTests.RunEngine(jobName, out string output) == 0, output);
+                Assert.DoesNotContain("Exception caught while encrypting", output);
                 Assert.Equal(new[]
                 {
                     "1,01/01/2024 00:00:00,1,1000", "1,01/01/2024 00:00:00,2,1100",

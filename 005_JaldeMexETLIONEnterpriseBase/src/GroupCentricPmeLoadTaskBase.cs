@@ -526,7 +526,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
             {
                 bool useDefault;
                 var result = CryptoHelper.Encrypt(ApplicationModulesDatabaseConnectionString, c_DefaultConnectionString_ApplicationModules, out useDefault);
-                if (!useDefault)
+                if (useDefault)
                 {
                     LogWarn("Exception caught while encrypting the Application Modules connection string. Reverting to the factory default value.");
                 }

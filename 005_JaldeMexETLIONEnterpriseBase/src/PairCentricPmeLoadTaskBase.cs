@@ -442,7 +442,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
                     c_DefaultConnectionString_ApplicationModules,
                     out tryIntegratedSecurity);
 
-                if (!tryIntegratedSecurity)
+                if (tryIntegratedSecurity)
                 {
                     LogWarn("Exception caught while encrypting the Application Modules connection string. Reverting to the factory default value.");
                 }
