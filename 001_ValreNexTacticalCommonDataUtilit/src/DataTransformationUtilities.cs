@@ -354,10 +354,9 @@ namespace ValreNex.Tactical.Common.DataUtilities
             bool ret = false;
             outputVal = new DateTime();
             object objectInColumn = dr[columnName];
-            if (null != objectInColumn)
+            if (null != objectInColumn && !(objectInColumn is DBNull))
             {
-                // A DBNull cell makes Convert.ToDateTime return DateTime.MinValue, still with
-                // true; an unconvertible value throws.
+                // A DBNull cell returns false; an unconvertible value throws.
                 outputVal = Convert.ToDateTime(objectInColumn);
                 ret = true;
             }
