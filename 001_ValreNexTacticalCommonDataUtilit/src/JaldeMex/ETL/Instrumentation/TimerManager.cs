@@ -61,7 +61,7 @@ namespace JaldeMex.ETL.Instrumentation
                         var instancesForTimer = new Dictionary<int, Stopwatch>();
 
                         timer = new Stopwatch();
-                        instancesForTimer.Add(0, timer);
+                        instancesForTimer.Add(GetNextKey(timerTypeId), timer);
 
                         _timerInstancesByTypeId[timerTypeId] = instancesForTimer;
                     }
@@ -84,7 +84,7 @@ namespace JaldeMex.ETL.Instrumentation
                     var instancesForTimer = new Dictionary<int, Stopwatch>();
 
                     timer = new Stopwatch();
-                    instancesForTimer.Add(0, timer);
+                    instancesForTimer.Add(GetNextKey(timerTypeId), timer);
 
                     _timerInstancesByTypeId[timerTypeId] = instancesForTimer;
 
