@@ -78,10 +78,10 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification
         public short IonNetworkSourceNamespaceID { get; set; }
         public string IonNetworkSourceNamespace { get; set; }
         /// <summary>
-        /// This hides the base property. Code holding an IONEnterpriseSource reference reads the
-        /// base value, which is a separate store from this one.
+        /// This hides the base property but reads and writes the base value, so code holding an
+        /// IONEnterpriseSource reference sees the same display name.
         /// </summary>
-        public string SourceDisplayName { get; set; }
+        public new string SourceDisplayName { get { return base.SourceDisplayName; } set { base.SourceDisplayName = value; } }
 	    public bool IsAddNumericSourceNameSuffixEnabled { get; set; }
         public string SourceNameNumericSuffix { get; set; }
     }
