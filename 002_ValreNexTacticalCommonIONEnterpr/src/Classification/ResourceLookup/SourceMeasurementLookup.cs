@@ -191,8 +191,11 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification.Resourc
                     }
 
                     // These casts expect the source id stored as Int32 and the measurement id as
-                    // Int16. A DBNull value or another type throws here, before the null check
-                    // further down.
+                    // Int16. A row with a DBNull source id is skipped; another DBNull value or
+                    // another type throws here.
+                    if (dr2.IsNull(sourceIDColumnName))
+                        continue;
+
                     Int32 sourceID = (Int32)dr2[sourceIDColumnName];
                     Int32 measurementID = Convert.ToInt32((short)dr2[measIDColumnName]);
                     SourceIDMeasurementIDPair sourceIDAndMeasurementIDPair = new SourceIDMeasurementIDPair(sourceID, measurementID);
@@ -218,8 +221,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification.Resourc
                         sourceIDAndMeasIDByDPLanguageMnemonicIndex.Add(mappingKey, sourceIDAndMeasIDPairList);
                     }
 
-                    // A null source id still got its pair added above. Only the name lookups are
-                    // skipped.
+                    // A null source id was already skipped above, before its pair was added.
                     if (dr2.IsNull(sourceIDColumnName))
                         continue;
 
@@ -316,6 +318,9 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.Classification.Resourc
                     {
                         continue;
                     }
+
+                    if (dr2.IsNull(sourceIDColumnName))
+                        continue;
 
                     Int32 sourceID = (Int32)dr2[sourceIDColumnName];
                     Int32 measurementID = Convert.ToInt32((short)dr2[measIDColumnName]);
