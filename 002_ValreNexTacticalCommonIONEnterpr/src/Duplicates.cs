@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using ValreNex.Tactical.Common.DataUtilities;
 
 namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
@@ -17,10 +18,10 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
                                     join DataLog t2 on t1.ID=t2.DataLogStampID 
                                     where t1.TimestampUTC ='{0}' 
                                     and QuantityID='{1}' and t1.SourceID='{2}' ";
-            // The timestamp goes in as DateTime.ToString() under the current culture, so the match
-            // in SQL depends on that text format; each value has its quotes doubled before it is
+            // The timestamp goes in as culture-independent ISO 8601 text with milliseconds, so SQL reads
+            // it the same under any language setting; each value has its quotes doubled before it is
             // spliced into the query.
-            string queryStr = String.Format(select, SqlUtilities.EscapeSingleQuotes(timestampUTC.ToString()), SqlUtilities.EscapeSingleQuotes(quantityResourceID), SqlUtilities.EscapeSingleQuotes(sourceResourceID));
+            string queryStr = String.Format(select, SqlUtilities.EscapeSingleQuotes(timestampUTC.ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture)), SqlUtilities.EscapeSingleQuotes(quantityResourceID), SqlUtilities.EscapeSingleQuotes(sourceResourceID));
             DataTable rightDT = SqlUtilities.ExecuteSelectQuery(databaseConnectionInfo, queryStr);
             object dataLogStampID = null;
             int dataLogStampID_int = -1;
