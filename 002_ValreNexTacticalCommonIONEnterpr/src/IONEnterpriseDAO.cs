@@ -581,9 +581,9 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
                     sourceId);
 
             int affectedRecords = SqlUtilities.ExecuteNonQuery(connectionInfo, query);
-            // This returns true only when no row was updated, for example when sourceId does not
-            // exist. A successful update returns false.
-            return affectedRecords == 0;
+            // This returns false when no row was updated, for example when sourceId does not
+            // exist. A successful update returns true.
+            return affectedRecords > 0;
         }
 
         private static string GetSourceKvpString(DataRow row, Dictionary<SourceMetadata, int> columnIndices)
