@@ -221,7 +221,10 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
 		{
 			Dictionary<long, PmeTopic> pmeTopics = new Dictionary<long, PmeTopic>();
 
-			LookupDataSourceTopicInfo(topicLookupConnectionInfo, pmeTopics);
+			if (isLookupDataSourceBusTopicInfoEnabled)
+			{
+				LookupDataSourceTopicInfo(topicLookupConnectionInfo, pmeTopics);
+			}
 
 			return pmeTopics;
 		}
