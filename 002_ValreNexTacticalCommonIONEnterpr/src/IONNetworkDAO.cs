@@ -502,10 +502,11 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
         [Obsolete("Use the overload that accepts an IDataStoreConnectionInfo parameter instead.")]
         public static DataTable GetIASMeasurementAddressInfoByDeviceName(string ionNetworkConnectionString, string deviceName)
         {
-            // The device name is matched as a prefix of Segment2 through LIKE. Rows for any device
-            // whose name begins with the given text are therefore also returned.
+            // The device name is matched as a prefix of Segment2 through LIKE; the rows of other
+            // devices whose names begin with the given text are removed afterwards.
             string sql = string.Format(c_SqlSelect_GetIASMeasurementAddressBySegment2DeviceNamePrefix, SqlUtilities.EscapeSingleQuotes(deviceName));
             DataTable dt = SqlUtilities.ExecuteSelectQuery(ionNetworkConnectionString, sql);
+            RemoveRowsOfOtherDevices(dt, deviceName);
 
             // The derived column is added after the query, so every row starts at -1 and only rows
             // that parse cleanly are overwritten.
@@ -572,10 +573,11 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
         /// </returns>
         public static DataTable GetIASMeasurementAddressInfoByDeviceName(IDataStoreConnectionInfo ionNetworkConnectionInfo, string deviceName)
         {
-            // The device name is matched as a prefix of Segment2 through LIKE. Rows for any device
-            // whose name begins with the given text are therefore also returned.
+            // The device name is matched as a prefix of Segment2 through LIKE; the rows of other
+            // devices whose names begin with the given text are removed afterwards.
             string sql = string.Format(c_SqlSelect_GetIASMeasurementAddressBySegment2DeviceNamePrefix, SqlUtilities.EscapeSingleQuotes(deviceName));
             DataTable dt = SqlUtilities.ExecuteSelectQuery(ionNetworkConnectionInfo, sql);
+            RemoveRowsOfOtherDevices(dt, deviceName);
 
             // The derived column is added after the query, so every row starts at -1 and only rows
             // that parse cleanly are overwritten.
@@ -793,6 +795,21 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
             DataTable dt = SqlUtilities.ExecuteSelectQuery(ionNetworkConnectionString, sql);
 
             return dt;
+        }
+
+        /// <summary>
+        /// Removes the rows whose Segment2, "[DEVICE NAME]/[MEASUREMENT HEX ADDRESS]", names another
+        /// device.
+        /// </summary>
+        private static void RemoveRowsOfOtherDevices(DataTable dt, string deviceName)
+        {
+            foreach (DataRow row in dt.Select())
+            {
+                if (!row[c_ExtendedPropertiesKey_IASMeasurementAddress_Segment2].ToString().StartsWith(deviceName + "/", StringComparison.OrdinalIgnoreCase))
+                {
+                    dt.Rows.Remove(row);
+                }
+            }
         }
 
         /// <summary>
