@@ -28,10 +28,10 @@ namespace JaldeMex.ETL.Common.IONEnterpriseUtilities.NameManagement
             m_MaxIONSourceNameLength = maxSourceNameLength;
             m_MaxGroupNameLength = maxGroupNameLength;
 
-            // The pattern has no anchors, so Regex.Match succeeds when any run of 1 to max allowed
-            // characters appears anywhere; "bad-name" passes because "bad" matches.
-            m_IONEGroupNameRegexExpression  = string.Format("[a-zA-Z0-9_]{{1,{0}}}", m_MaxGroupNameLength);
-            m_IONESourceNameRegexExpression = string.Format("[a-zA-Z0-9_]{{1,{0}}}", m_MaxIONSourceNameLength);
+            // The pattern is anchored, so Regex.Match succeeds only when the whole name is 1 to max
+            // allowed characters; "bad-name" fails.
+            m_IONEGroupNameRegexExpression  = string.Format("^[a-zA-Z0-9_]{{1,{0}}}$", m_MaxGroupNameLength);
+            m_IONESourceNameRegexExpression = string.Format("^[a-zA-Z0-9_]{{1,{0}}}$", m_MaxIONSourceNameLength);
         }
 
         /// <summary>
