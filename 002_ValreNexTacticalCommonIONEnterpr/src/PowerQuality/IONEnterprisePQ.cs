@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 
 using ValreNex.Tactical.Common.DataUtilities;
 using ValreNex.Tactical.Common.StringUtilities;
@@ -773,7 +774,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
                 sourceID,
                 strQuantityIDs,
                 DateTimeUtilities.Utilities.GetISO8601Timestamp(timestampUTC, true, 3),
-                fractionOfASecond);
+                fractionOfASecond.ToString(CultureInfo.InvariantCulture));
 
             DataTable results = SqlUtilities.ExecuteSelectQuery(connectionInfo, sqlQuery);
             return results;
