@@ -203,7 +203,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
             quantities.MinQuantity = quantityCache.ContainsKey(quantityNames.MinQuantityName) ? quantityCache[quantityNames.MinQuantityName] : null;
             // A cache hit skips the database. When the name is null or empty, the quantity stays
             // null and no query is made.
-            if (quantities.MinQuantity == null)
+            if (!quantityCache.ContainsKey(quantityNames.MinQuantityName))
             {
                 quantities.MinQuantity = (string.IsNullOrEmpty(quantityNames.MinQuantityName)) ? null : IONEnterpriseDAO.GetQuantityByName(connStr, quantityNames.MinQuantityName);
                 // The result is cached under the name even when it is null, so later name sets
@@ -214,14 +214,14 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
             // Each of the six quantities follows the same pattern: check the cache, then query by
             // name, then store the result under that name.
             quantities.MaxQuantity = quantityCache.ContainsKey(quantityNames.MaxQuantityName) ? quantityCache[quantityNames.MaxQuantityName] : null;
-            if (quantities.MaxQuantity == null)
+            if (!quantityCache.ContainsKey(quantityNames.MaxQuantityName))
             {
                 quantities.MaxQuantity = (string.IsNullOrEmpty(quantityNames.MaxQuantityName)) ? null : IONEnterpriseDAO.GetQuantityByName(connStr, quantityNames.MaxQuantityName);
                 quantityCache.Add(quantityNames.MaxQuantityName, quantities.MaxQuantity);
             }
 
             quantities.AverageQuantity = quantityCache.ContainsKey(quantityNames.AvgQuantityName) ? quantityCache[quantityNames.AvgQuantityName] : null;
-            if (quantities.AverageQuantity == null)
+            if (!quantityCache.ContainsKey(quantityNames.AvgQuantityName))
             {
                 quantities.AverageQuantity = (string.IsNullOrEmpty(quantityNames.AvgQuantityName)) ? null : IONEnterpriseDAO.GetQuantityByName(connStr, quantityNames.AvgQuantityName);
                 quantityCache.Add(quantityNames.AvgQuantityName, quantities.AverageQuantity);
@@ -230,7 +230,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
             // Every voltage phase uses the same duration name, so after V1 of the first event
             // resolves it, V2, V3 and every later event read it from the cache.
             quantities.DurationQuantity = quantityCache.ContainsKey(quantityNames.DurationQuantityName) ? quantityCache[quantityNames.DurationQuantityName] : null;
-            if (quantities.DurationQuantity == null)
+            if (!quantityCache.ContainsKey(quantityNames.DurationQuantityName))
             {
                 quantities.DurationQuantity = (string.IsNullOrEmpty(quantityNames.DurationQuantityName)) ? null : IONEnterpriseDAO.GetQuantityByName(connStr, quantityNames.DurationQuantityName);
                 quantityCache.Add(quantityNames.DurationQuantityName, quantities.DurationQuantity);
@@ -239,14 +239,14 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
             // The nominal name is shared by all phases as well. Only the min, max, average and
             // energy names differ per phase.
             quantities.NominalQuantity = quantityCache.ContainsKey(quantityNames.NominalQuantityName) ? quantityCache[quantityNames.NominalQuantityName] : null;
-            if (quantities.NominalQuantity == null)
+            if (!quantityCache.ContainsKey(quantityNames.NominalQuantityName))
             {
                 quantities.NominalQuantity = (string.IsNullOrEmpty(quantityNames.NominalQuantityName)) ? null : IONEnterpriseDAO.GetQuantityByName(connStr, quantityNames.NominalQuantityName);
                 quantityCache.Add(quantityNames.NominalQuantityName, quantities.NominalQuantity);
             }
 
             quantities.EnergyDeltaQuantity = quantityCache.ContainsKey(quantityNames.EnergyDeltaQuantityName) ? quantityCache[quantityNames.EnergyDeltaQuantityName] : null;
-            if (quantities.EnergyDeltaQuantity == null)
+            if (!quantityCache.ContainsKey(quantityNames.EnergyDeltaQuantityName))
             {
                 quantities.EnergyDeltaQuantity = (string.IsNullOrEmpty(quantityNames.EnergyDeltaQuantityName)) ? null : IONEnterpriseDAO.GetQuantityByName(connStr, quantityNames.EnergyDeltaQuantityName);
                 quantityCache.Add(quantityNames.EnergyDeltaQuantityName, quantities.EnergyDeltaQuantity);
