@@ -80,7 +80,16 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
 				// Allocate the data structures and then parse the XML file
 				s_ListByQuantityID = new SortedList<int, string>();
 				s_ListByQuantityName = new SortedList<string, string>();
-				ParseXmlFile();
+				try
+				{
+					ParseXmlFile();
+				}
+				catch
+				{
+					s_ListByQuantityID = null;
+					s_ListByQuantityName = null;
+					throw;
+				}
 			}
 		}
 
