@@ -10,9 +10,9 @@ namespace JaldeMex.ETL.Core.Data.Interfaces
     {
         protected bool _isProcessDataEnabled = true;
         /// <summary>
-        /// The setter always stores true, whatever value is given.
+        /// The setter stores the value given.
         /// </summary>
-        public virtual bool IsProcessDataEnabled { get { return _isProcessDataEnabled; } set { _isProcessDataEnabled = true; } }
+        public virtual bool IsProcessDataEnabled { get { return _isProcessDataEnabled; } set { _isProcessDataEnabled = value; } }
 
         public abstract IDictionary<string, TSingleCategoryDataContainerType> CategorizedData { get; set; }
     }
