@@ -90,6 +90,7 @@ namespace JaldeMex.ETL.Core.Data.TypeEditors
 
                 if (!this.m_initialized || !this.m_fillOnce)
                 {
+                    this.m_listBox.Items.Clear();
                     this.FillInList(context, provider, this.m_listBox);
                     this.m_initialized = true;
                 }
