@@ -13,6 +13,8 @@ namespace JaldeMex.ETL.Core.Data.TypeEditors
     {
         private IWindowsFormsEditorService editorService;
 
+        private bool itemChosen;
+
         private ListBox m_ComboBox;
         protected ListBox ComboBox
         {
@@ -57,10 +59,14 @@ namespace JaldeMex.ETL.Core.Data.TypeEditors
                 // The handler is added on every edit, so it is attached again each time the editor
                 // opens.
                 ComboBox.SelectedIndexChanged += new System.EventHandler(Cultures_SelectionChangedEventHandler);
+                itemChosen = false;
                 editorService.DropDownControl(ComboBox);
-                // The result is whatever is selected when the drop-down closes, even if it was
-                // preselected and not chosen.
-                value = SelectedItem();
+                // The result is the selected item only if one was chosen while the drop-down was
+                // open; otherwise the incoming value is kept.
+                if (itemChosen)
+                {
+                    value = SelectedItem();
+                }
                 return value;
             }
             else
@@ -77,6 +83,7 @@ namespace JaldeMex.ETL.Core.Data.TypeEditors
         private void Cultures_SelectionChangedEventHandler(object sender,
                                                     System.EventArgs args)
         {
+            itemChosen = true;
             if (editorService != null)
             {
                 editorService.CloseDropDown();
