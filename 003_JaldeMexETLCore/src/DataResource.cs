@@ -510,7 +510,7 @@ namespace JaldeMex.ETL.Core
 			bool isCompareAllCorePropertiesEnabled,
 			bool isCompareMetadataDictionaryEnabled)
 		{
-			// Metadata is never compared, even when isCompareMetadataDictionaryEnabled is true.
+			// Metadata is compared only when isCompareMetadataDictionaryEnabled is true.
 			return other.ResourceName == ResourceName &&
 				other.ResourceNamespace == ResourceNamespace &&
 				(!isCompareAllCorePropertiesEnabled ||
@@ -518,7 +518,33 @@ namespace JaldeMex.ETL.Core
 				  other.ResourceID == ResourceID &&
 				  other.HasBeenMapped == HasBeenMapped &&
 				  other.OldResourceName == OldResourceName &&
-				  other.OldResourceNamespace == OldResourceNamespace));
+				  other.OldResourceNamespace == OldResourceNamespace)) &&
+				(!isCompareMetadataDictionaryEnabled ||
+				 AreMetadataDictionariesEqual(ResourceMetaDataDictionary, other.ResourceMetaDataDictionary));
+		}
+
+		/// <summary>
+		/// Compares two metadata dictionaries by keys and values.
+		/// </summary>
+		private static bool AreMetadataDictionariesEqual(Dictionary<string, object> first, Dictionary<string, object> second)
+		{
+			if (ReferenceEquals(first, second))
+			{
+				return true;
+			}
+			if (first == null || second == null || first.Count != second.Count)
+			{
+				return false;
+			}
+			foreach (KeyValuePair<string, object> entry in first)
+			{
+				object otherValue;
+				if (!second.TryGetValue(entry.Key, out otherValue) || !object.Equals(entry.Value, otherValue))
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		/// <summary>
