@@ -67,9 +67,9 @@ namespace JaldeMex.ETL.Core
             m_originalSqm = sqm;
             // Edits go to a copy, so cancelling the dialog leaves the caller's mapping untouched.
             m_sqm = this.Clone(sqm);
-            // An empty or null quantity list leaves the clone with no quantities, and this index
-            // then throws.
-            m_qm = m_sqm.Quantities[0];
+            // An empty or null quantity list leaves the clone with no quantities; the grid then
+            // edits a detached quantity that Commit does not write back.
+            m_qm = m_sqm.Quantities.Count > 0 ? m_sqm.Quantities[0] : new QuantityMapping();
 
             this.FillPropertyLists(srm);
         }
@@ -79,10 +79,11 @@ namespace JaldeMex.ETL.Core
         /// </summary>
         private SourceQuantityMapping Clone(SourceQuantityMapping sqm)
         {
-            // Only the fields listed here are copied. StartID and ResourceType start as defaults
-            // in the copy, and Commit does not write them back either.
+            // Only the fields listed here are copied.
             SourceMapping sm = new SourceMapping();
             sm.IsDownstream = sqm.Source.IsDownstream;
+            sm.StartID = sqm.Source.StartID;
+            sm.ResourceType = sqm.Source.ResourceType;
             sm.StartName = sqm.Source.StartName;
             sm.EndName = sqm.Source.EndName;
             sm.StartNameSpace = sqm.Source.StartNameSpace;
@@ -236,13 +237,15 @@ namespace JaldeMex.ETL.Core
 
         /// <summary>
         /// Commit copies the edited values back into the original mapping only when editing an
-        /// existing one. SourceStartID, SourceType and QuantityStartID stay out of this copy.
+        /// existing one. QuantityStartID stays out of this copy.
         /// </summary>
         public void Commit()
         {
             // For a new mapping this does nothing.
             if (!IsNew && m_originalSqm != null)
             {
+                m_originalSqm.Source.StartID = SourceStartID;
+                m_originalSqm.Source.ResourceType = SourceType;
                 m_originalSqm.Source.StartName = SourceStartName;
                 m_originalSqm.Source.EndName = SourceEndName;
                 m_originalSqm.Source.StartNameSpace = SourceStartNameSpace;
