@@ -43,9 +43,9 @@ namespace JaldeMex.ETL.Core
         /// <returns>The name of the ETLEngine process.</returns>
         public static string GetETLEngineExecutableName(bool isCheckProcessNameEnabled, string processNameToMatch)
         {
-            // The flag passed on is always true, whatever isCheckProcessNameEnabled says, so this
-            // overload always matches on the process name.
-            return GetETLEngineExecutableName(true, new string[] { processNameToMatch });
+            // The flag is passed on as given, so this overload matches on the process name only
+            // when isCheckProcessNameEnabled is true.
+            return GetETLEngineExecutableName(isCheckProcessNameEnabled, new string[] { processNameToMatch });
         }
 
         /// <summary>
