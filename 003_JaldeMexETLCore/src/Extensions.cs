@@ -248,7 +248,7 @@ namespace JaldeMex.ETL.Core
 			// A null taskData throws here; only a null PairGroups is guarded. Each group gets its
 			// own summary, joined with "-- ".
 			string convertedPairGroupTaskData =
-				taskData.PairGroups?.Where(kvp => kvp.Value != null).Select(kvp => GetPairGroupSummaryAsString(kvp.Value)).Aggregate((current, next) => current + "-- " + next) ?? string.Empty;
+				taskData.PairGroups == null ? string.Empty : string.Join("-- ", taskData.PairGroups.Where(kvp => kvp.Value != null).Select(kvp => GetPairGroupSummaryAsString(kvp.Value)));
 
 			return convertedPairGroupTaskData;
 		}
