@@ -65,11 +65,10 @@ namespace JaldeMex.ETL.Core.FileNaming
 
                 if (value is FileNameProviderBase)
                 {
-                    // This instance is never used; the descriptor always points at the
-                    // parameterless FileNameProviderBase constructor, so any subclass is described
-                    // as the base type.
+                    // This instance is never used; the descriptor points at the parameterless
+                    // constructor of the value's own type, so each subclass is described as itself.
                     FileNameProviderBase fileNameProvider = new SingleTimestampFileNamingConvention();
-                    var constructor = typeof(FileNameProviderBase).GetConstructor(new Type[0]);
+                    var constructor = value.GetType().GetConstructor(new Type[0]);
 
                     if (constructor != null)
                     {
@@ -102,7 +101,7 @@ namespace JaldeMex.ETL.Core.FileNaming
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
             // Only the default file naming convention may be instantiated when converting from a string.
-            return typeof(SingleTimestampFileNamingConvention);
+            return new SingleTimestampFileNamingConvention();
         }
 
         /// <summary>
