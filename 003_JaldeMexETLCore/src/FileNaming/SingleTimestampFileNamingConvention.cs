@@ -136,9 +136,13 @@ namespace JaldeMex.ETL.Core.FileNaming
 
                 // Attach the directory path to the file name that was just created.
                 StringBuilder fullFileNameBuilder = new StringBuilder();
-                // The directory is appended as given, with no separator added and no sanitizing,
-                // so it must end with a separator.
+                // The directory is appended as given, with no sanitizing; a separator is added
+                // when it does not already end with one.
                 fullFileNameBuilder.Append(directoryPath);
+                if (!string.IsNullOrEmpty(directoryPath) && !directoryPath.EndsWith(Path.DirectorySeparatorChar.ToString()) && !directoryPath.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
+                {
+                    fullFileNameBuilder.Append(Path.DirectorySeparatorChar);
+                }
                 fullFileNameBuilder.Append(sanitizedFileName);
                 result.FileName = fullFileNameBuilder.ToString();
                 result.WasOperationSuccessful = formattedCorrectly;
