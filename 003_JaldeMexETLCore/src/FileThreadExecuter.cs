@@ -129,8 +129,11 @@ namespace JaldeMex.ETL.Core
             IPositionCounterDateTimeFormatter formatter = this.owner as IPositionCounterDateTimeFormatter;
             foreach (FileSQData pair in this.data.Pairs)
             {
-                // PositionCounter is dereferenced without a null check here, unlike the gathering
-                // loop above.
+                // Pairs without a PositionCounter are skipped here, as in the gathering loop above.
+                if (pair.PositionCounter == null)
+                {
+                    continue;
+                }
                 string pcKey = pair.PositionCounter.Key;
                 if (maxTimestampByPositionCounterKeyDict.ContainsKey(pcKey))
                 {
