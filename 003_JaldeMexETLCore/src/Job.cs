@@ -647,10 +647,9 @@ namespace JaldeMex.ETL.Core
         }
 
         /// <summary>
-        /// Splits a single pair list into at most PipelineSize slices. With 10 pairs and a pipeline
-        /// size of 4, each group holds ceil(10/4) = 3 and four containers are sent, with pairs 0-2,
-        /// 3-5, 6-8, and then the remainder 10 % 3 = 1. The remainder does not fill the final slice
-        /// (9..11 is past the end), so pair 9 is not sent and the last container goes out empty.
+        /// Splits a single pair list into at most PipelineSize slices. With 5 pairs and a pipeline
+        /// size of 4, each group holds ceil(5/4) = 2 and four containers are sent, with pairs 0-1,
+        /// 2-3, then the third slice cut to pair 4, and the last container goes out empty.
         /// </summary>
         private void EnqueueTaskDataWithPipelineOverrideBehavior(ExtractTask extractTask, LoadTask loadTask, List<DataResource> sourcesToImport)
         {
@@ -711,10 +710,11 @@ namespace JaldeMex.ETL.Core
                             : maximumItemsPerGroup;
 
                         var pairItemsInSlice = container * maximumItemsPerGroup;
-                        var pairItemRange = numberOfPairItemsPerTaskData;
+                        var pairItemRange = Math.Min(numberOfPairItemsPerTaskData, Math.Max(0, pairsToImport.Count - pairItemsInSlice));
 
-                        // A slice that would run past the end of the list is skipped, and its
-                        // container is still enqueued with no pairs.
+                        // A slice that would run past the end of the list is cut to the pairs that
+                        // remain. A slice starting past the end is skipped, and its container is
+                        // still enqueued with no pairs.
                         if (pairsToImport.Count >= (pairItemsInSlice + pairItemRange))
                         {
                             var sliceForImport = pairsToImport.GetRange(pairItemsInSlice, pairItemRange);
@@ -1409,10 +1409,10 @@ namespace JaldeMex.ETL.Core
 
                             TaskData auditTaskContainer = taskDataContainer;
 
-                            // Pairs and auditTaskContainer.Pairs are the same list, so the copy
-                            // loop runs only when that list is empty and adds nothing.
-                            // taskData.Pairs, which is later used for post-processing, does not
-                            // receive these files here.
+                            // FileSQTaskData.Pairs hides TaskData.Pairs, so auditTaskContainer.Pairs
+                            // is the container's other, still empty list, which the extract task
+                            // reads. The files go into it and into taskData.Pairs, which is later
+                            // used for post-processing.
                             if (auditTaskContainer.Pairs != null && taskDataContainer.Pairs != null
                                 && auditTaskContainer.Pairs.Count == 0)
                             {
