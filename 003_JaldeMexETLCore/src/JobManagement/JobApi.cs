@@ -826,10 +826,10 @@ namespace JaldeMex.ETL.Core.JobManagement
                         List<QuantityMapping> derivedQuantityCandidatesList = sourceQ.Quantities.FindAll(
                             delegate(QuantityMapping targetQuantityMapping)
                             {
-                                // This search matches on quantityNamespace, the namespace to
-                                // create with, not originalQuantityNamespace, so no downstream
-                                // work runs when the two differ.
-                                return (targetQuantityMapping.StartNameSpace == quantityNamespace &&
+                                // This search matches on originalQuantityNamespace, or on
+                                // quantityNamespace for a quantity that was just created.
+                                return ((targetQuantityMapping.StartNameSpace == originalQuantityNamespace ||
+                                    targetQuantityMapping.StartNameSpace == quantityNamespace) &&
                                     targetQuantityMapping.StartName == originalQuantityName);
                             });
                         foreach (QuantityMapping qMapping in derivedQuantityCandidatesList)
@@ -1092,10 +1092,10 @@ namespace JaldeMex.ETL.Core.JobManagement
             QuantityMapping qm = sqmToDelete.Quantities[indexOfQuantityMappingToDelete];
             if (qm == null || string.IsNullOrEmpty(qm.StartName)) { return; }
 
-            // The downstream source row is found by its derived quantity name, mirroring how
-            // update creates downstream rows with the quantity-derived name as the source start
+            // The downstream source row is found by its derived source name, mirroring how
+            // update creates downstream rows with the source-derived name as the source start
             // name.
-            string dsSourceExtractName = downstreamNameGenerator.CreateDownstreamExtractQuantityName(sqmToDelete.Source.ResourceType, sqmToDelete.Source.StartName, qm.StartName);
+            string dsSourceExtractName = downstreamNameGenerator.CreateDownstreamExtractSourceName(sqmToDelete.Source.ResourceType, sqmToDelete.Source.StartName, qm.StartName);
             string dsSourceNamespace = downstreamNameGenerator.CreateDownstreamExtractSourceNamespace(sqmToDelete.Source.StartNameSpace, qm.StartNameSpace);
 
             if (!string.IsNullOrEmpty(dsSourceExtractName) && !string.IsNullOrEmpty(dsSourceNamespace))
