@@ -17,8 +17,8 @@ namespace JaldeMex.ETL.Core
 		private ArrayList loadedTypes = null;
 		
 		/// <summary>
-		/// The type is stored as given; only classes deriving from it are collected by the later
-		/// Load calls.
+		/// The type is stored as given; only classes deriving from it or implementing it are
+		/// collected by the later Load calls.
 		/// </summary>
 		public PluginManager(Type type)
 		{
@@ -38,12 +38,13 @@ namespace JaldeMex.ETL.Core
 
 		/// <summary>
 		/// IsSubclassOf is false for the type itself and for interfaces the type implements, so
-		/// only classes deriving from requiredType match.
+		/// interfaces are checked separately; only classes deriving from or implementing
+		/// requiredType match.
 		/// </summary>
 		private bool SupportsInterfaces(Type type)
 		{
 			// type matches also if it derives from the specified type
-			if(type.IsInstanceOfType(requiredType) || type.IsSubclassOf(requiredType))
+			if((requiredType.IsInterface && requiredType.IsAssignableFrom(type)) || type.IsSubclassOf(requiredType))
 				return true;
 
 			return false;			
