@@ -17,8 +17,8 @@ namespace JaldeMex.ETL.Core
         public List<ShoulderData> ShoulderDataList { get; set; }
 
         /// <summary>
-        /// Not passed to ShoulderDataKeyGenerator after construction; the generator keeps the value
-        /// set by the parameterless constructor.
+        /// Passed to ShoulderDataKeyGenerator at construction; the generator keeps the value
+        /// set by the last constructor run.
         /// </summary>
         private ShoulderDataKeyOptionType KeyType { get; set; }
 
@@ -36,6 +36,7 @@ namespace JaldeMex.ETL.Core
         public ShoulderManager(ShoulderDataKeyOptionType keyType): this() 
         {
                 KeyType = keyType;
+                ShoulderDataKeyGenerator.KeyType = KeyType;
         }
 
 
