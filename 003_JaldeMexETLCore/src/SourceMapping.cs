@@ -238,6 +238,8 @@ namespace JaldeMex.ETL.Core
 			map.StartName = this.StartName;
 			map.StartNameSpace = this.StartNameSpace;
 			map.Timezone = this.Timezone;
+			map.IsLinked = this.IsLinked;
+			map.IsRetainedFromPreviousLookup = this.IsRetainedFromPreviousLookup;
 
 			return map;
 		}
