@@ -63,8 +63,8 @@ namespace JaldeMex.ETL.Core
         public string SourceStartName
         {
             get { return source.StartName; }
-            // The setter writes EndName, not StartName.
-            set { source.EndName = value; }
+            // The setter writes StartName.
+            set { source.StartName = value; }
         }
 
         /// <>
@@ -226,8 +226,7 @@ namespace JaldeMex.ETL.Core
         /// </>
         public SourceQuantityMapping Clone()
         {
-            // Quantity states are not carried over; assigning Quantities marks every cloned
-            // quantity Unchanged.
+            // Quantity states are carried over to the matching cloned quantities.
             var clone = new SourceQuantityMapping();
             clone.Quantities = new List<QuantityMapping>();
             if (Source != null)
@@ -243,6 +242,8 @@ namespace JaldeMex.ETL.Core
                     if(qm != null)
                         clonedQm = qm.Clone();
                     clone.Quantities.Add(clonedQm);
+                    if (qm != null)
+                        clone.SetQuantityState(clonedQm, GetQuantityState(qm));
                 }
             }
             return clone;
@@ -302,7 +303,7 @@ namespace JaldeMex.ETL.Core
                     var newSource = sqm.Source.Clone();
                     var newQM = new List<QuantityMapping>() { clonedQM };
                     // This constructor marks the new quantity New, unlike the Clone path where
-                    // states are Unchanged.
+                    // states are copied from the original.
                     var newSQM = new SourceQuantityMapping(newSource, newQM);
                     newSQM.Import = sqm.Import;
 
