@@ -389,11 +389,12 @@ namespace JaldeMex.ETL.Core
                     }
                     else
                     {
-                        // In single-quantity mode GetSourceEndName is called through the
-                        // one-argument overload, so a key that is not found comes back as the key
-                        // itself, which here is a pair key and not a source name.
+                        // In single-quantity mode a pair key that is not found keeps the source's
+                        // current name, since the pair key itself is not a source name.
                         string sourceEndNameLookupKey = IsSingleQuantityPerMappingItemEnabled ?
-                                                        sourceQuantityMappingDictionary.GetSourceEndName(MappingItemKeyHelper.GetPairKey(pair, true)) :
+                                                        (sourceQuantityMappingDictionary.GetSource(MappingItemKeyHelper.GetPairKey(pair, true)) != null ?
+                                                         sourceQuantityMappingDictionary.GetSourceEndName(MappingItemKeyHelper.GetPairKey(pair, true)) :
+                                                         pair.Source.ResourceName) :
                                                         sourceQuantityMappingDictionary.GetSourceEndName(pair.Source.ResourceName);
 
                         // only execute this bit if we don't have a candidate name for rename
@@ -1459,7 +1460,7 @@ namespace JaldeMex.ETL.Core
             {
                 if (m_DownstreamSqmByStartName == null)
                 {
-                    m_DownstreamSqmByStartName = new Dictionary<string, SourceQuantityMapping>(m_SourceQuantityMappings.Count);
+                    Dictionary<string, SourceQuantityMapping> downstreamCache = new Dictionary<string, SourceQuantityMapping>(m_SourceQuantityMappings.Count);
                     foreach (SourceQuantityMapping sqm in m_SourceQuantityMappings)
                     {
                         // Any null entry, or an entry with a null Source, throws here, because
@@ -1470,9 +1471,10 @@ namespace JaldeMex.ETL.Core
                             // The key is the source StartName, and DoMappingWork looks it up with
                             // "source.quantity", so a downstream entry is found only when its
                             // StartName has that dotted form.
-                            m_DownstreamSqmByStartName.Add(sqm.Source.StartName, sqm);
+                            downstreamCache.Add(sqm.Source.StartName, sqm);
                         }
                     }
+                    m_DownstreamSqmByStartName = downstreamCache;
                 }
             }
         }
@@ -1483,7 +1485,7 @@ namespace JaldeMex.ETL.Core
             {
                 if (m_LinkedSqmByStartName == null)
                 {
-                    m_LinkedSqmByStartName = new Dictionary<string, List<SourceQuantityMapping>>(m_SourceQuantityMappings.Count);
+                    Dictionary<string, List<SourceQuantityMapping>> linkedCache = new Dictionary<string, List<SourceQuantityMapping>>(m_SourceQuantityMappings.Count);
                     foreach (SourceQuantityMapping sqm in m_SourceQuantityMappings)
                     {
                         // One start name can have several linked entries, so they are grouped in a
@@ -1491,18 +1493,19 @@ namespace JaldeMex.ETL.Core
                         if (sqm != null && sqm.Source != null && sqm.Source.IsLinked)
                         {
                             string startName = sqm.Source.StartName;
-                            if (m_LinkedSqmByStartName.ContainsKey(startName))
+                            if (linkedCache.ContainsKey(startName))
                             {
-                                m_LinkedSqmByStartName[startName].Add(sqm);
+                                linkedCache[startName].Add(sqm);
                             }
                             else
                             {
                                 List<SourceQuantityMapping> newList = new List<SourceQuantityMapping>();
                                 newList.Add(sqm);
-                                m_LinkedSqmByStartName.Add(sqm.Source.StartName, newList);
+                                linkedCache.Add(sqm.Source.StartName, newList);
                             }
                         }
                     }
+                    m_LinkedSqmByStartName = linkedCache;
                 }
             }
         }
