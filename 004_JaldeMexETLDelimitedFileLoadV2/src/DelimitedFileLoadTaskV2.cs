@@ -245,9 +245,10 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
             }
             catch (Exception exc)
             {
-                // Failures are logged at debug level and not rethrown, so Load returns normally
-                // even when no file was produced.
+                // Failures are logged at debug level and rethrown, so the caller learns that no
+                // file was produced.
                 LogDebug("Cannot create the output file (" + outputFilePath + ")", exc);
+                throw;
             }
         }
 
@@ -360,7 +361,15 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
 
         protected GroupedDataCache SimpleDataCacheByTimestampUtc
         {
-            get { return _simpleDataCacheByTimestampUtc; }
+            get
+            {
+                if (_simpleDataCacheByTimestampUtc == null)
+                {
+                    _simpleDataCacheByTimestampUtc = new GroupedDataCache(useSimpleDataStructure: true, isSortEnabled: IsSortingEnabled);
+                }
+
+                return _simpleDataCacheByTimestampUtc;
+            }
             set { _simpleDataCacheByTimestampUtc = value; }
         }
 
@@ -450,9 +459,8 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
 
         private void WritePairDataWithDynamicFields(IEnumerable<SQData> pairs, TextWriter tw)
         {
-            // Unlike the detailed cache, this cache is never created here, so
-            // SimpleDataCacheByTimestampUtc must be assigned before a load that has a dynamic
-            // field.
+            // Like the detailed cache, this cache is created on first use when none has been
+            // assigned.
             SimpleDataCacheByTimestampUtc.PopulateCacheFromData(pairs);
 
             var enumerator = SimpleDataCacheByTimestampUtc.GetEnumeratorForActiveSimpleCache();
