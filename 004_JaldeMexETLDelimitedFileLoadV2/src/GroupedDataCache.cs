@@ -45,6 +45,11 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
         {
             return (GetActiveCacheDataStructure() == null);
         }
+        private bool IsActiveCacheEmpty()
+        {
+            System.Collections.ICollection activeCache = GetActiveCacheDataStructure() as System.Collections.ICollection;
+            return (activeCache != null && activeCache.Count == 0);
+        }
         /// <summary>
         /// Only the sorted simple dictionary is exposed; with sorting off this returns null even
         /// when the unsorted simple cache holds data.
@@ -164,12 +169,12 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
             }
         }
         /// <summary>
-        /// Runs only when the active dictionary is null, so a second call without InvalidateCache
+        /// Runs only when the active dictionary is null or empty, so a second call without InvalidateCache
         /// leaves the existing data untouched.
         /// </summary>
         protected virtual void PopulateSimpleDataCache(IEnumerable<SQData> pairs)
         {
-            if (IsActiveCacheNull())
+            if (IsActiveCacheNull() || IsActiveCacheEmpty())
             {
                 InitializeActiveCache();
                 // A null input still leaves an empty, initialized cache behind.
@@ -303,7 +308,7 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
         /// </summary>
         protected virtual void PopulateDetailedDataCache(IEnumerable<SQData> pairs)
         {
-            if (IsActiveCacheNull())
+            if (IsActiveCacheNull() || IsActiveCacheEmpty())
             {
                 InitializeActiveCache();
                 if (pairs == null)
