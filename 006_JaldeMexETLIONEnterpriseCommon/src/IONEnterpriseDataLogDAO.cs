@@ -239,9 +239,9 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                 string loggerRepository)
             {
                 int resultCount;
-                // The dates are formatted with the current culture's default DateTime string, so
-                // the text SQL Server parses depends on the thread culture.
-                var sqlQuery = string.Format(c_SqlSelectStatement_GetRecordCount, sourceID, minDateTime, maxDateTime);
+                // The dates are sent as ISO 8601 text with millisecond precision, so
+                // the text SQL Server parses does not depend on the thread culture.
+                var sqlQuery = string.Format(c_SqlSelectStatement_GetRecordCount, sourceID, Utilities.GetISO8601Timestamp(minDateTime, 3), Utilities.GetISO8601Timestamp(maxDateTime, 3));
 
                 var recordCount = SqlUtilities.ExecuteScalarQuery(databaseConnectionInfo, sqlQuery);
                 // If parsing fails (for example a DBNull result), the TryParse result is ignored
