@@ -792,9 +792,9 @@ namespace JaldeMex.ETL.IONEnterprise.Common
 
                     CheckSourceMetadataForGroupName(sqPair.Source, ref groupName); 
 
-                    // GroupName is used here rather than the local groupName. A prefix override
-                    // found in the source metadata does not change the prefix that is applied.
-                    sqPair.Source.ResourceName = GroupName + "." + sqPair.Source.ResourceName;
+                    // A prefix override found in the source metadata replaces the configured
+                    // group name.
+                    sqPair.Source.ResourceName = groupName + "." + sqPair.Source.ResourceName;
                 }
 
                 switch (DuplicateSourceStrategy)
@@ -995,8 +995,8 @@ namespace JaldeMex.ETL.IONEnterprise.Common
         protected virtual void EnsureTimeZoneExists(DataTable timeZones, IONTimeZoneBase ionTimeZone)
         {
             string[] primaryKeysForTimeZone = new string[] { ionTimeZone.Name };
-            // Lookup uses Name, but the new row is stored under the display name. If those differ,
-            // the zone is not found on the next call and is created again.
+            // Lookup uses Name, and the new row is stored under Name as well, so the zone is found
+            // on the next call even when its display name differs.
             if (timeZones.Rows.Find(primaryKeysForTimeZone) == null)
             {
                 short zoneBiasMinutes;
@@ -1019,7 +1019,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                 }
 
                 //The following arguments must be added in sequential order, since we can't name them in the new DataRow constructor.
-                timeZones.Rows.Add(newTzId, displayName);
+                timeZones.Rows.Add(newTzId, ionTimeZone.Name);
             }
         }
 
@@ -1070,7 +1070,8 @@ namespace JaldeMex.ETL.IONEnterprise.Common
             // already has a suffix. For example, if "Meter" and "Meter_1" exist, the result is
             // "Meter_2". The loop ends only when no row matches, and rows added by CreateSource
             // count as well.
-            while (MatchSourceByNameAndNamespace(metaData, source, false, false, false, false, IsTargetSystemPme72OrLater, out wasErrorEncountered, out errorMessage))
+            while (MatchSourceByNameAndNamespace(metaData, source, false, false, false, false, false, out wasErrorEncountered, out errorMessage)
+                || (IsTargetSystemPme72OrLater && metaData.Tables[c_SourceTable].Select(string.Format("{0}='{1}' AND {2}='{3}'", c_SourceDisplayName, EscapeFilterValue(source.ResourceName), c_SourceNamespace, EscapeFilterValue(source.ResourceNamespace))).Length > 0))
             {
                 index++;
                 source.ResourceName = initialResourceName + "_" + index;
@@ -1170,12 +1171,11 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                             // DecryptEtlSourceKey returns the second key segment as its first out
                             // parameter, and here that segment is received as nsName.
                             // GetEtlNamespaceSourceKey writes the namespace into that second
-                            // segment. So nsName is compared with the resource name and srcName
-                            // with the namespace, and both the out parameter order and this
-                            // comparison must be kept as they are. For example, "ETL::NsA::Src1"
-                            // only matches when ResourceName is "NsA" and ResourceNamespace is
-                            // "Src1".
-                            wasParsingSuccessful = (nsName == source.ResourceName && srcName == source.ResourceNamespace);
+                            // segment, from the old (extracted) namespace and name. So nsName is
+                            // compared with the old namespace and srcName with the old name. For
+                            // example, "ETL::NsA::Src1" matches when OldResourceNamespace is "NsA"
+                            // and OldResourceName is "Src1".
+                            wasParsingSuccessful = (nsName == source.OldResourceNamespace && srcName == source.OldResourceName);
                         }
                         if (wasParsingSuccessful)
                         {
@@ -1482,8 +1482,12 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                                                                         out sourceUniqueIdentifierInNetworkDatabase,
                                                                         out ionNetworkSourceId);
 
-                // The active flag is only set when AddSource returned a positive ID. The success
-                // result of AddSource itself is not checked.
+                if (!wasIonNetworkSourceCreated)
+                {
+                    throw new ApplicationException(string.Format("Could not add source {0} to the ION_Network database.", ionSource.SourceName));
+                }
+
+                // The active flag is only set when AddSource returned a positive ID.
                 if (networkDatabaseOptions.IsSetActiveFlagEnabled && ionNetworkSourceId > 0)
                 {
                     IONNetworkDAO.SetSourceActiveFlag(networkDatabaseOptions.NetworkDatabaseConnectionInfo, ionNetworkSourceId, true);
