@@ -105,9 +105,14 @@ namespace JaldeMex.ETL.PseProviderClientLogic
                 using (var gzipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
                 {
 
-                    // A single Read call fills the buffer; any bytes it does not fill stay zero
-                    // and are decoded as NUL characters.
-                    gzipStream.Read(buffer, 0, buffer.Length);
+                    // Reads repeat until the buffer is full or the stream ends; any bytes not
+                    // filled stay zero and are decoded as NUL characters.
+                    int offset = 0;
+                    int read;
+                    while (offset < buffer.Length && (read = gzipStream.Read(buffer, offset, buffer.Length - offset)) > 0)
+                    {
+                        offset += read;
+                    }
                     return Encoding.UTF8.GetString(buffer);
                 }
             }
@@ -145,12 +150,11 @@ namespace JaldeMex.ETL.PseProviderClientLogic
                         }
 
                         // Ticks are taken as UTC DateTime ticks. The value is parsed with the
-                        // current culture, so a server using '.' can fail on a comma-decimal
-                        // locale.
+                        // invariant culture.
                         transportDataObject.AddRow(
                             Convert.ToInt64(deviceId), Convert.ToInt64(topicId),
                             new Timestamp(new DateTime(Convert.ToInt64(sampleData[0]), DateTimeKind.Utc)),
-                            double.Parse(sampleData[1]), dataQuality);
+                            double.Parse(sampleData[1], CultureInfo.InvariantCulture), dataQuality);
                         count++;
                     }
                 }
