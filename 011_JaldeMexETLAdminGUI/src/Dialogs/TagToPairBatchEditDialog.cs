@@ -87,6 +87,7 @@ namespace JaldeMex.ETL.AdminGUI.Dialogs
             if (dataSource != null)
             {
                 dataSource.Add(e.DisplayValue.ToString());
+                e.Handled = true;
             }
         }
 
