@@ -192,14 +192,15 @@ namespace JaldeMex.ETL.AdminGUI
 
                 // The status is re-read through GetJobService on each pass because the held
                 // controller caches its status; DoEvents keeps the UI painting meanwhile. The loop
-                // has no timeout, so a service that never reaches Running keeps this handler
-                // spinning.
-                while (GetJobService().Status != ServiceControllerStatus.Running)
+                // also ends if the service falls back to Stopped; otherwise it has no timeout.
+                ServiceControllerStatus startStatus;
+                while ((startStatus = GetJobService().Status) != ServiceControllerStatus.Running &&
+                       startStatus != ServiceControllerStatus.Stopped)
                 {
                     Application.DoEvents();
                 }
 
-                this.OnStatusBarUpdate(sender, new StatusArgs("Service started."));
+                this.OnStatusBarUpdate(sender, new StatusArgs(startStatus == ServiceControllerStatus.Running ? "Service started." : "Service failed to start."));
             }
             catch (InvalidOperationException ex)
             {
