@@ -97,14 +97,14 @@ namespace JaldeMex.ETL.AdminGUI
 			txtDebugLogFilename.Text = loggerInfo.DebugLogFileLocation;
 			// Convert.ToInt32 parses the stored string; a null gives 0, while a non-numeric string
 			// throws FormatException. Assigning a value outside the NumericUpDown's
-			// Minimum..Maximum (designer defaults 0..100) throws ArgumentOutOfRangeException, so a
-			// stored size such as "250" fails here.
-			nudMaxDebugLogSize.Value = Convert.ToInt32(loggerInfo.DebugLogMaximumFileSize);
-			nudMaxDebugLogFiles.Value = Convert.ToInt32(loggerInfo.DebugLogNumberOfBackups);
+			// Minimum..Maximum (designer defaults 0..100) would throw ArgumentOutOfRangeException, so
+			// Maximum is raised to fit a larger stored value before it is assigned.
+			SetNumericValue(nudMaxDebugLogSize, loggerInfo.DebugLogMaximumFileSize);
+			SetNumericValue(nudMaxDebugLogFiles, loggerInfo.DebugLogNumberOfBackups);
 
 			txtErrorLogFilename.Text = loggerInfo.ErrorLogFileLocation;
-			nudMaxErrorLogSize.Value = Convert.ToInt32(loggerInfo.ErrorLogMaximumFileSize);
-			nudMaxErrorLogFiles.Value = Convert.ToInt32(loggerInfo.ErrorLogNumberOfBackups);
+			SetNumericValue(nudMaxErrorLogSize, loggerInfo.ErrorLogMaximumFileSize);
+			SetNumericValue(nudMaxErrorLogFiles, loggerInfo.ErrorLogNumberOfBackups);
 
 			txtEmailTo.Text = loggerInfo.SMTPDestinationAddress;
 			txtEmailFrom.Text = loggerInfo.SMTPSourceAddress;
@@ -113,12 +113,19 @@ namespace JaldeMex.ETL.AdminGUI
 			txtEventLogName.Text = loggerInfo.WindowsEventLogName;
 
 			txtCustomerLogFilename.Text = loggerInfo.CustomerLogFileLocation;
-			nudMaxCustomerLogSize.Value = Convert.ToInt32(loggerInfo.CustomerLogMaximumFileSize);
-			nudMaxCustomerLogFiles.Value = Convert.ToInt32(loggerInfo.CustomerLogNumberOfBackups);
+			SetNumericValue(nudMaxCustomerLogSize, loggerInfo.CustomerLogMaximumFileSize);
+			SetNumericValue(nudMaxCustomerLogFiles, loggerInfo.CustomerLogNumberOfBackups);
 
 			// Called explicitly because setting Checked to its current value does not raise
 			// CheckedChanged, which would leave the panels out of step with the checkboxes.
 			UpdateEnablements();
+		}
+		private static void SetNumericValue(NumericUpDown nud, string stored)
+		{
+			decimal value = Convert.ToInt32(stored);
+			if (value > nud.Maximum)
+				nud.Maximum = value;
+			nud.Value = value;
 		}
 		private void UpdateLoggerInfoFromForm()
 		{
