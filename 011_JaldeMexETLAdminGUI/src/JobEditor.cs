@@ -245,7 +245,7 @@ namespace JaldeMex.ETL.AdminGUI
             }
             else
             {
-               _resourceMapperEditor = new ResourceMapperEditor();
+               _resourceMapperEditor = new ResourceMapperEditor { PositionCounterKeyProviderExtractTask = extractTask as IPositionCounterExtractTask };
             }
 
             _resourceMapperEditor.ExtractTask = extractTask;

@@ -818,8 +818,14 @@ namespace JaldeMex.ETL.AdminGUI
                     if (isUpdatePositionCounterKeysEnabled)
                     {
                         //Update the Positions in Postion File Counter Manager to reflect the new start name of the source
-                        UpdatePositionCounterKeys(sourceMappingWithOldStartName, sourceQuantityMapping.Quantities,
+                        UpdatePositionCounterEntriesResults updateResults = UpdatePositionCounterKeys(sourceMappingWithOldStartName, sourceQuantityMapping.Quantities,
                                                   sourceQuantityMapping.Source);
+
+                        if (updateResults == null || !updateResults.WasUpdateOperationSuccessful)
+                        {
+                            sourceQuantityMapping.Source.StartName = sourceMappingWithOldStartName.StartName;
+                            MessageBox.Show(updateResults == null ? string.Empty : updateResults.ErrorMessage, "Set Source Start Name", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
                     }
                 }
             }
