@@ -377,6 +377,10 @@ namespace JaldeMex.ETL.AdminGUI
             // removeMappingsTask_TaskComplete reattaches the sources captured here, which means
             // these fields must not be overwritten until the task completes.
             _activeDataGridView.DataSource = null;
+            if (m_DSBindingSource != null)
+            {
+                sourceQuantityMappingDataGridView.DataSource = null;
+            }
             deleteMapping.StartTask();
         }
 
