@@ -77,7 +77,7 @@ namespace JaldeMex.ETL.AdminGUI
             ILookupAssociatedResourceFeature lookupFeature;
             var isLookupFeatureEnabled = CheckForAssociatedResourceLookupTask(out lookupFeature);
 
-            this.viewAssociatedQuantitiesToolStripMenuItem.Visible = isLookupFeatureEnabled;
+            this.BeginInvoke((MethodInvoker)(() => this.viewAssociatedQuantitiesToolStripMenuItem.Visible = isLookupFeatureEnabled));
 
             if (isLookupFeatureEnabled && lookupFeature != null && _associatedResourceLookupContext != null)
             {
@@ -738,7 +738,7 @@ namespace JaldeMex.ETL.AdminGUI
 
             // The conflict check runs only when the uniqueness rule is enabled. Otherwise a
             // duplicate end name is allowed.
-            var isEndNameAlreadyInUseInSelectedSource = isEnforceQuantityEndNameUniquenessWithinEachSourceEnabled && CheckQuantityEndNameRules(newQuantityEndName, selectedSourceQuantityMappingItem);
+            var isEndNameAlreadyInUseInSelectedSource = isEnforceQuantityEndNameUniquenessWithinEachSourceEnabled && selectedSourceQuantityMappingItem != null && CheckQuantityEndNameRules(newQuantityEndName, selectedSourceQuantityMappingItem);
             if (isEndNameAlreadyInUseInSelectedSource)
             {
                 if (!string.IsNullOrEmpty(selectedSourceStartName))
