@@ -79,6 +79,14 @@ namespace JaldeMex.ETL.AdminGUI
 
             var sourceQuantityMappings = _staticMapper.SourceQuantityMappings;
 
+            SourceQuantityMapping selectedMapping = null;
+            if (isSelectedRowValid && this.sourceQuantityMappingDataGridView != null && this.sourceQuantityMappingDataGridView.SelectedRows != null && this.sourceQuantityMappingDataGridView.SelectedRows.Count > 0)
+            {
+                DataGridViewRow selectedRow = this.sourceQuantityMappingDataGridView.SelectedRows[0];
+                ObjectView<SourceQuantityMapping> selectedView = selectedRow == null ? null : selectedRow.DataBoundItem as ObjectView<SourceQuantityMapping>;
+                selectedMapping = selectedView == null ? null : selectedView.Object;
+            }
+
             foreach (var mapping in sourceQuantityMappings)
             {
                 // Mappings without a source are skipped entirely and affect neither flag.
@@ -133,9 +141,8 @@ namespace JaldeMex.ETL.AdminGUI
                         }
                     }
 
-                    // The flag is per call, not per mapping, so when it is true every mapping's
-                    // quantities are collected, not just those of the selected row.
-                    if (isSelectedRowValid)
+                    // Only the quantities of the selected row's mapping are collected.
+                    if (isSelectedRowValid && ReferenceEquals(mapping, selectedMapping))
                     {
                         // Only the first end name seen is kept; a later quantity with the same end
                         // name keeps the earlier start name. A null end name would throw here.
@@ -160,7 +167,11 @@ namespace JaldeMex.ETL.AdminGUI
             // can reject duplicates; empty names are left out.
             foreach (SourceQuantityMapping mapping in this._staticMapper.SourceQuantityMappings)
             {
-                // Mapping and Source are read without a null check here.
+                // Mappings without a source have no end name and are skipped.
+                if (mapping == null || mapping.Source == null)
+                {
+                    continue;
+                }
                 string endName = mapping.Source.EndName;
                 if (!string.IsNullOrEmpty(endName) && !sourceEndNames.Contains(endName))
                 {
