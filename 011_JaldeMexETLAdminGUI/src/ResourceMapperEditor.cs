@@ -622,21 +622,23 @@ namespace JaldeMex.ETL.AdminGUI
                 var extractTaskSupportsRecommender = extractTaskAsPairRecommender != null && extractTaskAsPairRecommender.IsRecommendPairsFeatureAvailable;
                 var loadTaskSupportRecommender = loadTaskAsPairRecommender != null && loadTaskAsPairRecommender.IsRecommendPairsFeatureAvailable;
 
-                // Defaults to the extract task even when it reports the feature unavailable. The
-                // load task is chosen only when both support recommending and the user answers
-                // Yes, so No and Cancel both keep the extract task.
-                var pairRecommenderTask = extractTaskAsPairRecommender;
+                // Uses the load task when only it can recommend; otherwise defaults to the extract
+                // task. When both can recommend, Yes picks the load task, No keeps the extract task
+                // and Cancel stops the lookup.
+                var pairRecommenderTask = !extractTaskSupportsRecommender && loadTaskSupportRecommender ? loadTaskAsPairRecommender : extractTaskAsPairRecommender;
 
                 if (extractTaskSupportsRecommender && loadTaskSupportRecommender)
                 {
                     var loadTaskMessage = "Both the Extract and Load task can recommend pairs. Would you like to use the Load task to do the lookup? Press Yes to use the Load task. Press No to use the Extact task.";
                     DialogResult answer = MessageBox.Show(loadTaskMessage, "Choose Extract or Load Task to Run the Lookup", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+                    if (answer.Equals(DialogResult.Cancel))
+                        return;
                     if (answer.Equals(DialogResult.Yes))
                         pairRecommenderTask = loadTaskAsPairRecommender;
                 }
 
-                // Null only when the extract task is not an IPairRecommender. A load-only
-                // recommender is never picked by this code.
+                // Null only when no usable recommender was found and the extract task is not an
+                // IPairRecommender.
                 if (pairRecommenderTask != null)
                     this.RunTaskRecommendPairsRoutine(pairRecommenderTask);
             }
