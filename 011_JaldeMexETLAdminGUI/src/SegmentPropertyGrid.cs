@@ -17,7 +17,7 @@ namespace JaldeMex.ETL.AdminGUI
             // For WM_KEYDOWN, WParam carries the virtual key code.
             int keyCode = m.WParam.ToInt32();
 
-            if (m.Msg == WM_KEYDOWN && keyCode == VK_TAB)
+            if (m.Msg == WM_KEYDOWN && keyCode == VK_TAB && this.SelectedGridItem != null)
             {
                 if (SelectNextRow())
                 {
