@@ -65,7 +65,7 @@ namespace JaldeMex.ETL.AdminGUI
 
         public void RemovePair(TagToPairResourceMapping resourceMapping)
         {
-			if ( Mapper == null || Mapper.SourceMappings == null  )
+			if ( Mapper == null || Mapper.SourceQuantityMappings == null  )
 				return;
             // Only the first pair whose start name equals the tag is removed.
             lock (Mapper.SourceQuantityMappings)
@@ -390,7 +390,7 @@ namespace JaldeMex.ETL.AdminGUI
             }
 
             // Pairs saved above are already in this list, so each appears once in the result.
-            resourceMappings.AddRange(extractedTagResourceMappings);
+            resourceMappings.AddRange(extractedTagResourceMappings ?? new List<TagToPairResourceMapping>());
 
 			foreach ( var tagResourceMapping in resourceMappings.Where(item => string.IsNullOrEmpty(item.TimeZone)))
 			{
