@@ -752,7 +752,7 @@ namespace JaldeMex.ETL.AdminGUI
             var listWithBlankItem = CreateHashSetWithBlankFirstItem(list);
             foreach (var item in _controller.CellData)
             {
-                if (item == null)
+                if (item == null || item.TargetDevice == null)
                 {
                     continue;
                 }
