@@ -75,9 +75,10 @@ namespace JaldeMex.ETL.AdminGUI
                 // in.
                 if (this.tasks != null)
                 {
+                    List<Task> previousTasks = new List<Task>(this.tasks);
                     this.tasks.Clear();
-                    // Items that have no group are never added back here, so reading Tasks drops
-                    // them.
+                    // Items that have no group are added back after the grouped ones, so reading
+                    // Tasks keeps them.
                     for (int groupIndex = 0; groupIndex < this.lvTasks.Groups.Count; groupIndex++)
                     {
                         for (int itemndex = 0; itemndex < this.lvTasks.Groups[groupIndex].Items.Count; itemndex++)
@@ -87,6 +88,13 @@ namespace JaldeMex.ETL.AdminGUI
                             {
                                 this.tasks.Add(item.Task);
                             }
+                        }
+                    }
+                    foreach (Task task in previousTasks)
+                    {
+                        if (!this.tasks.Contains(task))
+                        {
+                            this.tasks.Add(task);
                         }
                     }
                 }
