@@ -30,7 +30,7 @@ namespace JaldeMexETL.Tests
         /// Runs the load task the way Job.Execute wires it: Init, an in-queue fed by the task
         /// before it, no out-queue, and Execute until the batch flagged IsLast.
         /// </summary>
-        private static void RunLoad(LoadTask task, TaskData data)
+        private static void RunLoad(LoadTask task, TaskData data, bool fails = false)
         {
             data.IsLast = true;
             task.Init();
@@ -38,7 +38,7 @@ namespace JaldeMexETL.Tests
             task.OutQueue = null;
             task.InQueue.Enqueue(data);
             task.Execute();
-            Assert.False(task.FatalError);
+            Assert.Equal(fails, task.FatalError);
         }
 
         [Fact]
@@ -141,6 +141,36 @@ namespace JaldeMexETL.Tests
             Assert.Equal(new[] { "Value", "2" }, File.ReadAllLines(Path.Combine(folder, "daily000.csv")));
             Assert.Equal(new[] { "Value", "3" }, File.ReadAllLines(Path.Combine(folder, "custom.csv")));
             Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void Load_WithADynamicFieldWritesOneRowPerTimestamp()
+        {
+            string folder = NewFolder();
+            var task = new DelimitedFileLoadTaskV2
+            {
+                OutputFolder = folder,
+                FileNamingStrategy = FileLoadTaskBaseV2.FileNamingStrategyType.UseFileNameTaskSettingAndOverwrite,
+                FileName = "grouped",
+                FileNameExtension = "csv",
+            };
+            task.Data.Add(new ValuesField { Header = "Values" });
+
+            RunLoad(task, CoreTests.Data(CoreTests.Pair("M1", "kWh", Utc(15, 2.0), Utc(0, 1.0)), CoreTests.Pair("M2", "kWh", Utc(0, 3.0))));
+
+            Assert.Equal(new[] { "1,3", "2" }, File.ReadAllLines(Path.Combine(folder, "grouped.csv")).Skip(1));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void Load_FailsTheTaskWhenTheFileCannotBeWritten()
+        {
+            string file = Path.GetTempFileName();
+            var task = new DelimitedFileLoadTaskV2 { OutputFolder = Path.Combine(file, "out"), FileNameExtension = "csv" };
+            task.Data.Add(new SourceNameField { Header = "Source" });
+
+            RunLoad(task, CoreTests.Data(CoreTests.Pair("M1", "kWh", Utc(0, 1.0))), fails: true);
+            File.Delete(file);
         }
 
         private class ValuesField : DynamicFieldBase

@@ -235,6 +235,15 @@ namespace JaldeMexETL.Tests
             var ambiguous = new DataResource("Pump", "Dup", string.Empty, string.Empty);
             ambiguous.MapToNewResourceName("Pump", "NS");
             Assert.False(sources.MatchByEtlKey(ambiguous));
+            Assert.True(sources.MatchByNameAndEtlKey(ambiguous));
+            Assert.Equal("3", ambiguous.ResourceID);
+
+            // On PME 7.2 and later a display name from the metadata must not keep the loop going.
+            sources.IsTargetSystemPme72OrLater = true;
+            var shown = new DataResource("Meter", "NS", string.Empty, string.Empty);
+            shown.ResourceMetaDataDictionary["DisplayName"] = "Meter";
+            Assert.True(System.Threading.Tasks.Task.Run(() => sources.MakeUnique(shown)).Wait(5000));
+            Assert.Equal("Meter_2", shown.ResourceName);
         }
 
         private sealed class SourceTable : IONEnterpriseSourceQuantityHelper
@@ -260,6 +269,8 @@ namespace JaldeMexETL.Tests
             public void MakeUnique(DataResource source) => MakeNameUnique(_metaData, source);
 
             public bool MatchByEtlKey(DataResource source) => MatchSourceByEtlID(_metaData, source);
+
+            public bool MatchByNameAndEtlKey(DataResource source) => MatchSourceByNameAndNamespace(_metaData, source, true, false, false, false, false, out bool _, out string _);
         }
 
         [Theory]

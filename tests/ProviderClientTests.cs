@@ -123,6 +123,22 @@ namespace JaldeMexETL.Tests
         }
 
         [Fact]
+        public void DecimalPointValuesDecodeUnderACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                TransportDataObject data = Decode(Compress(string.Format("5#7^{0},1.5,Good", T0.Ticks)));
+                Assert.Equal(new[] { "00:00:00 1.5 Good" }, data.Devices.Single().TopicDataDictionary[7].Select(Row));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void UnknownQualityFailsTheWholeResponse()
         {
             var ex = Assert.Throws<ArgumentException>(() => Decode(Compress(string.Format("5#7^{0},1,Good^{0},2,Excellent", T0.Ticks))));
