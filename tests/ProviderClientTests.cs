@@ -25,7 +25,7 @@ using Xunit;
 namespace JaldeMexETL.Tests
 {
     /// <summary>
-    /// The provider client (part 009) against the provider engine stand-in on a loopback port.
+    /// The provider client (JaldeMex.ETL.PseProviderClientLogic) against the provider engine stand-in on a loopback port.
     /// </summary>
     public class ProviderClientTests : IDisposable
     {
