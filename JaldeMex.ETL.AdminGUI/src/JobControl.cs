@@ -83,9 +83,9 @@ namespace JaldeMex.ETL.AdminGUI
                 pnlServiceControl.Enabled = true;
                 btnRegister.Enabled = false;
 
-                var state = GetServiceState(service.ServiceName);
+                var startupType = GetServiceStartupType(service.ServiceName);
 
-                switch (state)
+                switch (startupType)
                 {
                     case ServiceStartupType.Automatic:
                     case ServiceStartupType.Manual:
@@ -482,7 +482,7 @@ namespace JaldeMex.ETL.AdminGUI
         /// Maps the WMI StartMode of the named service to a startup type. Any failure, including a
         /// failed permission demand or a missing service, yields Unknown instead of an exception.
         /// </summary>
-        private static ServiceStartupType GetServiceState(string serviceName)
+        private static ServiceStartupType GetServiceStartupType(string serviceName)
         {
             var state = ServiceStartupType.Unknown;
 

@@ -103,7 +103,7 @@ namespace JaldeMex.ETL.AdminGUI
          // When the job has no group counter info, the box shows 20, but UpdateJobFromForm does
          // not write it back in that case.
          nudMaxPairsPerGroup.Value = _currentJob.PositionManager != null &&
-                                     _currentJob.PositionManager.GroupPositionCounterInfo != null ? _currentJob.PositionManager.GroupPositionCounterInfo.MaxNumberOfPairsPerGroup : 20;
+                                     _currentJob.PositionManager.GroupPositionCounterInfo != null ? _currentJob.PositionManager.GroupPositionCounterInfo.MaxNumberOfPairsPerGroup : GroupPositionTracker.DefaultMaxNumberOfPairsPerGroup;
          cbEnableMultiRunGroupingFeature.Checked = _currentJob.IsProcessPairGroupsAcrossMultipleJobRunsFeatureEnabled;
 
          nudThreadPoolSize.Value = _currentJob.ThreadPoolSize;

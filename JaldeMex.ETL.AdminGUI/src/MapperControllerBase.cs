@@ -301,7 +301,7 @@ namespace JaldeMex.ETL.AdminGUI
 				// so the grid always has a zone to show scaling and measurement values against.
 				if (string.IsNullOrWhiteSpace(_mapper.DefaultTimezone))
 				{
-					// TFS3265: Use current available time zone because the default time zone property should be blank.  The user can select a time zone
+					// Use current available time zone because the default time zone property should be blank.  The user can select a time zone
 					// to see the currrently selected measurement and scaling factors and message body if applicable.  Previously, we had set to time zone to be America/Anchorage
 					// in an environment where this ISS didn't have that installed. 
 					_mapper.DefaultTimezone = IONTimeZoneBase.CurrentIONTimeZone.StandardName;
@@ -542,7 +542,7 @@ namespace JaldeMex.ETL.AdminGUI
 
 		void QueryForSources()
 		{
-			// TFS #3456: Also keep the IDs of the LoadTask and ExtractTask with the mapper.
+			// Also keep the IDs of the LoadTask and ExtractTask with the mapper.
 			SetMapperIds();
 
 			QueryExtractTask();
@@ -751,19 +751,19 @@ namespace JaldeMex.ETL.AdminGUI
 		{
 			// Selection and creation providers are looked up separately and attached to the
 			// combined provider; either may be null.
-			var mscc = ItemDiscovery.DiscoverItemsByTypeAndInstantiateFirst(typeof(MeasurementSelectionAndCreationDialogProviderBase), MeasurementConfigurationDiscoveryPath) as IMeasurementSelectionAndCreationDialogProvider;
-			var msc = ItemDiscovery.DiscoverItemsByTypeAndInstantiateFirst(typeof( MeasurementSelectionDialogProviderBase ), MeasurementConfigurationDiscoveryPath) as IMeasurementSelectionDialogProvider;
-			var mcc = ItemDiscovery.DiscoverItemsByTypeAndInstantiateFirst(typeof(MeasurementCreationDialogProviderBase), MeasurementConfigurationDiscoveryPath) as IMeasurementCreationDialogProvider;
+			var selectionAndCreationProvider = ItemDiscovery.DiscoverItemsByTypeAndInstantiateFirst(typeof(MeasurementSelectionAndCreationDialogProviderBase), MeasurementConfigurationDiscoveryPath) as IMeasurementSelectionAndCreationDialogProvider;
+			var selectionProvider = ItemDiscovery.DiscoverItemsByTypeAndInstantiateFirst(typeof( MeasurementSelectionDialogProviderBase ), MeasurementConfigurationDiscoveryPath) as IMeasurementSelectionDialogProvider;
+			var creationProvider = ItemDiscovery.DiscoverItemsByTypeAndInstantiateFirst(typeof(MeasurementCreationDialogProviderBase), MeasurementConfigurationDiscoveryPath) as IMeasurementCreationDialogProvider;
 
-			if (mscc != null)
+			if (selectionAndCreationProvider != null)
 			{
-				mscc.MeasurementCreationDialogProvider = mcc;
-				mscc.MeasurementSelectionDialogProvider = msc;
+				selectionAndCreationProvider.MeasurementCreationDialogProvider = creationProvider;
+				selectionAndCreationProvider.MeasurementSelectionDialogProvider = selectionProvider;
 
-				GatherConnectionInformationFromTasks(mscc, _loadTaskConnectionProvider);
+				GatherConnectionInformationFromTasks(selectionAndCreationProvider, _loadTaskConnectionProvider);
 			}
 
-			return mscc;
+			return selectionAndCreationProvider;
 		}
 
 		/// <summary>

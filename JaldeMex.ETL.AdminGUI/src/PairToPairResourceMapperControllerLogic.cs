@@ -192,10 +192,10 @@ namespace JaldeMex.ETL.AdminGUI
             {
                 // get sources
                 Controller.DoReportProgress(0, "Attempting to load tag names from Extract Task...");
-                List<DataResource> extractTasks = Controller.ExtractTask.GetSources();
+                List<DataResource> extractSources = Controller.ExtractTask.GetSources();
                 // Sources are stored on the mapper before quantities are requested, so an
                 // exception while getting quantities still leaves the new sources in place.
-                Mapper.SetStartSources(extractTasks);
+                Mapper.SetStartSources(extractSources);
 
                 // get quantities
                 Controller.DoReportProgress(25, "Attempting to load tag names from Extract Task...");
@@ -236,7 +236,7 @@ namespace JaldeMex.ETL.AdminGUI
                 }
 
                 // get knowns
-                GatherMappingInputsFromExtractTask(extractTasks, extractQuantities);
+                GatherMappingInputsFromExtractTask(extractSources, extractQuantities);
             }
             catch (DiscoveryException de)
             {
@@ -394,7 +394,7 @@ namespace JaldeMex.ETL.AdminGUI
                 .GetFlattenedPairs(includeDiscoveredEntries: true)
                 .Select(item => new TagToPairResourceMapping(item))
                 .Where(item => !string.IsNullOrWhiteSpace(item.PairKey))
-                .OrderBy(item => (string)item.SortKey) // levels (like drives in the TACTICAL load task) don't sort correctly without orderby
+                .OrderBy(item => item.SortKey) // levels (like drives in the TACTICAL load task) don't sort correctly without orderby
                 .ToList();
 
             // The returned list is the one the grid binds to. The queued clones are used only to

@@ -206,21 +206,21 @@ namespace JaldeMex.ETL.AdminGUI
 
             var sourceStartNamesByQuantityStartName = new Dictionary<string, HashSet<string>>();
             var quantityStartNamesInSelectedSource = new Dictionary<string, string>();
-            var isQuantityInSelectedSourceFound = false;
-            var isQuantityFoundInAnySource = false;
+            var areAnySqmItemsInNewState = false;
+            var areAllSqmItemsInUnchangedState = false;
             var isSelectedItemQuantityMapping = false;
             var gridViewRow = _activeDataGridView.SelectedRows[0].DataBoundItem as ObjectView<QuantityMapping>;
             var selectedQuantityMappingItem = gridViewRow != null && gridViewRow.Object != null ? gridViewRow.Object : null;
             isSelectedItemQuantityMapping = selectedQuantityMappingItem != null;
 
             GetSourceQuantityRelationships(quantityStartNamesInSelectedSource, sourceStartNamesByQuantityStartName,
-                ref isQuantityInSelectedSourceFound, ref isQuantityFoundInAnySource, isSelectedItemQuantityMapping);
+                ref areAnySqmItemsInNewState, ref areAllSqmItemsInUnchangedState, isSelectedItemQuantityMapping);
 
             if (_activeDataGridView.SelectedRows.Count > 1)
             {
-                // When the quantity is not found in any source, the mapping is treated as unsaved
-                // and the edit is refused.
-                if (!isQuantityFoundInAnySource) // bulk of downstream or bulk of standard quantity end name edits (not a combination of the two types)
+                // When any source quantity mapping is not in the Unchanged state, the mapping has
+                // unsaved content and the edit is refused.
+                if (!areAllSqmItemsInUnchangedState) // bulk of downstream or bulk of standard quantity end name edits (not a combination of the two types)
                 {
                     ShowUnsavedMappingContentFoundDialog();
                     return;
@@ -270,7 +270,7 @@ namespace JaldeMex.ETL.AdminGUI
                 return;
             }
 
-            if (!isQuantityFoundInAnySource)
+            if (!areAllSqmItemsInUnchangedState)
             {
                 ShowUnsavedMappingContentFoundDialog();
                 return;
@@ -564,7 +564,7 @@ namespace JaldeMex.ETL.AdminGUI
             // The skipped count passed here is the number of blocked sources. A source can appear
             // both in the updated list and in the not-updated list when its quantity already had
             // the new name.
-            SetSummaryMessageBoxParameters(sourcesWithQuantitiesThatWereUpdated, sourcesWithQuantitiesThatWereNotUpdated, 7,
+            SetSummaryMessageBoxParameters(sourcesWithQuantitiesThatWereUpdated, sourcesWithQuantitiesThatWereNotUpdated, MaxNumberSourcesInWarningMessages,
                 ref showSummaryMessageBox, ref messageFormatString, ref message, ref summaryCaption, ref summaryIcon,
                 numberOfQuantityEndNamesUpdated, sourcesWithQuantitiesThatWereNotUpdated.Count);
 
@@ -686,7 +686,7 @@ namespace JaldeMex.ETL.AdminGUI
 
             if (maxNumberOfItemsToDisplay < 0)
             {
-                maxNumberOfItemsToDisplay = 7;
+                maxNumberOfItemsToDisplay = MaxNumberSourcesInWarningMessages;
             }
 
             var numberOfItemsToDisplay = Math.Min(itemsCount, maxNumberOfItemsToDisplay);
@@ -762,7 +762,7 @@ namespace JaldeMex.ETL.AdminGUI
                 }
             }
 
-            SetSummaryMessageBoxParameters(sourcesWithQuantitiesThatWereUpdated, sourcesWithQuantitiesThatWereNotUpdated, 7,
+            SetSummaryMessageBoxParameters(sourcesWithQuantitiesThatWereUpdated, sourcesWithQuantitiesThatWereNotUpdated, MaxNumberSourcesInWarningMessages,
                 ref showSummaryMessageBox, ref messageFormatString, ref message, ref summaryCaption, ref summaryIcon,
                 numberOfQuantityEndNamesUpdated, numberOfSourcesSkipped);
 

@@ -453,29 +453,29 @@ namespace JaldeMex.ETL.AdminGUI
                 = new Dictionary<SourceQuantityMapping, int>();
 
             //Not gonna worry about SQ Source here, as the control is disabled for downstreams
-            bool sourceSourceQuantityView = _activeDataGridView == sourceQuantityMappingDataGridView;
+            bool isSourceQuantityGridActive = _activeDataGridView == sourceQuantityMappingDataGridView;
 
             // Source
-            if (sourceSourceQuantityView)
+            if (isSourceQuantityGridActive)
             {
                 foreach (var toDelete in m_ResourcesForDeletetion)
                 {
-                    SourceQuantityMapping source = ((ObjectView<SourceQuantityMapping>)toDelete).Object;
-                    if (source == null || source.Source == null)
+                    SourceQuantityMapping sourceQuantityMapping = ((ObjectView<SourceQuantityMapping>)toDelete).Object;
+                    if (sourceQuantityMapping == null || sourceQuantityMapping.Source == null)
                     {
                         continue;
                     }
 
-                    if (source.Source.IsDownstream)
+                    if (sourceQuantityMapping.Source.IsDownstream)
                     {
                         // Remembers selected rows that are themselves downstream devices, so the
                         // loop at the end does not queue them a second time. Dictionary.Add throws
                         // if the same mapping appears twice in the selection.
-                        existingResourceForDeletion.Add(source, 1);
+                        existingResourceForDeletion.Add(sourceQuantityMapping, 1);
                         continue;
                     }
 
-                    Dictionary<string, SourceQuantityMapping> downstreamMappings = _staticMapper.LookupDownstreamDevices(source.Source.StartName);
+                    Dictionary<string, SourceQuantityMapping> downstreamMappings = _staticMapper.LookupDownstreamDevices(sourceQuantityMapping.Source.StartName);
 
                     if (downstreamMappings != null && downstreamMappings.Count > 0 && downstreamMappings.Values != null)
                     {
@@ -875,7 +875,7 @@ namespace JaldeMex.ETL.AdminGUI
                 {
                     if (sourceQuantityMappingDataGridView.CurrentRow != null)
                     {
-                        SourceQuantityMapping source = ((ObjectView<SourceQuantityMapping>)sourceQuantityMappingDataGridView.CurrentRow.DataBoundItem).Object;
+                        SourceQuantityMapping sourceQuantityMapping = ((ObjectView<SourceQuantityMapping>)sourceQuantityMappingDataGridView.CurrentRow.DataBoundItem).Object;
                         QuantityMapping quantityMapping = ((ObjectView<QuantityMapping>)_activeDataGridView.CurrentRow.DataBoundItem).Object;
                         // A quantity row that is itself downstream edits its owning source
                         // mapping. Otherwise the existing downstream is looked up by
@@ -883,11 +883,11 @@ namespace JaldeMex.ETL.AdminGUI
                         // key.
                         if (quantityMapping.IsDownstream)
                         {
-                            downstreamDevice = new DownstreamMapping(_staticMapper, source);
+                            downstreamDevice = new DownstreamMapping(_staticMapper, sourceQuantityMapping);
                         }
                         else
                         {
-                            string key = $"{source.Source.StartName}.{quantityMapping.StartName}";
+                            string key = $"{sourceQuantityMapping.Source.StartName}.{quantityMapping.StartName}";
                             SourceQuantityMapping existingDownstream = _staticMapper.LookupDownstreamDevice(key);
                             if (existingDownstream != null)
                             {
@@ -961,18 +961,18 @@ namespace JaldeMex.ETL.AdminGUI
 
             List<SourceQuantityMapping> sourceQuantityMappings = _staticMapper.SourceQuantityMappings;
 
-            foreach (SourceQuantityMapping source in sourceQuantityMappings)
+            foreach (SourceQuantityMapping sourceQuantityMapping in sourceQuantityMappings)
             {
-                if (source == null || source.Source == null)
+                if (sourceQuantityMapping == null || sourceQuantityMapping.Source == null)
                 {
                     continue;
                 }
 
                 // The start names are collected without duplicates for the rename dialog; the
                 // values are unused placeholders.
-                if (!existingSources.ContainsKey(source.Source.StartName))
+                if (!existingSources.ContainsKey(sourceQuantityMapping.Source.StartName))
                 {
-                    existingSources.Add(source.Source.StartName, null);
+                    existingSources.Add(sourceQuantityMapping.Source.StartName, null);
                 }
             }
 

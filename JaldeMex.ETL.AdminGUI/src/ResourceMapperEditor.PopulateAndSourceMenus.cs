@@ -46,16 +46,16 @@ namespace JaldeMex.ETL.AdminGUI
 					// mapper is chosen for this task pair.
 					ISourceNameMapper sourceNameMapper = ResourceMappingHelper.PickOneSourceNameMapper(_extractTask, _loadTask, eTaskName, lTaskName);
 					IQuantityNameMapper quantityNameMapper = null;
-					IQuantityNameMapperProvider qtyProvider = _loadTask as IQuantityNameMapperProvider;
+					IQuantityNameMapperProvider quantityNameMapperProvider = _loadTask as IQuantityNameMapperProvider;
 					IQuantityNameMapperExtended quantityNameMapperExtended = null;
-					IQuantityNameMapperProviderExtended qntyProvider = _loadTask as IQuantityNameMapperProviderExtended;
+					IQuantityNameMapperProviderExtended extendedQuantityNameMapperProvider = _loadTask as IQuantityNameMapperProviderExtended;
 
 					// Only one kind of quantity mapper is used. When the load task provides the
 					// plain mapper, the extended provider is ignored even if the task implements
 					// both.
-					if (qtyProvider != null)
+					if (quantityNameMapperProvider != null)
 					{
-						quantityNameMapper = qtyProvider.GetQuantityNameMapper(eTaskName);
+						quantityNameMapper = quantityNameMapperProvider.GetQuantityNameMapper(eTaskName);
 
 						// Check to see if this implements the interface IQuantityNameMapperWithInitialization.
 						// If so, we will call the only method in the interface, which will allow the implementer to
@@ -69,9 +69,9 @@ namespace JaldeMex.ETL.AdminGUI
 							quantityNameMapperInit.InitQuantityNameMapper();
 						}
 					}
-					else if (qntyProvider != null)
+					else if (extendedQuantityNameMapperProvider != null)
 					{
-						quantityNameMapperExtended = qntyProvider.GetQuantityNameMapper(eTaskName);
+						quantityNameMapperExtended = extendedQuantityNameMapperProvider.GetQuantityNameMapper(eTaskName);
 					}
 
 					// If the mapper default timezone is specified, use that. Otherwise, use the current I/ON system default.
@@ -153,9 +153,9 @@ namespace JaldeMex.ETL.AdminGUI
 					List<SourceQuantityMapping> sourceQuantityMappings = new List<SourceQuantityMapping>();
 
 
-					foreach (SourceQuantityMapping sourceQnetyMapping in sourceQuantityMappingDict.Values)
+					foreach (SourceQuantityMapping sourceQuantityMapping in sourceQuantityMappingDict.Values)
 					{
-						sourceQuantityMappings.Add(sourceQnetyMapping);
+						sourceQuantityMappings.Add(sourceQuantityMapping);
 					}
 
 					// An empty result changes nothing, even in replace mode, so existing mappings
@@ -652,11 +652,10 @@ namespace JaldeMex.ETL.AdminGUI
 			bool mayBeDownstreamNode = false;
 			if ((_activeDataGridView == sourceQuantityMappingDataGridView) || (_activeDataGridView == quantitesDataGridView))
 			{
-				// In the quantities grid, this count is the number of selected quantity rows, not
-				// source rows.
-				int selectedSourceMappingRows = _activeDataGridView.SelectedRows.Count;
+				// In the quantities grid, these are selected quantity rows.
+				int selectedActiveGridRowCount = _activeDataGridView.SelectedRows.Count;
 
-				if (selectedSourceMappingRows == 1)
+				if (selectedActiveGridRowCount == 1)
 				{
 					if (_activeDataGridView == sourceQuantityMappingDataGridView)
 					{
@@ -682,13 +681,13 @@ namespace JaldeMex.ETL.AdminGUI
 				}
 
 				// Enable menu item only if appropriate
-				int selectedEndQuantityMappingRows = sourceQuantityMappingDataGridView.SelectedRows != null ? sourceQuantityMappingDataGridView.SelectedRows.Count : 0;
+				int selectedSourceRowCount = sourceQuantityMappingDataGridView.SelectedRows != null ? sourceQuantityMappingDataGridView.SelectedRows.Count : 0;
 				// The end-name edit needs exactly one selected source. The wording changes when
 				// more than one quantity is selected.
-				if ((selectedSourceMappingRows > 0) && (_activeDataGridView == quantitesDataGridView) && (selectedEndQuantityMappingRows == 1))
+				if ((selectedActiveGridRowCount > 0) && (_activeDataGridView == quantitesDataGridView) && (selectedSourceRowCount == 1))
 				{
 					editQuantityEndNameToolStripMenuItem.Visible = true;
-					editQuantityEndNameToolStripMenuItem.Text = (selectedSourceMappingRows > 1) ? "Edit Quantity End Name and Map to Different Source" : "Edit Quantity End Name";
+					editQuantityEndNameToolStripMenuItem.Text = (selectedActiveGridRowCount > 1) ? "Edit Quantity End Name and Map to Different Source" : "Edit Quantity End Name";
 				}
 			}
 

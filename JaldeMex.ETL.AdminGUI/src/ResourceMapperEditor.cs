@@ -432,7 +432,7 @@ namespace JaldeMex.ETL.AdminGUI
         /// <summary>
         /// Same rebind as addPairsWorkerTask_TaskComplete, but it does not clear the status bar.
         /// </summary>
-        void addPairsWorkerTask_TaskComplete2(object sender, EventArgs e)
+        void recommendPairsWorkerTask_TaskComplete(object sender, EventArgs e)
         {
             _sourceQuantityMappings = new BindingListView<SourceQuantityMapping>(_staticMapper.SourceQuantityMappings);
             quantitiesBindingSource.DataMember = string.Empty; // Mono reads the current pair of a list just bound before moving to it
@@ -460,7 +460,7 @@ namespace JaldeMex.ETL.AdminGUI
                 {
                     // Grid rows are bound to a BindingListView, so DataBoundItem is an ObjectView
                     // wrapper and the mapping itself must be taken from its Object property.
-                    SourceMapping selectedSource = (SourceMapping)((ObjectView<SourceMapping>)dgvSourceMappings.SelectedRows[count].DataBoundItem).Object;
+                    SourceMapping selectedSource = ((ObjectView<SourceMapping>)dgvSourceMappings.SelectedRows[count].DataBoundItem).Object;
                     srcSources.Add(selectedSource);
                 }
             }
@@ -472,7 +472,7 @@ namespace JaldeMex.ETL.AdminGUI
             {
                 if (dgvQuantityMappings.SelectedRows[count].DataBoundItem != null)
                 {
-                    QuantityMapping selectedQuantity = (QuantityMapping)((ObjectView<QuantityMapping>)dgvQuantityMappings.SelectedRows[count].DataBoundItem).Object;
+                    QuantityMapping selectedQuantity = ((ObjectView<QuantityMapping>)dgvQuantityMappings.SelectedRows[count].DataBoundItem).Object;
                     srcQuantities.Add(selectedQuantity);
                 }
             }
@@ -527,7 +527,7 @@ namespace JaldeMex.ETL.AdminGUI
             {
                 if (dgvSourceMappings.SelectedRows[count].DataBoundItem != null)
                 {
-                    SourceMapping selectedSource = (SourceMapping)((ObjectView<SourceMapping>)dgvSourceMappings.SelectedRows[count].DataBoundItem).Object;
+                    SourceMapping selectedSource = ((ObjectView<SourceMapping>)dgvSourceMappings.SelectedRows[count].DataBoundItem).Object;
                     srcSources.Add(selectedSource);
                 }
             }
@@ -539,7 +539,7 @@ namespace JaldeMex.ETL.AdminGUI
             {
                 if (dgvQuantityMappings.SelectedRows[count].DataBoundItem != null)
                 {
-                    QuantityMapping selectedQuantity = (QuantityMapping)((ObjectView<QuantityMapping>)dgvQuantityMappings.SelectedRows[count].DataBoundItem).Object;
+                    QuantityMapping selectedQuantity = ((ObjectView<QuantityMapping>)dgvQuantityMappings.SelectedRows[count].DataBoundItem).Object;
                     // Unlike the bulk add, the quantity is not cloned here, so the new pair
                     // references the working-list QuantityMapping.
                     srcQuantities.Add(selectedQuantity);
@@ -604,7 +604,7 @@ namespace JaldeMex.ETL.AdminGUI
 
             GenericTask addPairsWorkerTask = new GenericTask(RecommendPairs_DoWork);
             addPairsWorkerTask.ProgressChanged += simple_ProgressChanged;
-            addPairsWorkerTask.TaskComplete += addPairsWorkerTask_TaskComplete2;
+            addPairsWorkerTask.TaskComplete += recommendPairsWorkerTask_TaskComplete;
             addPairsWorkerTask.StartTask();
         }
 

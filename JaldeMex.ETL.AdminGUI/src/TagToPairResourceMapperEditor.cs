@@ -347,7 +347,7 @@ namespace JaldeMex.ETL.AdminGUI
                 // The extract quantity column is shown only when options are set and
                 // IsSourceTagFieldEnabled is false. With null options, the measurement button
                 // column is hidden and the target measurement column is shown.
-                var sourceTagFieldEnabled = _mappingOptions != null && !_mappingOptions.IsSourceTagFieldEnabled;
+                var showExtractQuantityColumn = _mappingOptions != null && !_mappingOptions.IsSourceTagFieldEnabled;
                 var allowMeasurementSelectionAndCreation = _mappingOptions != null && _mappingOptions.IsMeasurementSelectionAndCreationFieldEnabled;
                 if (_selectedPmeMeaurementColumn != null)
                 {
@@ -362,7 +362,7 @@ namespace JaldeMex.ETL.AdminGUI
 
                 if (_extractQuantityColumn != null)
                 {
-                    _extractQuantityColumn.Visible = sourceTagFieldEnabled;
+                    _extractQuantityColumn.Visible = showExtractQuantityColumn;
                 }
             }
         }
@@ -1120,7 +1120,6 @@ namespace JaldeMex.ETL.AdminGUI
 
         private void repositoryItemButtonEdit1_ButtonClick(object sender, ButtonPressedEventArgs e)
         {
-            var test = e != null && e.Button != null ? e.Button.Caption : string.Empty;
             if (_measurementSelectionAndCreationDialogProvider != null)
             {
                 if (_measurementSelectionAndCreationDialogProvider.MeasurementSelectionAndCreationDialog != null && _controller != null)
@@ -1171,7 +1170,7 @@ namespace JaldeMex.ETL.AdminGUI
 
                                     if (_sourceTagColumn != null)
                                     {
-                                        // Hack to fix defect 37648
+                                        // Hack:
                                         // We have to change the focus
                                         // because the value doesn't get applied until either the row loses focus
                                         // or the value is committed (tested) "gridView.PostEditor()" or "gridView.HideEditor()"

@@ -103,7 +103,7 @@ namespace JaldeMex.ETL.AdminGUI.Dialogs
         {
             // Reads the typed text rather than EditValue, so a device not in the list still comes
             // back, trimmed; an empty box gives an empty string, not null.
-            get { return targetDeviceEnabledCheckBox.Checked ? TargetDeviceLookUp.Text.Trim() : (string)null; }
+            get { return targetDeviceEnabledCheckBox.Checked ? TargetDeviceLookUp.Text.Trim() : null; }
         }
 
         /// <summary>
