@@ -168,11 +168,11 @@ namespace JaldeMex.ETL.Core
 				// caller's order changes.
 				tuples.Sort();
 
-				TVTuple tmpTup = tuples[0];
+				TVTuple previousTuple = tuples[0];
 				for (int i = 1; i < tuples.Count; ++i)
 				{
-					diffsInTimestamps.Add(tuples[i].Timestamp.TimestampUTC - tmpTup.Timestamp.TimestampUTC);
-					tmpTup = tuples[i];
+					diffsInTimestamps.Add(tuples[i].Timestamp.TimestampUTC - previousTuple.Timestamp.TimestampUTC);
+					previousTuple = tuples[i];
 				}
 
 				foreach (TimeSpan ts in diffsInTimestamps)

@@ -1127,22 +1127,22 @@ namespace JaldeMex.ETL.Core
             bool wasQuantityNameSuccessfullyMapped = true;
             if (quantityNameMapper != null)
             {
-                double temp = 1.0;
+                double mapperScalingFactor = 1.0;
                 // The load mapper overwrites the quantity end name set by the extract task's
                 // mapper, even when it reports that the mapping failed.
-                wasQuantityNameSuccessfullyMapped = quantityNameMapper.MapQuantityName(quantity, out quantityEndName, out temp);
+                wasQuantityNameSuccessfullyMapped = quantityNameMapper.MapQuantityName(quantity, out quantityEndName, out mapperScalingFactor);
                 if (!superScalingFactor.HasValue)
                 {
-                    superScalingFactor = temp;
+                    superScalingFactor = mapperScalingFactor;
                 }
             }
             else if (quantityNameMapperExtended != null)
             {
-                double temp = 1.0;
-                wasQuantityNameSuccessfullyMapped = quantityNameMapperExtended.MapQuantityName(quantity, source, out quantityEndName, out temp);
+                double mapperScalingFactor = 1.0;
+                wasQuantityNameSuccessfullyMapped = quantityNameMapperExtended.MapQuantityName(quantity, source, out quantityEndName, out mapperScalingFactor);
                 if (!superScalingFactor.HasValue)
                 {
-                    superScalingFactor = temp;
+                    superScalingFactor = mapperScalingFactor;
                 }
             }
 
@@ -1175,8 +1175,8 @@ namespace JaldeMex.ETL.Core
 
             // Source-only mapping is applied only when source-and-quantity mapping did not run, so
             // the two are never applied to the same pairs.
-            var couldNotCheckForSourceAndQuantityMapperExtractTask = !CheckForSourceAndQuantityMapperExtractTask(extractTask, pairsToImport);
-            if (couldNotCheckForSourceAndQuantityMapperExtractTask)
+            var wasSourceAndQuantityMappingSkipped = !CheckForSourceAndQuantityMapperExtractTask(extractTask, pairsToImport);
+            if (wasSourceAndQuantityMappingSkipped)
             {
                 CheckForSourceMapperExtractTask(extractTask, pairsToImport);
             }
@@ -1186,17 +1186,17 @@ namespace JaldeMex.ETL.Core
         private List<SQData> RunAutoRecoPairsRoutine(ExtractTask extractTask, LoadTask loadTask)
         {
             List<SQData> pairsToImport;
-            var isPairRecoAvailable = extractTask as IPairRecommender;
-            if (isPairRecoAvailable == null)
+            var pairRecommender = extractTask as IPairRecommender;
+            if (pairRecommender == null)
             {
                 throw new ApplicationException("The extract task does not support Auto Pair Discovery.");
             }
-            if (!isPairRecoAvailable.IsRecommendPairsFeatureAvailable)
+            if (!pairRecommender.IsRecommendPairsFeatureAvailable)
             {
                 throw new ApplicationException("The Auto Pair Discovery feature is explicitly disabled on the extract task.");
             }
 
-            pairsToImport = isPairRecoAvailable.GetRecommendedPairs();
+            pairsToImport = pairRecommender.GetRecommendedPairs();
 
             // Now map any ids to new names if the extract task has such a capability.
             var wasListOfPairsRetrieved = pairsToImport != null;
@@ -1324,7 +1324,7 @@ namespace JaldeMex.ETL.Core
                 }
                 // The out dictionaries replace the empty defaults created above with whatever the
                 // file task returns.
-                var filesToImport = ((IFileTask)fileSQExtractTask).GetFiles(this.PositionManager.PositionCounterDictionary,
+                var filesToImport = fileSQExtractTask.GetFiles(this.PositionManager.PositionCounterDictionary,
                                                                             out invalidFiles,
                                                                             out unsupportedFiles,
                                                                             out dictionaryOfSecondaryRunLogFiles);

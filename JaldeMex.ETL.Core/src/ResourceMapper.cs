@@ -46,7 +46,7 @@ namespace JaldeMex.ETL.Core
         /// load system or just mapped sources and replace generically mapped senders with those found
         /// in the source extract system.
         /// </>
-        //ILC-1276 : Autosource discoveryis disabled if selected mode is AutoMapBatchAdd or AutoMapBatchEdit - ticket
+        //Autosource discoveryis disabled if selected mode is AutoMapBatchAdd or AutoMapBatchEdit
         public bool AutoSourceDiscovery
         {
             // True only in AutoSourceDiscovery mode; any other mode, including the batch modes,

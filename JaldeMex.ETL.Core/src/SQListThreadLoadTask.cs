@@ -97,16 +97,16 @@ namespace JaldeMex.ETL.Core
                 }
 
                 // Each group of pairs runs on one pool thread through LoadSourceQuantities.
-                SQListThreadExecuter e = new SQListThreadExecuter(pairGroupTaskData,
+                SQListThreadExecuter executer = new SQListThreadExecuter(pairGroupTaskData,
                     new SQListMethod(this.LoadSourceQuantities), this);
-                e.ProcessAll();
+                executer.ProcessAll();
             }
             else if (this.ThreadingMode.Equals(SQThreadingMode.SingleSQPairPerThread))
             {
                 // Each single pair runs on its own pool thread through LoadSourceQuantity.
-                SQThreadExecuter e = new SQThreadExecuter(data,
+                SQThreadExecuter executer = new SQThreadExecuter(data,
                     new SQMethod(this.LoadSourceQuantity), this);
-                e.ProcessAll();
+                executer.ProcessAll();
             }
         }
         #endregion

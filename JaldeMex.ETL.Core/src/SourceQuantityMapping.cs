@@ -128,7 +128,6 @@ namespace JaldeMex.ETL.Core
         }
 
         /// <>
-        /// Ticket ILC-318.
         /// Allow quantity flagging
         /// </>
         private Dictionary<QuantityMapping,MappingState> qMappingStates = new Dictionary<QuantityMapping, MappingState>();

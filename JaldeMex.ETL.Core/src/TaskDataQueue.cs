@@ -12,11 +12,11 @@ namespace JaldeMex.ETL.Core
 	public class TaskDataQueue
 	{
 		/// <summary>
-		/// q is reached only through the synchronized wrapper sq. The counters below are not
+		/// queue is reached only through the synchronized wrapper syncQueue. The counters below are not
 		/// synchronized and are updated only on the trace path.
 		/// </summary>
-		private Queue q;
-		private Queue sq;
+		private Queue queue;
+		private Queue syncQueue;
 		private bool doDataTrace;
 		private string producerName;
 		private int dataFlowCount = 0;
@@ -35,13 +35,13 @@ namespace JaldeMex.ETL.Core
 			this.doDataTrace = doDataTrace;
 			this.producerName = producerName;
 
-			q = new Queue((int)capacity);
-			sq = Queue.Synchronized(q);
+			queue = new Queue((int)capacity);
+			syncQueue = Queue.Synchronized(queue);
 		}
 
 		public int Size
 		{
-			get { return sq.Count; }
+			get { return syncQueue.Count; }
 		}
 
 		public int DataFlowCount
@@ -75,7 +75,7 @@ namespace JaldeMex.ETL.Core
 			// Tracing happens before waiting for room, so a timed-out enqueue has already been
 			// counted in the trace totals.
 			waitForRoom();
-			sq.Enqueue(data);
+			syncQueue.Enqueue(data);
 		}
 
 		public TaskData DeQueue()
@@ -83,17 +83,17 @@ namespace JaldeMex.ETL.Core
 			waitForData();
 			// The check and the Dequeue are not atomic, so only one consumer per queue should call
 			// this.
-			return sq.Dequeue() as TaskData;
+			return syncQueue.Dequeue() as TaskData;
 		}
 
         internal object[] ConvertToArray()
         {
-            return sq?.ToArray();
+            return syncQueue?.ToArray();
         }
 
         internal IEnumerable<object> ConvertToArrayAndClone(bool includeData)
         {
-            object[] array = sq?.ToArray();
+            object[] array = syncQueue?.ToArray();
 
             // This is a snapshot: items are cloned, the queue is not drained, and null items are
             // skipped.
@@ -126,7 +126,7 @@ namespace JaldeMex.ETL.Core
 			// loop can never exit, so it always times out.
 			TimeSpan timeOutPeriod = new TimeSpan(0, 0, 0, timeOutSeconds);
 			DateTime timeOut = DateTime.UtcNow.Add(timeOutPeriod);
-			while(sq.Count >= capacity)
+			while(syncQueue.Count >= capacity)
 			{
 				if(DateTime.UtcNow > timeOut)
 					throw new Exception("TaskQueue seems to be blocked, waited but still no room");
@@ -140,7 +140,7 @@ namespace JaldeMex.ETL.Core
 			// throw.
 			TimeSpan timeOutPeriod = new TimeSpan(0, 0, 0, timeOutSeconds);
 			DateTime timeOut = DateTime.UtcNow.Add(timeOutPeriod);
-			while(sq.Count == 0)
+			while(syncQueue.Count == 0)
 			{
 				if(DateTime.UtcNow > timeOut)
 					throw new Exception("TaskQueue is not being added to, waited but still no data");

@@ -86,7 +86,7 @@ namespace JaldeMex.ETL.Core
             get { return timezone.ToString(); }
             // The setter writes the field directly, so deserializing does not derive the missing
             // time the way the Timezone property does.
-            set {  timezone = (IONTimeZoneBase)IONTimeZoneBase.GetTimeZone(value); }
+            set {  timezone = IONTimeZoneBase.GetTimeZone(value); }
         }
 
 #endregion //xml serialization

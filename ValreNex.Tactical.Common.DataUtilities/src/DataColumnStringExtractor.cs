@@ -138,9 +138,9 @@ namespace ValreNex.Tactical.Common.DataUtilities
             }
             if (columnExists)
             {
-                object foo = dr[this.ColumnName];
+                object cellValue = dr[this.ColumnName];
                 bool isDBNull = true;
-                isValueNullOrDBNull = NullChecking.IsNull(foo, isDBNull);
+                isValueNullOrDBNull = NullChecking.IsNull(cellValue, isDBNull);
                 if (isValueNullOrDBNull)
                 {
                     // When replacement is off, nulls still become an empty string;
@@ -149,7 +149,7 @@ namespace ValreNex.Tactical.Common.DataUtilities
                 }
                 else
                 {
-                    dataField = foo.ToString(); // assume overridden ToString() works
+                    dataField = cellValue.ToString(); // assume overridden ToString() works
                 }
                 descriptor = new Descriptor(this.ValueLabel, dataField, this.FormatStringDetails);
             }

@@ -68,15 +68,15 @@ namespace ValreNex.Tactical.Common.DataUtilities
 									{
 										//Ensure that the key doesn't exist (in this implementation we didn't allow duplicates)
 										string desiredKey = key;
-										int sufficesCounter = 1;
+										int suffixCounter = 1;
 										// A repeated key is stored with a suffix instead of being
 										// replaced: a second "CRC" becomes "CRC~1", a third
 										// "CRC~2"; only the first keeps the plain name that
 										// GetValue finds.
 										while (FieldDictionary.ContainsKey(key))
 										{
-											key = string.Format("{0}~{1}", desiredKey, sufficesCounter);
-											sufficesCounter++;
+											key = string.Format("{0}~{1}", desiredKey, suffixCounter);
+											suffixCounter++;
 										}
 										FieldDictionary.Add(key, val);
 										wasStringParseSuccesful = true;

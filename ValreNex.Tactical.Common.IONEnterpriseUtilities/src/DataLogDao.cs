@@ -337,9 +337,9 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
         public static bool AddNewQuantity(string quantityName, IDataStoreConnectionInfo ionDataDatabaseConnectionInfo, int commandTimeout, out short newIonDataQuantityId)
         {
             const Boolean isCreateMeasurementInIonNetworkEnabled = false;
-            short uselessShortParam = -1;
-            var uselessBoolParam = isCreateMeasurementInIonNetworkEnabled;
-            return AddNewQuantity(quantityName, ionDataDatabaseConnectionInfo, commandTimeout, out newIonDataQuantityId, isCreateMeasurementInIonNetworkEnabled, null, new MeasurementTripleStoreOptions(false, uselessBoolParam, uselessBoolParam), out uselessShortParam);
+            short unusedMeasurementMapId = -1;
+            var isSetNameEnabled = isCreateMeasurementInIonNetworkEnabled;
+            return AddNewQuantity(quantityName, ionDataDatabaseConnectionInfo, commandTimeout, out newIonDataQuantityId, isCreateMeasurementInIonNetworkEnabled, null, new MeasurementTripleStoreOptions(false, isSetNameEnabled, isSetNameEnabled), out unusedMeasurementMapId);
         }
 
         public static bool AddNewQuantity(string quantityName,
@@ -458,8 +458,8 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
               {
                 // We have to invoke another SQL query to set the value of this column, because SPs can't take DEFAULT 
                 // as an input parameter.  
-                var r1 = SqlUtilities.ExecuteSelectQuery(databaseConnectionInfo, "SELECT TOP 1 * FROM Channel ORDER BY ID");
-                if ((r1 != null) && (r1.Columns.Contains("IsCurrentConfiguration")))
+                var resultTable = SqlUtilities.ExecuteSelectQuery(databaseConnectionInfo, "SELECT TOP 1 * FROM Channel ORDER BY ID");
+                if ((resultTable != null) && (resultTable.Columns.Contains("IsCurrentConfiguration")))
                 {
                     var sqlStatement = String.Format("UPDATE Channel SET IsCurrentConfiguration = 0 WHERE ID = {0}", newChannelID);
                     SqlUtilities.ExecuteNonQuery(databaseConnectionInfo, sqlStatement);
@@ -477,10 +477,10 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
         public static string GetLabel(short quantityID, string databaseConnectionString)
         {
             var sqlStatement = String.Format("SELECT TOP 1 Label from DefaultLabelQuantity where QuantityID = {0}", quantityID);
-            var r1 = SqlUtilities.ExecuteSelectQuery(databaseConnectionString, sqlStatement);
-            if (r1.Rows.Count == 1)
+            var resultTable = SqlUtilities.ExecuteSelectQuery(databaseConnectionString, sqlStatement);
+            if (resultTable.Rows.Count == 1)
             {
-                return r1.Rows[0][0].ToString();
+                return resultTable.Rows[0][0].ToString();
             }
 
             return quantityID.ToString();
@@ -679,8 +679,8 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
             var sqlStatement = String.Format("SELECT 1 WHERE EXISTS (SELECT * FROM Recorder WHERE SourceID={0} " +
                                                                         "AND Name = N'{1}')", 
                                                                          sourceID, SqlUtilities.EscapeSingleQuotes(recorderName));
-            var r1 = SqlUtilities.ExecuteSelectQuery(connectionString, sqlStatement);
-            if (r1 != null && r1.Rows != null && r1.Rows.Count == 1)
+            var resultTable = SqlUtilities.ExecuteSelectQuery(connectionString, sqlStatement);
+            if (resultTable != null && resultTable.Rows != null && resultTable.Rows.Count == 1)
             {
                 recorderExists = true;
             }
@@ -708,20 +708,20 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
             channelID = null;
             recorderID = 0;
             var sqlStatement = String.Format("SELECT r.ID as RecorderID, c.ID as ChannelID FROM Recorder r JOIN Channel c ON c.RecorderID = r.id WHERE r.SourceID = {0} and c.QuantityID = {1}", sourceID, quantityID);
-            var r1 = SqlUtilities.ExecuteSelectQuery(connectionInfo, sqlStatement);
+            var resultTable = SqlUtilities.ExecuteSelectQuery(connectionInfo, sqlStatement);
             // With no ORDER BY, the row that is read is whichever one the server returns first
             // when several recorders or channels match.
-            if (r1 != null && r1.Rows != null && r1.Rows.Count > 0)
+            if (resultTable != null && resultTable.Rows != null && resultTable.Rows.Count > 0)
             {
-                if (!r1.Rows[0].IsNull("RecorderID"))
+                if (!resultTable.Rows[0].IsNull("RecorderID"))
                 {
-                  if (Int32.TryParse(r1.Rows[0]["RecorderID"].ToString(), out recorderID))
+                  if (Int32.TryParse(resultTable.Rows[0]["RecorderID"].ToString(), out recorderID))
                   {
                     recorderExists = true;
                     int nullableChannelId;
                     // A recorder can be reported with a null channelID if the ChannelID value is
                     // NULL or does not parse.
-                    if (!r1.Rows[0].IsNull("ChannelID") && Int32.TryParse(r1.Rows[0]["ChannelID"].ToString(), out nullableChannelId))
+                    if (!resultTable.Rows[0].IsNull("ChannelID") && Int32.TryParse(resultTable.Rows[0]["ChannelID"].ToString(), out nullableChannelId))
                     {
                       channelID = nullableChannelId;
                     }
@@ -802,8 +802,8 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
         {
             // Do the query that embodies the uniqueness constraint on a channel: RecorderID + QuantityID must be unique.
             var sqlStatement = String.Format("SELECT TOP 1 1 FROM Channel WHERE RecorderID = {0} AND QuantityID = {1}", recorderID, quantityID);
-            var r1 = SqlUtilities.ExecuteSelectQuery(connectionInfo, sqlStatement);
-            bool channelExists = (r1 != null && r1.Rows != null && r1.Rows.Count == 1);
+            var resultTable = SqlUtilities.ExecuteSelectQuery(connectionInfo, sqlStatement);
+            bool channelExists = (resultTable != null && resultTable.Rows != null && resultTable.Rows.Count == 1);
             return channelExists;
         }
 
@@ -816,8 +816,8 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
 
             var sqlStatement = String.Format("SELECT 1 WHERE EXISTS (SELECT * FROM Channel WHERE RecorderID = {0} AND QuantityID = {1} "
                                                 + "AND Name = N'{2}')", recorderID, quantityID, SqlUtilities.EscapeSingleQuotes(channelName));
-            var r1 = SqlUtilities.ExecuteSelectQuery(connectionString, sqlStatement);
-            if (r1 != null && r1.Rows != null && r1.Rows.Count == 1)
+            var resultTable = SqlUtilities.ExecuteSelectQuery(connectionString, sqlStatement);
+            if (resultTable != null && resultTable.Rows != null && resultTable.Rows.Count == 1)
             {
                 channelExists = true;
             }
@@ -831,8 +831,8 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
 
             // SELECT 1 WHERE EXISTS returns one row or none.
             var sqlStatement = String.Format("SELECT 1 WHERE EXISTS (SELECT * FROM SourceType WHERE ID={0})", sourceTypeID);
-            var r1 = SqlUtilities.ExecuteSelectQuery(connectionString, sqlStatement);
-            if (r1 != null && r1.Rows != null && r1.Rows.Count == 1)
+            var resultTable = SqlUtilities.ExecuteSelectQuery(connectionString, sqlStatement);
+            if (resultTable != null && resultTable.Rows != null && resultTable.Rows.Count == 1)
             {
                 sourceTypeExists = true;
             }
@@ -854,10 +854,10 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
             // Only exactly one matching row counts as found. Zero rows, or duplicate names, return
             // false with sourceTypeID 0.
             var sqlStatement = String.Format("SELECT ID FROM SourceType WHERE Name=N'{0}'", SqlUtilities.EscapeSingleQuotes(sourceTypeName));
-            var r1 = SqlUtilities.ExecuteSelectQuery(connectionInfo, sqlStatement);
-            if (r1 != null && r1.Rows != null && r1.Rows.Count == 1)
+            var resultTable = SqlUtilities.ExecuteSelectQuery(connectionInfo, sqlStatement);
+            if (resultTable != null && resultTable.Rows != null && resultTable.Rows.Count == 1)
             {
-                var sourceIDObject = r1.Rows[0][0];
+                var sourceIDObject = resultTable.Rows[0][0];
                 // A row whose ID cannot be read as a short is treated as an error rather than as
                 // "not found".
                 if ((sourceIDObject == null) || (!short.TryParse(sourceIDObject.ToString(), out sourceTypeID)))

@@ -22,12 +22,12 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
             // it the same under any language setting; each value has its quotes doubled before it is
             // spliced into the query.
             string queryStr = String.Format(select, SqlUtilities.EscapeSingleQuotes(timestampUTC.ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture)), SqlUtilities.EscapeSingleQuotes(quantityResourceID), SqlUtilities.EscapeSingleQuotes(sourceResourceID));
-            DataTable rightDT = SqlUtilities.ExecuteSelectQuery(databaseConnectionInfo, queryStr);
+            DataTable matchingStamps = SqlUtilities.ExecuteSelectQuery(databaseConnectionInfo, queryStr);
             object dataLogStampID = null;
             int dataLogStampID_int = -1;
             //Since there was a successful find of duplicates, the duplicate needs to be removed from the 
             //datalog and datalogstamp tables in the custom RemoveDuplicates call.
-            switch (rightDT.Rows.Count)
+            switch (matchingStamps.Rows.Count)
             {
                 case 0:
                     //if no datalogstamps were found with the conditoins above, then the call isn't a duplicate
@@ -35,7 +35,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
                 case 1:
                     //if there was 1 datalogstamp found with the condition above, then we need to update
                     //the datalog and remove any other detections of the same datapoint
-                    dataLogStampID = rightDT.Rows[0][0];
+                    dataLogStampID = matchingStamps.Rows[0][0];
                     // Throws ApplicationException when the ID cannot be read as an int, so a bad
                     // row stops the check before any update runs.
                     dataLogStampID_int = GetInt(dataLogStampID);
@@ -46,7 +46,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
                 default:
                     //if there was more than 1 datalogstamp found with the condition above, then all of the datalogs needed to be updated
                     //and then all known duplicates need to be removed
-                    foreach (DataRow row in rightDT.Rows)
+                    foreach (DataRow row in matchingStamps.Rows)
                     {
                         dataLogStampID = row[0];
                         int dataLogStampID_intTemp = GetInt(dataLogStampID);

@@ -1426,24 +1426,24 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
 
             // This takes the most common 4-character DisplayName prefix across all time zones, for
             // example "(UTC" when most rows read "(UTC-05:00) ...".
-            DataTable prefixText = SqlUtilities.ExecuteSelectQuery(
+            DataTable prefixCounts = SqlUtilities.ExecuteSelectQuery(
                 ionDataDatabaseConnectionInfo, 
                 "SELECT TOP 1 SUBSTRING(DisplayName,1,4), COUNT(*) FROM TimeZone GROUP BY SUBSTRING(DisplayName,1,4) ORDER BY COUNT(*) DESC");
 
-            if (prefixText != null && prefixText.Rows != null && prefixText.Rows.Count > 0 && !prefixText.Rows[0].IsNull(0))
+            if (prefixCounts != null && prefixCounts.Rows != null && prefixCounts.Rows.Count > 0 && !prefixCounts.Rows[0].IsNull(0))
             {
-                string sqlRetval = prefixText.Rows[0][0].ToString();
+                string mostCommonPrefix = prefixCounts.Rows[0][0].ToString();
 
-                if (!string.IsNullOrEmpty(sqlRetval))
+                if (!string.IsNullOrEmpty(mostCommonPrefix))
                 {
                     // GMT is tested before UTC, so a prefix that satisfies both checks is reported
                     // as GMT.
-                    if (IONTimeZoneBase.IsDisplayNamePrefixGMT(sqlRetval, ref prefix))
+                    if (IONTimeZoneBase.IsDisplayNamePrefixGMT(mostCommonPrefix, ref prefix))
                     {
                         isPrefixGmt = true;
                         success = true;
                     }
-                    else if (IONTimeZoneBase.IsDisplayNamePrefixUTC(sqlRetval, ref prefix))
+                    else if (IONTimeZoneBase.IsDisplayNamePrefixUTC(mostCommonPrefix, ref prefix))
                     {
                         isPrefixUtc = true;
                         success = true;
@@ -1473,22 +1473,22 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
             isPrefixGmt = false;
             isPrefixUtc = false;
 
-            DataTable prefixText = SqlUtilities.ExecuteSelectQuery(
+            DataTable prefixCounts = SqlUtilities.ExecuteSelectQuery(
                 ionNetworkDatabaseConnectionInfo, 
                 "SELECT TOP 1 SUBSTRING(DisplayName,1,4), COUNT(*) FROM SRC_TimeZone GROUP BY SUBSTRING(DisplayName,1,4) ORDER BY COUNT(*) DESC");
 
-            if (prefixText != null && prefixText.Rows != null && prefixText.Rows.Count > 0 && !prefixText.Rows[0].IsNull(0))
+            if (prefixCounts != null && prefixCounts.Rows != null && prefixCounts.Rows.Count > 0 && !prefixCounts.Rows[0].IsNull(0))
             {
-                string sqlRetval = prefixText.Rows[0][0].ToString();
+                string mostCommonPrefix = prefixCounts.Rows[0][0].ToString();
 
-                if (!string.IsNullOrEmpty(sqlRetval))
+                if (!string.IsNullOrEmpty(mostCommonPrefix))
                 {
-                    if (IONTimeZoneBase.IsDisplayNamePrefixGMT(sqlRetval, ref prefix))
+                    if (IONTimeZoneBase.IsDisplayNamePrefixGMT(mostCommonPrefix, ref prefix))
                     {
                         isPrefixGmt = true;
                         success = true;
                     }
-                    else if (IONTimeZoneBase.IsDisplayNamePrefixUTC(sqlRetval, ref prefix))
+                    else if (IONTimeZoneBase.IsDisplayNamePrefixUTC(mostCommonPrefix, ref prefix))
                     {
                         isPrefixUtc = true;
                         success = true;

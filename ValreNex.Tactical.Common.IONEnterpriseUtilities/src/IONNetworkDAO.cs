@@ -450,15 +450,15 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
                     //
                     DataTable dtTzIonNetwork = SqlUtilities.ExecuteSelectQuery(ionNetworkConnectionInfo, sqlQueryIonNetwork);
 
-                    Int16 tempTimeZoneId;
+                    Int16 timeZoneId;
 
                     // Column 0 of SRC_TimeZone is read as the ID and must parse as Int16. A
                     // missing, duplicated or out-of-range value falls through to the
                     // alternate-name lookup.
                     if (dtTzIonNetwork != null && dtTzIonNetwork.Rows.Count == 1 && !dtTzIonNetwork.Rows[0].IsNull(0) && Int16.TryParse(
-                            dtTzIonNetwork.Rows[0][0].ToString(), out tempTimeZoneId))
+                            dtTzIonNetwork.Rows[0][0].ToString(), out timeZoneId))
                     {
-                        resultTimeZoneId = tempTimeZoneId;
+                        resultTimeZoneId = timeZoneId;
                     }
                     else
                     {
@@ -470,13 +470,13 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
                             IONNetworkDAO.c_SqlQuery_GetIonNetworkTimeZoneId, escapedAlternativeName);
                         var tzTableIonNetwork2 = SqlUtilities.ExecuteSelectQuery(
                             ionNetworkConnectionInfo, sqlQueryIonNetwork2);
-                        Int16 temp2;
+                        Int16 alternativeTimeZoneId;
                         // The same one-row, Int16-parsable rule applies as for the first lookup.
                         if (tzTableIonNetwork2 != null && tzTableIonNetwork2.Rows.Count == 1 &&
                             !tzTableIonNetwork2.Rows[0].IsNull(0) && Int16.TryParse(
-                            tzTableIonNetwork2.Rows[0][0].ToString(), out temp2))
+                            tzTableIonNetwork2.Rows[0][0].ToString(), out alternativeTimeZoneId))
                         {
-                            resultTimeZoneId = temp2;
+                            resultTimeZoneId = alternativeTimeZoneId;
                         }
                     }
                 }

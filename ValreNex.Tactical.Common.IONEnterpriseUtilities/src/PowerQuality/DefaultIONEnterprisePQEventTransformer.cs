@@ -94,16 +94,16 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
                 ionePQEvent.EventStateDescription = eventToTransform.EventStateDescription;
                 ionePQEvent.EventTimestampLocal = eventToTransform.EventTimestamp.GetTimestampSourceLocal();
                 ionePQEvent.EventTimestampUTC = eventToTransform.EventTimestamp.GetTimestampUTC();
-                double tmp;
+                double rawMagnitude;
                 // A missing magnitude aborts the whole transform with an exception rather than
                 // returning false.
-                if (!eventToTransform.GetMagnitudeAsRawValue(out tmp))
+                if (!eventToTransform.GetMagnitudeAsRawValue(out rawMagnitude))
                 {
                     throw new ApplicationException("Could not determine the magnitude of an ION:E PQ Event.");
                 }
                 // The raw magnitude is always stored as an RMS magnitude, whatever kind of event
                 // supplied it.
-                ionePQEvent.SetMagnitude(tmp, PQEventMagnitudeType.RMS);
+                ionePQEvent.SetMagnitude(rawMagnitude, PQEventMagnitudeType.RMS);
                 ionePQEvent.NominalValue = eventToTransform.NominalValue;
                 ionePQEvent.WaveformCorrelationID = eventToTransform.WaveformCorrelationID;
                 ionePQEvent.Waveforms = eventToTransform.Waveforms;

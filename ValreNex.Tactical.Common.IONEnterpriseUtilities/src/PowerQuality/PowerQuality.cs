@@ -117,19 +117,19 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
                     // Phases whose name set is null are skipped below. Because of that, IMPULSE
                     // and OSCILLATORYTRANSIENT get no inner dictionary here at all, and the event
                     // key itself is absent from the result.
-                    foreach (KeyValuePair<string, IONEPQEventQuantityNames> phaseQuatityNames in eventQuantityNames.Value)
+                    foreach (KeyValuePair<string, IONEPQEventQuantityNames> phaseEntry in eventQuantityNames.Value)
                     {
-                        string iPqPhaseType = phaseQuatityNames.Key;
-                        IONEPQEventQuantityNames iPqPhaseQuantityNames = phaseQuatityNames.Value;
+                        string phaseType = phaseEntry.Key;
+                        IONEPQEventQuantityNames phaseQuantityNames = phaseEntry.Value;
 
                         // A null name set means the event records no quantities for that phase, so
                         // there is nothing to look up.
-                        if (iPqPhaseQuantityNames != null)
+                        if (phaseQuantityNames != null)
                         {
                             // The same quantityCache instance is passed for every event and phase.
                             // Sag and swell share name strings, so each shared quantity is fetched
                             // from the database once and the same object is reused.
-                            IONEPQEventQuantities quantities = PopulateQuantityMembers(connStr, iPqPhaseQuantityNames, quantityCache);
+                            IONEPQEventQuantities quantities = PopulateQuantityMembers(connStr, phaseQuantityNames, quantityCache);
                             // The first phase that resolves for an event creates that event's
                             // inner dictionary. Later phases of the same event go to the else
                             // branch.
@@ -139,7 +139,7 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
                                 // Add a new phase & quantities dictionary to hold the quantity mapping
                                 //
                                 Dictionary<string, IONEPQEventQuantities> phaseQtyDict = new Dictionary<string, IONEPQEventQuantities>();
-                                phaseQtyDict.Add(iPqPhaseType, quantities);
+                                phaseQtyDict.Add(phaseType, quantities);
                                 //
                                 // add the quantity dictionary to the event type dictionary
                                 //
@@ -155,16 +155,16 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities.PowerQuality
                                 {
                                     // An existing non-null entry for this phase is kept as it is.
                                     // Only a missing or null entry is filled in.
-                                    if (quantityDict[pqEventType].ContainsKey(iPqPhaseType))
+                                    if (quantityDict[pqEventType].ContainsKey(phaseType))
                                     {
-                                        if (quantityDict[pqEventType][iPqPhaseType] == null)
+                                        if (quantityDict[pqEventType][phaseType] == null)
                                         {
-                                            quantityDict[pqEventType][iPqPhaseType] = quantities;
+                                            quantityDict[pqEventType][phaseType] = quantities;
                                         }
                                     }
                                     else
                                     {
-                                        quantityDict[pqEventType].Add(iPqPhaseType, quantities);
+                                        quantityDict[pqEventType].Add(phaseType, quantities);
                                     }
                                 }
                             }
