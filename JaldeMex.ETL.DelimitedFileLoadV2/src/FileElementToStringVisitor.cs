@@ -127,14 +127,13 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
 
         public void Visit(SourceNameField sourceNameField)
         {
-            // Despite the name, this is true only for the pair-and-tuple input.
-            bool isOptionNoneOrTimestampUtcAndValue = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
-            _convertedStringValue = (isOptionNoneOrTimestampUtcAndValue) ? _pair.Source.ResourceName : SourceNameFieldNotApplicableString;
+            bool isPairAndTupleInput = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
+            _convertedStringValue = (isPairAndTupleInput) ? _pair.Source.ResourceName : SourceNameFieldNotApplicableString;
         }
         public void Visit(QuantityNameField nameField)
         {
-            bool isOptionNoneOrTimestampUtcAndValue = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
-            _convertedStringValue = isOptionNoneOrTimestampUtcAndValue ? _pair.Quantity.ResourceName : QuantityNameFieldNotApplicableString;
+            bool isPairAndTupleInput = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
+            _convertedStringValue = isPairAndTupleInput ? _pair.Quantity.ResourceName : QuantityNameFieldNotApplicableString;
         }
         /// <summary>
         /// With grouped input, nulls become NullValueString and values are joined with commas, e.g.
@@ -166,8 +165,8 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
         }
         public void Visit(NumericValueField field)
         {
-            bool isOptionNoneOrTimestampUtcAndValue = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
-            if (isOptionNoneOrTimestampUtcAndValue)
+            bool isPairAndTupleInput = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
+            if (isPairAndTupleInput)
             {
                 // Uses double.ToString, not the culture converter used for grouped values.
                 _convertedStringValue = _tuple != null && _tuple.Val != null ? _tuple.Val.ToString() : NullValueString;
@@ -179,8 +178,8 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
         }
         public void Visit(DateTimeField field)
         {
-            bool isOptionNoneOrTimestampUtcAndValue = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
-            if (isOptionNoneOrTimestampUtcAndValue)
+            bool isPairAndTupleInput = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
+            if (isPairAndTupleInput)
             {
                 // Needs a non-null tuple; IsUtc picks UTC or source local time in DateFormat.
                 _convertedStringValue = (field.IsUtc) ? _tuple.Timestamp.TimestampUTC.ToString(field.DateFormat) : _tuple.Timestamp.TimestampSourceLocal.ToString(field.DateFormat);
@@ -197,8 +196,8 @@ namespace JaldeMex.ETL.DelimitedFileLoadV2
         }
         public void Visit(TimeZoneNameField nameField)
         {
-            bool isOptionNoneOrTimestampUtcAndValue = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
-            if (isOptionNoneOrTimestampUtcAndValue)
+            bool isPairAndTupleInput = !_isRequiredInputsOptionSetToNone && !_isRequiredInputsOptionSetToTimestampUtcAndValue;
+            if (isPairAndTupleInput)
             {
                 _convertedStringValue = (_tuple.Timestamp.Timezone != null) ? _tuple.Timestamp.Timezone.ToString() : TimeZoneNameFieldNotApplicableString;
             }

@@ -1038,7 +1038,7 @@ namespace JaldeMex.ETL.IONEnterprise.Base
         {
             var opNamesLookup = new Dictionary<int, string>();
             opNamesLookup.Add(TimerTypeIdForLoadSourceQuantitiesOperation, "Load pair groups data operation");
-            opNamesLookup.Add(250, "Run insert data stored procedure.");
+            opNamesLookup.Add(PmeLoadTaskCoreLogic.TimerTypeIdForAddDatalogInfoInBulk, "Run insert data stored procedure.");
             return opNamesLookup;
         }
 

@@ -436,13 +436,13 @@ namespace JaldeMex.ETL.IONEnterprise.Base
         {
             get
             {
-                bool tryIntegratedSecurity = false;
+                bool errorOccurred = false;
                 string encryptedConnectionString = CryptoHelper.Encrypt(
                     ApplicationModulesDatabaseConnectionString, 
                     c_DefaultConnectionString_ApplicationModules,
-                    out tryIntegratedSecurity);
+                    out errorOccurred);
 
-                if (tryIntegratedSecurity)
+                if (errorOccurred)
                 {
                     LogWarn("Exception caught while encrypting the Application Modules connection string. Reverting to the factory default value.");
                 }

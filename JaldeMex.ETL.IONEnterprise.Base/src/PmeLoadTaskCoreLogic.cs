@@ -1185,14 +1185,14 @@ namespace JaldeMex.ETL.IONEnterprise.Base {
       // the lookup gives null.
       string recorderLabel = RecorderUtils.GetRecorderLabel(quantityID) ?? c_DefaultRecorderName;
 
-      int recorderid;
-      if (!m_sqHelper.DoesRecorderExist(sourceID, quantityID, out recorderid, out channelID)) {
+      int existingRecorderID;
+      if (!m_sqHelper.DoesRecorderExist(sourceID, quantityID, out existingRecorderID, out channelID)) {
         if (IsRecorderAndChannelCreationEnabled) {
           recorderID = m_sqHelper.AddRecorder(sourceID, recorderLabel, recorderLabel);
         }
       }
       else {
-        recorderID = recorderid;
+        recorderID = existingRecorderID;
       }
 
       return recorderID;
@@ -1290,9 +1290,9 @@ namespace JaldeMex.ETL.IONEnterprise.Base {
     private static object s_LockForDuplicateDataCheck = new object();
 
     private static string GetDuplicateDataRecordMessage(int sourceID, short quantityID, DateTime timestampUtc, double fractionalSeconds, double? val) {
-      string valDisplayApi = val != null ? val.Value.ToString() : "null";
+      string valueText = val != null ? val.Value.ToString() : "null";
       string duplicateDatalogRecordMessage = string.Format(loc_DuplicateDataRecord_MessageFormat,
-        loc_DuplicateDataRecord_FieldsSubstring, sourceID, quantityID, Utilities.GetISO8601Timestamp(timestampUtc, 3), fractionalSeconds, valDisplayApi);
+        loc_DuplicateDataRecord_FieldsSubstring, sourceID, quantityID, Utilities.GetISO8601Timestamp(timestampUtc, 3), fractionalSeconds, valueText);
       return duplicateDatalogRecordMessage;
     }
 

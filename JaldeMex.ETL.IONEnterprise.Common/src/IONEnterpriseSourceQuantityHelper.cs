@@ -284,15 +284,15 @@ namespace JaldeMex.ETL.IONEnterprise.Common
             Dictionary<string, string> availableQuantities = new Dictionary<string, string>();
             // Existing quantities are loaded once per call. When keys are duplicated, the first ID
             // wins.
-            List<DataResource> _availableQuantities = SourceAndQuantityListProvider.GetDistinctQuantities(IonDataConnectionInfo);
+            List<DataResource> existingQuantities = SourceAndQuantityListProvider.GetDistinctQuantities(IonDataConnectionInfo);
             
             MeasurementTripleStoreOptions tripleStoreOptions = MeasurementCreationTripleStoreOptions; 
-            foreach (DataResource qcp in _availableQuantities)
+            foreach (DataResource existingQuantity in existingQuantities)
             {
-                string key = GetQuantityKeyAndUpdateDataResourceName(qcp);
+                string key = GetQuantityKeyAndUpdateDataResourceName(existingQuantity);
                 if (!availableQuantities.ContainsKey(key))
                 {
-                    availableQuantities.Add(key, qcp.ResourceID);
+                    availableQuantities.Add(key, existingQuantity.ResourceID);
                 }
             }
 
@@ -351,8 +351,8 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                     }
 
                     //No match for this quantity candidate.
-                    string sourceName_2 = sqPair.Source != null ? sqPair.Source.ResourceName : "missing source name";
-                    ThrowExceptionForNoQuantityMatch(quantityNameKey, sourceName_2);
+                    string sourceName = sqPair.Source != null ? sqPair.Source.ResourceName : "missing source name";
+                    ThrowExceptionForNoQuantityMatch(quantityNameKey, sourceName);
                 }
             }// End of QuantityCreationCandidates loop.
 
@@ -401,8 +401,8 @@ namespace JaldeMex.ETL.IONEnterprise.Common
         public virtual bool AddChannelsAndRecorders(List<SQData> pairs, bool enableSetCurrentConfigurationFlagForNewChannels)
         {
             List<string> recorderIDs = new List<string>();
-            List<string> labels = new List<string>();
-            List<string> labelsOfTypeString = new List<string>();
+            List<string> channelNames = new List<string>();
+            List<string> channelLabels = new List<string>();
             List<string> quantityIDs = new List<string>();
             List<string> sourceIDsAsStrings = new List<string>();
 
@@ -474,14 +474,14 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                     {
                         channelName = channelName.Substring(0, c_MaximumChannelNameLength);
                     }
-                    labels.Add(channelName);
+                    channelNames.Add(channelName);
 
                     string channelLabel = pair.Quantity.ResourceName;
                     if (channelLabel.Length > c_MaximumChannelLabelLength)
                     {
                         channelLabel = channelLabel.Substring(0, c_MaximumChannelLabelLength);
                     }
-                    labelsOfTypeString.Add(channelLabel);
+                    channelLabels.Add(channelLabel);
 
                     quantityIDs.Add(quantityID.ToString(CultureInfo.InvariantCulture));
 
@@ -501,8 +501,8 @@ namespace JaldeMex.ETL.IONEnterprise.Common
             // building the lists leaves the recorders already created without channels.
             DataLogDao.AddChannels(IonDataConnectionInfo,
                                         recorderIDs.ToArray(),
-                                        labels.ToArray(),
-                                        labelsOfTypeString.ToArray(),
+                                        channelNames.ToArray(),
+                                        channelLabels.ToArray(),
                                         quantityIDs.ToArray(),
                                         sourceIDsAsStrings.ToArray(),
                                         enableSetCurrentFlagOnNewChannel);
@@ -779,14 +779,14 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                 }
 
                 string formattedIonEnterpriseSourceName;
-                bool wasSourceNameRejected;
-                string formattedIonEnterpriseSourceNameRejectionReason;
-                IONEnterpriseUtilities.ValidateIonEnterpriseName(sqPair.Source.ResourceName, out formattedIonEnterpriseSourceName, out formattedIonEnterpriseSourceNameRejectionReason, out wasSourceNameRejected);
+                bool doesSourceNameContainGroupName;
+                string detectedSourceNameGroupName;
+                IONEnterpriseUtilities.ValidateIonEnterpriseName(sqPair.Source.ResourceName, out formattedIonEnterpriseSourceName, out detectedSourceNameGroupName, out doesSourceNameContainGroupName);
                 sqPair.Source.ResourceName = formattedIonEnterpriseSourceName;
 
                 // The name is first normalized by ValidateIonEnterpriseName and only then
                 // prefixed. For example, with group "G1", source "Pump" becomes "G1.Pump".
-                if (IsGroupNameEnabled && !wasSourceNameRejected) //There doesn't seem to be any point to prepending group names to names that have been rejected.
+                if (IsGroupNameEnabled && !doesSourceNameContainGroupName) //A name that already contains a group name is not prefixed again.
                 {
                     string groupName = GroupName;
 
@@ -809,9 +809,9 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                 }
 
                 string formattedIonEnterpriseSourceNamespace;
-                bool wasSourceNamespaceRejected;
-                string formattedIonEnterpriseSourceNamespaceRejectionReason;
-                IONEnterpriseUtilities.ValidateIonEnterpriseName(sqPair.Source.ResourceNamespace, out formattedIonEnterpriseSourceNamespace, out formattedIonEnterpriseSourceNamespaceRejectionReason, out wasSourceNamespaceRejected);
+                bool doesSourceNamespaceContainGroupName;
+                string detectedSourceNamespaceGroupName;
+                IONEnterpriseUtilities.ValidateIonEnterpriseName(sqPair.Source.ResourceNamespace, out formattedIonEnterpriseSourceNamespace, out detectedSourceNamespaceGroupName, out doesSourceNamespaceContainGroupName);
                 sqPair.Source.ResourceNamespace = formattedIonEnterpriseSourceNamespace;
 
                 if (IsSourceTypeOverrideEnabled)
@@ -1025,7 +1025,6 @@ namespace JaldeMex.ETL.IONEnterprise.Common
 
         protected virtual string GetDisplayNameForNewIonTimeZone(IONTimeZoneBase ionTimeZone)
         {
-            //See CR #21447
 //Name and alternate display names are always reversed.
             var name = ionTimeZone.Name; //(-07:00) GMT, (-01:00) UTC, (+01:00) Australia/Perth, (-11:00) US/Pacific-New
             var alternateDisplayName = ionTimeZone.AlternateDisplayName; //(-07:00) Pacific Daylight Time, (-01:00) UTC-01:00, (+01:00) W. Australia Standard Time, (-11:00) Custom Time Zone
@@ -1168,13 +1167,8 @@ namespace JaldeMex.ETL.IONEnterprise.Common
                         string nsName;
                         if (DecryptEtlSourceKey(currentSourceDesc, out nsName, out srcName))
                         {
-                            // DecryptEtlSourceKey returns the second key segment as its first out
-                            // parameter, and here that segment is received as nsName.
-                            // GetEtlNamespaceSourceKey writes the namespace into that second
-                            // segment, from the old (extracted) namespace and name. So nsName is
-                            // compared with the old namespace and srcName with the old name. For
-                            // example, "ETL::NsA::Src1" matches when OldResourceNamespace is "NsA"
-                            // and OldResourceName is "Src1".
+                            // The key holds the old (extracted) namespace and name, so nsName is
+                            // compared with the old namespace and srcName with the old name.
                             wasParsingSuccessful = (nsName == source.OldResourceNamespace && srcName == source.OldResourceName);
                         }
                         if (wasParsingSuccessful)
@@ -1282,10 +1276,10 @@ namespace JaldeMex.ETL.IONEnterprise.Common
             return string.Format("ETL{0}{1}{0}{2}", c_EtlKeyDelimiter, source.OldResourceNamespace, source.OldResourceName);
         }
 
-        protected static bool DecryptEtlSourceKey(string key, out string sourceName, out string namespaceName)
+        protected static bool DecryptEtlSourceKey(string key, out string namespaceName, out string sourceName)
         {
-            sourceName = string.Empty;
             namespaceName = string.Empty;
+            sourceName = string.Empty;
 
             bool wasSuccessful = false;
 
@@ -1294,8 +1288,8 @@ namespace JaldeMex.ETL.IONEnterprise.Common
             string[] keys = key.Split(new string[] { c_EtlKeyDelimiter }, StringSplitOptions.None);
             if (keys.Length == 3 && keys[0] == "ETL")
             {
-                sourceName = keys[1];
-                namespaceName = keys[2];
+                namespaceName = keys[1];
+                sourceName = keys[2];
                 wasSuccessful = true;
             }
 

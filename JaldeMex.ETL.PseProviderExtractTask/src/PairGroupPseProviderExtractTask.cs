@@ -108,18 +108,18 @@ namespace JaldeMex.ETL.PseProviderExtractTask
 
             pairGroup.PairDataLocation = PairDataLocationType.InDistinctPairsTuplesLists; // Inside the pairs list
 
-            var pairsByDeviceIds = new Dictionary<long, List<long>>();
+            var topicIdsByDeviceId = new Dictionary<long, List<long>>();
             
             // This dictionary maps parent object keys to child object values
             // This dictionary maps device ids to topic ids to pair objects
             var pairObjectsByDeviceAndTopicId = new Dictionary<long, Dictionary<long, SQData>>();
 
             // this method converts the pair group to the two dictionaries
-            ConvertPairGroupToIdDictionary(pairGroup, pairsByDeviceIds, pairObjectsByDeviceAndTopicId);
+            ConvertPairGroupToIdDictionary(pairGroup, topicIdsByDeviceId, pairObjectsByDeviceAndTopicId);
 
             var positionManager = new SqDataPairPositionCounterManager(pairObjectsByDeviceAndTopicId, InitialPositionCounterTimestamp, this, _psePositionCounterHelper);
 
-            IDictionary<long, Dictionary<long, StreamRange>> streamRanges = StreamRangeUtilities.GetStreamRangeInfoDictionary(pairsByDeviceIds, positionManager);
+            IDictionary<long, Dictionary<long, StreamRange>> streamRanges = StreamRangeUtilities.GetStreamRangeInfoDictionary(topicIdsByDeviceId, positionManager);
 
             // Each pair carries the time range it is extracted for, which a load task's duplicate check reads.
             foreach (var device in streamRanges)
@@ -380,11 +380,11 @@ namespace JaldeMex.ETL.PseProviderExtractTask
             // track the accumulated data points in the bulk request change over multiple groups
             ulong accumulatedDataPoints = 0;
 
-            // track the number of requests for each group
-            ushort requestsPerGroup = 1;
+            // track the number of requests so far (one per group)
+            ushort requestCount = 1;
 
-            // keep a third variable to track the total number of requests and compare against the Max requests variable
-            ushort totalRequestCount = MaxRequests;
+            // the max number of requests, compared against the request count
+            ushort maxRequestCount = MaxRequests;
 
             // track group index
             int groupIndex = 0;
@@ -477,7 +477,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
                     // the second condition makes sure pairs with more requests than the max are still pushed to core
                     if (accumulatedDataPoints != dataPointsPerPair)
                     {
-                        requestsPerGroup++;
+                        requestCount++;
                         accumulatedDataPoints = dataPointsPerPair;
                         groupIndex++;
                         pairGroupKey = GetPairGroupKey(groupIndex);
@@ -485,7 +485,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
                 }
 
                 // we don't want to exceed the max number of requests to PSE
-                if (requestsPerGroup > totalRequestCount)
+                if (requestCount > maxRequestCount)
                 {
                     break;
                 }
@@ -1230,24 +1230,24 @@ namespace JaldeMex.ETL.PseProviderExtractTask
 
         private static Dictionary<int, string> PopulateOperationDisplayNamesByTimerTypeId()
         {
-            var linkedProcessIdsByName = new Dictionary<int, string>();
+            var operationNamesByTimerTypeId = new Dictionary<int, string>();
 
             // Local
-            linkedProcessIdsByName.Add(InvokeGetSampleAvailabilityProviderTimerIndex, "Invoke 'GetSampleAvailabilityProvider' provider");
-            linkedProcessIdsByName.Add(FindLastProcessedPairTimerIndex, "Find Last Processed Pair");
-            linkedProcessIdsByName.Add(GroupPairsByEstimatedRecordsInQueryTimerIndex, "Group Pairs By Estimated Records In Query");
-            linkedProcessIdsByName.Add(ExtractPairGroupTimerIndex, "Extract Pair Group");
+            operationNamesByTimerTypeId.Add(InvokeGetSampleAvailabilityProviderTimerIndex, "Invoke 'GetSampleAvailabilityProvider' provider");
+            operationNamesByTimerTypeId.Add(FindLastProcessedPairTimerIndex, "Find Last Processed Pair");
+            operationNamesByTimerTypeId.Add(GroupPairsByEstimatedRecordsInQueryTimerIndex, "Group Pairs By Estimated Records In Query");
+            operationNamesByTimerTypeId.Add(ExtractPairGroupTimerIndex, "Extract Pair Group");
 
             // ProviderEngine Client
-            linkedProcessIdsByName.Add(22500, "Connect to Provider Engine");
-            linkedProcessIdsByName.Add(22501, "Invoke Get Data Compressed (PseProviderClient)");
-            linkedProcessIdsByName.Add(22603, "Claim Check (Provider Engine Client Tools)");
-            linkedProcessIdsByName.Add(22604, "Deserialize Results (Provider Engine Client Tools)");
-            linkedProcessIdsByName.Add(22600, "Get Stream Range Array (Provider Engine Client Tools)");
-            linkedProcessIdsByName.Add(22601, "Invoke Get Results (Provider Engine Client Tools)");
-            linkedProcessIdsByName.Add(22602, "Payload Serialize (Provider Engine Client Tools)");
+            operationNamesByTimerTypeId.Add(PseProviderClient.TimerTypeIdForConnectToProviderEngine, "Connect to Provider Engine");
+            operationNamesByTimerTypeId.Add(PseProviderClient.TimerTypeIdForInvokeGetDataCompressed, "Invoke Get Data Compressed (PseProviderClient)");
+            operationNamesByTimerTypeId.Add(PseProviderEngineClientTools.TimerTypeIdForClaimCheck, "Claim Check (Provider Engine Client Tools)");
+            operationNamesByTimerTypeId.Add(PseProviderEngineClientTools.TimerTypeIdForDeserializeResults, "Deserialize Results (Provider Engine Client Tools)");
+            operationNamesByTimerTypeId.Add(PseProviderEngineClientTools.TimerTypeIdForGetStreamRangeArray, "Get Stream Range Array (Provider Engine Client Tools)");
+            operationNamesByTimerTypeId.Add(PseProviderEngineClientTools.TimerTypeIdForInvokeGetResults, "Invoke Get Results (Provider Engine Client Tools)");
+            operationNamesByTimerTypeId.Add(PseProviderEngineClientTools.TimerTypeIdForPayloadSerialize, "Payload Serialize (Provider Engine Client Tools)");
 
-            return linkedProcessIdsByName;
+            return operationNamesByTimerTypeId;
         }
 
         [SuppressMessage("Microsoft.Design", "CA1002:DoNotExposeGenericLists", Justification = "This is part of the implementation of a core interface.")]

@@ -88,7 +88,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
         public DateTime GetCurrentOrDefaultPositionCounterValue(SQData pair, bool allowPositionCounterObjectInitialization, DateTime defaultPositionCounterTimestampValue, SQListThreadExtractTask task)
         {
             // Returned unchanged whenever no stored value can be used.
-            DateTime count = defaultPositionCounterTimestampValue;
+            DateTime positionCounterTimestamp = defaultPositionCounterTimestampValue;
             if (allowPositionCounterObjectInitialization)
             {
                 // Runs before the null check below, so a pair with no counter gets one and can
@@ -100,7 +100,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
             // pair itself is null.
             if (pair == null || pair.PositionCounter == null)
             {
-                return count;
+                return positionCounterTimestamp;
             }
 
             // A null or empty value on a counter that may be initialized is set to an empty
@@ -122,10 +122,10 @@ namespace JaldeMex.ETL.PseProviderExtractTask
             {
                 // Only reached with a non-empty value, or with any value when initialization is
                 // not allowed.
-                count = GetCurrentPositionCounterValue(pair, defaultPositionCounterTimestampValue);
+                positionCounterTimestamp = GetCurrentPositionCounterValue(pair, defaultPositionCounterTimestampValue);
             }
 
-            return count;
+            return positionCounterTimestamp;
         }
         #endregion
 

@@ -81,17 +81,16 @@ namespace JaldeMex.ETL.PseProviderExtractTask
                 // split the source name
                 var topicNameParts = startSourceName.Split('.');
 
-                // This is the number of periods, not the number of segments; zero means the name
-                // has no period at all.
-                int topicNameLength = topicNameParts.Length - 1;
+                // zero means the name has no period at all.
+                int periodCount = topicNameParts.Length - 1;
 
                 // take source parts, unless topic part count is less than that, then have one part of the source name
-                int collectionCount = (topicNameLength > (sourceParts - 1)) ? sourceParts : topicNameLength;
+                int collectionCount = (periodCount > (sourceParts - 1)) ? sourceParts : periodCount;
 
                 // The site takes the first collectionCount segments and the source takes the rest,
                 // both joined with underscores. Example with two parts: "a.b.c" gives site "a_b"
                 // and source "c"; with a single period, "a.b" gives site "a" and source "b".
-                if (topicNameLength > 0)
+                if (periodCount > 0)
                 {
                     // mutiple values for site name
 
@@ -105,7 +104,7 @@ namespace JaldeMex.ETL.PseProviderExtractTask
                     sitePart = sitePart.Remove(sitePart.Length - 1);            
 
                     // catenate the rest of the source name elements together
-                    for (int i = collectionCount; i <= topicNameLength; i++)
+                    for (int i = collectionCount; i <= periodCount; i++)
                     {
                         sourcePart = sourcePart + topicNameParts[i] + "_";
                     }

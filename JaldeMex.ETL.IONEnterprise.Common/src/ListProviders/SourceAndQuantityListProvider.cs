@@ -76,7 +76,7 @@ namespace JaldeMex.ETL.IONEnterprise.Common.ListProviders
 
             foreach (string quantityName in quantityNameAndIdDict.Keys)
             {
-                //                  7.16 Resolution for ETLC-49 (Support Super IED quantity mapping)
+                //                  Support Super IED quantity mapping
                 if (!NullChecking.IsAnyNull(true, quantityName, quantityNameAndIdDict[quantityName].ToString()))
                 {
                     DataResource dataResource = new DataResource(quantityName);
@@ -148,14 +148,14 @@ namespace JaldeMex.ETL.IONEnterprise.Common.ListProviders
 
             if (quantityDataTable != null && quantityDataTable.Rows.Count > 0)
             {
-                var aQueryResult = from DataRow row 
+                var quantityRows = from DataRow row 
                                    in quantityDataTable.Rows 
                                    where !row.IsNull(CColumnName_AssociatedQuantityLookup_Name70) && !row.IsNull(CColumnName_AssociatedQuantityLookup_QuantityID) 
-                                   select new { row, name = (string)row[CColumnName_AssociatedQuantityLookup_Name70] } into z
-                                    select new { z, qid = ((short)z.row[CColumnName_AssociatedQuantityLookup_QuantityID])};
+                                   select new { row, name = (string)row[CColumnName_AssociatedQuantityLookup_Name70] } into rowAndName
+                                    select new { rowAndName, quantityId = ((short)rowAndName.row[CColumnName_AssociatedQuantityLookup_QuantityID])};
                 
-                quantities.AddRange(from z2 in aQueryResult
-                                    select new DataResource(z2.z.name, string.Empty, z2.qid.ToString(CultureInfo.InvariantCulture), string.Empty));
+                quantities.AddRange(from quantityRow in quantityRows
+                                    select new DataResource(quantityRow.rowAndName.name, string.Empty, quantityRow.quantityId.ToString(CultureInfo.InvariantCulture), string.Empty));
             }
             
             return quantities;
@@ -172,14 +172,14 @@ namespace JaldeMex.ETL.IONEnterprise.Common.ListProviders
 
             if (quantityDataTable != null && quantityDataTable.Rows.Count > 0)
             {
-                var aQueryResult = from DataRow row
+                var quantityRows = from DataRow row
                                    in quantityDataTable.Rows
                                    where !row.IsNull(CColumnName_AssociatedQuantityLookup_Name60sp1) && !row.IsNull(CColumnName_AssociatedQuantityLookup_QuantityID)
-                                   select new { row, name = (string)row[CColumnName_AssociatedQuantityLookup_Name60sp1] } into z
-                                   select new { z, qid = ((short)z.row[CColumnName_AssociatedQuantityLookup_QuantityID]) };
+                                   select new { row, name = (string)row[CColumnName_AssociatedQuantityLookup_Name60sp1] } into rowAndName
+                                   select new { rowAndName, quantityId = ((short)rowAndName.row[CColumnName_AssociatedQuantityLookup_QuantityID]) };
 
-                quantities.AddRange(from z2 in aQueryResult
-                                    select new DataResource(z2.z.name, string.Empty, z2.qid.ToString(CultureInfo.InvariantCulture), string.Empty));
+                quantities.AddRange(from quantityRow in quantityRows
+                                    select new DataResource(quantityRow.rowAndName.name, string.Empty, quantityRow.quantityId.ToString(CultureInfo.InvariantCulture), string.Empty));
             }
 
             return quantities;

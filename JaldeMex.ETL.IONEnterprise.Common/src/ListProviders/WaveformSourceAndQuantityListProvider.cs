@@ -22,14 +22,14 @@ namespace JaldeMex.ETL.IONEnterprise.Common.ListProviders
             IDictionary<string, int> retrievedSources = IONEnterpriseDAO.GetSources(databaseConnectionInfo);
             foreach (string sourceAsKVPString in retrievedSources.Keys)
             {
-                string sourceName = null;
                 string sourceNamespace = null;
-                if (!IONEnterpriseUtilities.GetNamespaceAndSourceFromKVPString(sourceAsKVPString, out sourceName, out sourceNamespace))
+                string sourceName = null;
+                if (!IONEnterpriseUtilities.GetNamespaceAndSourceFromKVPString(sourceAsKVPString, out sourceNamespace, out sourceName))
                     throw new ApplicationException($"Could not retrieve either the name or namespace from source {sourceAsKVPString}");
                 // Entries with a null namespace, name or ID are left out silently; the integer ID
                 // becomes the resource ID as a string.
-                if (!NullChecking.IsAnyNull(true, sourceNamespace, retrievedSources[sourceAsKVPString], sourceName))
-                    returnList.Add(new DataResource(sourceNamespace, sourceName, retrievedSources[sourceAsKVPString].ToString(), string.Empty));
+                if (!NullChecking.IsAnyNull(true, sourceName, retrievedSources[sourceAsKVPString], sourceNamespace))
+                    returnList.Add(new DataResource(sourceName, sourceNamespace, retrievedSources[sourceAsKVPString].ToString(), string.Empty));
             }
             return returnList;
         }

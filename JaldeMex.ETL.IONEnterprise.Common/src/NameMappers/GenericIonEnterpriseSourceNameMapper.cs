@@ -44,20 +44,20 @@ namespace JaldeMex.ETL.IONEnterprise.Common.NameMappers
 
         public void MapSourceName(string startSourceName, DataResource source, out string endSourceName)
         {
-            bool namedEndpointNameFound;
-            string namedEndpointName;
+            bool doesSourceContainGroupName;
+            string detectedGroupName;
 
             // endSourceName is always assigned here, so every path below starts from the validated
             // name.
-            IONEnterpriseUtilities.ValidateIonEnterpriseName(startSourceName, out endSourceName, out namedEndpointName, out namedEndpointNameFound);
+            IONEnterpriseUtilities.ValidateIonEnterpriseName(startSourceName, out endSourceName, out detectedGroupName, out doesSourceContainGroupName);
 
             // A local copy is used so the metadata check below can replace the group for this call
             // without changing the configured override.
             var tempGroupNameOverride = GroupNameOverride;
 
-            // A named endpoint found in the name takes priority over group prefixing. In that case
+            // A group name found in the name takes priority over group prefixing. In that case
             // the name is left unprefixed and only the metadata is updated.
-            if (IsGroupNameEnabled && !namedEndpointNameFound)
+            if (IsGroupNameEnabled && !doesSourceContainGroupName)
             {
                 IONEnterpriseSourceQuantityHelper.CheckSourceMetadataForGroupName(source, ref tempGroupNameOverride);
 
@@ -66,9 +66,9 @@ namespace JaldeMex.ETL.IONEnterprise.Common.NameMappers
 
                 UpdateSourceMetadata(source, tempGroupNameOverride);
             }
-            else if (namedEndpointNameFound)
+            else if (doesSourceContainGroupName)
             {
-                UpdateSourceMetadata(source, namedEndpointName);
+                UpdateSourceMetadata(source, detectedGroupName);
             }
         }
 

@@ -150,9 +150,7 @@ namespace JaldeMex.ETL.PowerMonitoringExpert.Base.Load
                 this.EnableNetworkSourceCreation = upgradeSource.EnableNetworkSourceCreation;
                 this.EnableSetCurrentConfigurationFlagForNewChannels = upgradeSource.EnableSetCurrentConfigurationFlagForNewChannels;
                 this.ExcludeUnsuccesfullyMappedQuantities = upgradeSource.ExcludeUnsuccesfullyMappedQuantities;
-                // The cast selects the LoadTask member, which the V2 type may hide with a member
-                // of its own name.
-                this.ExtractionMapperIdentifier = ((LoadTask)upgradeSource).ExtractionMapperIdentifier;
+                this.ExtractionMapperIdentifier = upgradeSource.ExtractionMapperIdentifier;
                 this.GroupName = upgradeSource.GroupName;
                 this.IONDataDatabaseConnectionStringTaskSetting = upgradeSource.IONDataDatabaseConnectionStringTaskSetting;
                 this.IONNetworkDatabaseConnectionStringTaskSetting = upgradeSource.IONNetworkDatabaseConnectionStringTaskSetting;
