@@ -74,6 +74,12 @@ namespace JaldeMexETL.Tests
         }
 
         [Fact]
+        public void SqlUtilities_ConnectionTestFailsForAMalformedString()
+        {
+            Assert.False(SqlUtilities.TestConnectionString("not a connection string"));
+        }
+
+        [Fact]
         public void SqlUtilities_RedactsPasswordOnly()
         {
             string redacted = SqlUtilities.GetConnectionStringWithPasswordRedacted("Data Source=srv;Password=secret;User ID=sa");

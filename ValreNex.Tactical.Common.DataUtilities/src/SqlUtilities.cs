@@ -766,13 +766,14 @@ namespace ValreNex.Tactical.Common.DataUtilities
             // Starts as true and becomes false only if Open throws. A null or empty string makes
             // Open throw and so returns false.
             bool connectionTestSuccessful = true;
-            using (SqlConnection cn = new SqlConnection(connectionString))
+            using (SqlConnection cn = new SqlConnection())
             {
 
                 try
                 {
                     // Any exception, whether a bad format, a network failure or a login failure,
                     // counts as a failed test. The exception details are discarded.
+                    cn.ConnectionString = connectionString;
                     cn.Open();
                 }
                 catch (Exception)
