@@ -372,6 +372,18 @@ namespace JaldeMexETL.Tests
         }
 
         [Fact]
+        public void SchemaRevisionCheck_NeedsBothDatabasesAtTheirTargets()
+        {
+            const string Registry = "CREATE TABLE Registry (Name NVARCHAR, Value NVARCHAR); INSERT INTO Registry VALUES (N'Revision', N'{0}');";
+            using (var server = new SqlServerStandIn("USE ION_Data\n" + string.Format(Registry, "6.0") + "\nUSE ION_Network\n" + string.Format(Registry, "13.0")))
+            {
+                string data = server.ConnectionString("ION_Data"), network = server.ConnectionString("ION_Network");
+                Assert.False(IONEnterpriseDAO.IsDatabaseSchemaTargetRevisionOrLater(data, network, 6.0, 14.0));
+                Assert.True(IONEnterpriseDAO.IsDatabaseSchemaTargetRevisionOrLater(data, network, 6.0, 13.0));
+            }
+        }
+
+        [Fact]
         public void Duplicates_WithoutConnectionInformationThrowInsteadOfReportingNoDuplicate()
         {
             Assert.Throws<ArgumentNullException>(() => Duplicates.CheckForDuplicates("1", "2", DateTime.Today, 1.0, null));

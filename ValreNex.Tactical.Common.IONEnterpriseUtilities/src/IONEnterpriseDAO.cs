@@ -1617,9 +1617,8 @@ namespace ValreNex.Tactical.Common.IONEnterpriseUtilities
             double ionDataTargetRevisionNumber,
             double ionNetworkTargetRevisionNumber)
         {
-            // This is OR, not AND: the method returns true when either database meets its target,
-            // and the network check runs only if the data check fails.
-            return IsIonDataTargetRevisionOrLater(ionDataDatabaseConnectionString, ionDataTargetRevisionNumber) ||
+            // Both databases must meet their targets; the network check runs only if the data check passes.
+            return IsIonDataTargetRevisionOrLater(ionDataDatabaseConnectionString, ionDataTargetRevisionNumber) &&
                 IsIonNetworkTargetRevisionOrLater(ionNetworkDatabaseConnectionString, ionNetworkTargetRevisionNumber);
         }
 
