@@ -117,6 +117,28 @@ namespace JaldeMexETL.Tests
         }
 
         [Fact]
+        public void ShoulderData_SetUnderCallerKeysIsFoundAgainAfterLoading()
+        {
+            var job = new Job { Name = "shoulders", ShoulderManager = new ShoulderManager(ShoulderDataKeyOptionType.Key) };
+            try
+            {
+                var pairs = new[] { "kW", "kWh" }.Select(q => Pair("M1", q, new TVTuple(new Timestamp(July, IONTimeZoneBase.GetTimeZone(NewYork), true), q))).ToList();
+                pairs.ForEach(p => p.PositionCounter = new PositionCounter("M1." + p.Quantity.ResourceName, ""));
+                pairs.ForEach(p => job.ShoulderManager.SetShoulderDataFor("module", "M1", p.Quantity.ResourceName, p));
+                string file = Path.Combine(Path.GetTempPath(), "JOB_shoulders.xml");
+                Job.SaveJob(file, job);
+
+                ShoulderManager loaded = Job.LoadJob(file).ShoulderManager;
+                ShoulderDataKeyGenerator.KeyType = ShoulderDataKeyOptionType.Key;
+                Assert.Equal(new[] { "kW", "kWh" }, pairs.Select(p => loaded.GetShoulderDataFor("module", p, "M1", p.Quantity.ResourceName)?.Val));
+            }
+            finally
+            {
+                ShoulderDataKeyGenerator.KeyType = ShoulderDataKeyOptionType.SQStartNames;
+            }
+        }
+
+        [Fact]
         public void Timestamp_AssigningAZoneFillsWhicheverTimeIsMissing()
         {
             var zone = IONTimeZoneBase.GetTimeZone(NewYork);

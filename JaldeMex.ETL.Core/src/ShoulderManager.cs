@@ -147,8 +147,9 @@ namespace JaldeMex.ETL.Core
                 if (!shoulderDataLookup[module].ContainsKey(key))
                 {
                     // A copy of the tuple is stored so later changes to the pair's data do not
-                    // alter the saved value.
-                    ShoulderData sd = new ShoulderData(module, source, quantity, new TVTuple(tuple));
+                    // alter the saved value. With caller keys the key is stored too, so that
+                    // BuildLookup finds the entry under it after a reload.
+                    ShoulderData sd = new ShoulderData(module, source, quantity, new TVTuple(tuple)) { Key = ShoulderDataKeyGenerator.DoesCallerProvideKey ? key : string.Empty };
                     shoulderDataLookup[module].Add(key, sd);
                     ShoulderDataList.Add(sd);
                 }
