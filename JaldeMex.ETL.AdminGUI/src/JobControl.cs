@@ -16,6 +16,8 @@ namespace JaldeMex.ETL.AdminGUI
         private static readonly StringBuilder ETLProcessOutputString = new StringBuilder();
         private string ETLProcessArguments;
         private JobControlOperationType _jobOperationType;
+        // Longer than the minute the engine's service waits in OnStop for a running job.
+        private static readonly TimeSpan ServiceStopTimeout = TimeSpan.FromMinutes(2);
 
         #region ctor
         public JobControl()
@@ -289,14 +291,17 @@ namespace JaldeMex.ETL.AdminGUI
                 this.OnStatusBarUpdate(sender, new StatusArgs("Stopping service..."));
                 service.Stop();
 
-                // Same polling as for start: a fresh lookup each pass, no timeout, and a service
-                // that never reports Stopped keeps the handler here.
-                while (GetJobService().Status != ServiceControllerStatus.Stopped)
+                // Same polling as for start: a fresh lookup each pass. The loop also ends if the
+                // service falls back to Running or has not stopped within ServiceStopTimeout.
+                ServiceControllerStatus stopStatus;
+                DateTime stopDeadline = DateTime.Now + ServiceStopTimeout;
+                while ((stopStatus = GetJobService().Status) != ServiceControllerStatus.Stopped &&
+                       stopStatus != ServiceControllerStatus.Running && DateTime.Now < stopDeadline)
                 {
                     Application.DoEvents();
                 }
 
-                this.OnStatusBarUpdate(sender, new StatusArgs("Service stopped."));
+                this.OnStatusBarUpdate(sender, new StatusArgs(stopStatus == ServiceControllerStatus.Stopped ? "Service stopped." : "Service failed to stop."));
             }
             catch (InvalidOperationException ex)
             {
